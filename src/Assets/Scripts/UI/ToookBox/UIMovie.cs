@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UIMovie : UIControl
+{
+    public RawImage m_rawImageComponent;
+
+}

@@ -1,0 +1,8 @@
+//-----------------------------------------
+//  Broant Throwable
+//-----------------------------------------
+using UnityEngine;
+
+public class BroAntThrowable : StructureUnit
+{
+}

@@ -1,0 +1,167 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class HPBar : MonoBehaviour
+{
+    public bool m_cakeHPBar = false;
+    public bool m_visible = true;
+    public bool m_hideUntilDamaged = false;
+    public bool m_segmented = true;
+    public bool m_useSmallTicks = true;
+    public GameObject m_segmentPrefab;
+    public RectTransform m_rectTransform;
+    public int m_hpPerBar = 1400;
+    public int m_segmentAmount = 200;
+    public int m_ticksPerLargeSegment = 5;
+    public float m_segmentXPadding = 1f;
+    public float m_segmentXSize = 0.5f;
+    public float m_segmentYSizeFactor = 1f;
+    public List<Slider> m_sliders;
+    public Slider m_overlaySlider;
+
+    private int m_overlayHP;
+    private int m_totalHP;
+    private int m_currentHP;
+    private int m_sliderMax;
+    private int m_numBarsToUse;
+    private int m_untouchedSlices;
+    private List<UIImage> m_segmentImages = new List<UIImage>();
+
+    private void Start()
+    {
+        SetVisible(m_visible && (!m_hideUntilDamaged || m_currentHP < m_totalHP));
+    }
+
+    public void SetVisible(bool visible)
+    {
+        m_visible = visible;
+        gameObject.SetActive(visible);
+    }
+
+    public void SetMaxValue(int totalHP, int overlayHP)
+    {
+        if (m_overlayHP == overlayHP && m_totalHP == totalHP)
+        {
+            return;
+        }
+
+        m_overlayHP = overlayHP;
+        m_totalHP = totalHP;
+        m_sliderMax = Mathf.Min(totalHP - overlayHP, m_hpPerBar);
+        if (m_cakeHPBar)
+        {
+            m_numBarsToUse = 2;
+        }
+        else
+        {
+            m_numBarsToUse = Mathf.Min(totalHP / m_hpPerBar + 1, m_sliders.Count);
+        }
+
+        for (int i = 0; i < m_sliders.Count; ++i)
+        {
+            if (i < m_numBarsToUse)
+            {
+                m_sliders[i].maxValue = m_sliderMax;
+                m_sliders[i].gameObject.SetActive(true);
+            }
+            else
+            {
+                m_sliders[i].gameObject.SetActive(false);
+            }
+        }
+
+        if (overlayHP > 0)
+        {
+            m_overlaySlider.maxValue = m_sliderMax;
+            m_overlaySlider.value = overlayHP;
+            m_overlaySlider.gameObject.SetActive(true);
+        }
+        else
+        {
+            m_overlaySlider.gameObject.SetActive(false);
+        }
+
+        SetUpSegments();
+    }
+
+    public void SetCurrentValue(int value)
+    {
+        m_currentHP = value;
+        if (m_cakeHPBar)
+        {
+            m_sliders[0].value = value;
+            m_sliders[1].value = m_untouchedSlices;
+        }
+        else
+        {
+            int hp = value;
+            for (int i = 0; i < m_numBarsToUse; ++i)
+            {
+                m_sliders[i].value = Mathf.Clamp(hp, 0, m_sliderMax);
+                hp -= m_sliderMax;
+            }
+
+            if (m_overlayHP > 0)
+            {
+                m_overlaySlider.value = Mathf.Clamp(hp, 0, m_sliderMax);
+            }
+        }
+
+        if (m_hideUntilDamaged)
+        {
+            if (value < m_totalHP || m_untouchedSlices < m_totalHP)
+            {
+                SetVisible(true);
+            }
+        }
+    }
+
+    public void SetNumberOfUntouchedSlices(int value)
+    {
+        m_untouchedSlices = value;
+        SetCurrentValue(m_currentHP);
+    }
+
+    private void SetUpSegments()
+    {
+        if (!m_segmented)
+        {
+            return;
+        }
+
+        for (int i = 0; i < m_segmentImages.Count; ++i)
+        {
+            Destroy(m_segmentImages[i].gameObject);
+        }
+
+        m_segmentImages.Clear();
+        float num = Mathf.Min(m_totalHP - m_overlayHP, m_hpPerBar);
+        float num2 = m_segmentAmount;
+        int num3 = Mathf.CeilToInt(num / num2) - 1;
+        if (num3 < 1)
+        {
+            return;
+        }
+
+        float num4 = num2 / num;
+        for (int j = 0; j < num3; j++)
+        {
+            GameObject gameObject = Instantiate(m_segmentPrefab);
+            RectTransform component = gameObject.GetComponent<RectTransform>();
+            UIImage component2 = gameObject.GetComponent<UIImage>();
+            float num5 = m_rectTransform.rect.height * m_segmentYSizeFactor;
+            if (m_useSmallTicks && (j + 1) % m_ticksPerLargeSegment != 0)
+            {
+                num5 /= 2f;
+            }
+
+            component.sizeDelta = new Vector2(m_segmentXSize, num5);
+            float num6 = m_rectTransform.rect.width - 2f * m_segmentXPadding;
+            float x = num6 * num4 * (j + 1) + m_segmentXPadding / 2f;
+            gameObject.transform.SetParent(transform, false);
+            component.anchoredPosition = new Vector2(x, 0f);
+            m_segmentImages.Add(component2);
+        }
+    }
+}
