@@ -172,7 +172,7 @@ public class UnitSystem : MonoBehaviour
 	{
 		if(GameSystem.Get().m_runMode == RunMode.freeDemo || GameSystem.Get().m_runMode == RunMode.twitchDemo) 
 		{
-			Unit[] allUnits = (Unit[])Resources.LoadAll<Unit>("Prefabs/Units");
+			Unit[] allUnits = (Unit[])UnityEngine.Resources.LoadAll<Unit>("Prefabs/Units");
 			foreach (Unit u in allUnits)
 			{
 				if (u.m_id != string.Empty && !u.m_ignoreInFreeDemo)
@@ -183,7 +183,7 @@ public class UnitSystem : MonoBehaviour
 		}
 		else
 		{
-			Unit[] allUnits = (Unit[])Resources.LoadAll<Unit>("Prefabs/Units");
+			Unit[] allUnits = (Unit[])UnityEngine.Resources.LoadAll<Unit>("Prefabs/Units");
 			foreach (Unit u in allUnits)
 			{
 				if (u.m_id != string.Empty)
@@ -198,7 +198,7 @@ public class UnitSystem : MonoBehaviour
 	{
 		if(GameSystem.Get().m_runMode == RunMode.freeDemo || GameSystem.Get().m_runMode == RunMode.twitchDemo) 
 		{
-			SwarmPattern[] allPatterns = (SwarmPattern[])Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
+			SwarmPattern[] allPatterns = (SwarmPattern[])UnityEngine.Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
 			foreach (SwarmPattern sp in allPatterns)
 			{
 				if (sp.m_id != string.Empty && !sp.m_ignoreInFreeDemo)
@@ -209,7 +209,7 @@ public class UnitSystem : MonoBehaviour
 		}
 		else
 		{
-			SwarmPattern[] allPatterns = (SwarmPattern[])Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
+			SwarmPattern[] allPatterns = (SwarmPattern[])UnityEngine.Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
 			foreach (SwarmPattern sp in allPatterns)
 			{
 				if (sp.m_id != string.Empty)

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Kartridge;
-using Kartridge.Audio;
 using ProtoClasses;
-using ProtoSerializer;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
@@ -632,7 +629,7 @@ public class Worm : EnemyUnit
 			{
 				UISystem.Get().m_resourcesPanel.ShowWormGotAwayTutorial();
 			}
-			Remove(leakCake: true);
+			Remove(true);
 		}
 		else
 		{

@@ -27,7 +27,7 @@ public class PersistentEffect : SyncPosition {
         // set values
         newPers.SetPosition(position);
         newPers.UpdateLastPosition();
-        newPers.transform.position = new Vector3(position.x, position.y, zPos);
+        newPers.transform.position = new Vector3((float)position.x, (float)position.y, zPos);
 
         newPers.m_caster = caster;
 

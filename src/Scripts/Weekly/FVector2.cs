@@ -118,11 +118,11 @@ public class FVector2
 	{
 		return new FVector2(coords);
 	}
-	public static explicit operator Vector2(FVector2 vector)
+	public static implicit operator Vector2(FVector2 vector)
 	{
 		return new Vector2((float)vector.x, (float)vector.y);
 	}
-	public static explicit operator Vector3(FVector2 vector)
+	public static implicit operator Vector3(FVector2 vector)
 	{
 		return new Vector3((float)vector.x, (float)vector.y, 0);
 	}

@@ -12,6 +12,7 @@ public class FixedPoint
 
 	public static readonly FixedPoint maxValue = 2147483647 >> SHIFT_AMOUNT;
 
+	public static FixedPoint zero { get { return new FixedPoint(); } }
 	public static readonly FixedPoint pi = new FixedPoint(355, 113);
 	public static readonly FixedPoint pi2 = pi * 2;
 	public static readonly FixedPoint Rad2Deg = (FixedPoint)360 / pi2;

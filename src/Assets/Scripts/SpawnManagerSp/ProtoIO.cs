@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.IO;
 using System.Runtime.CompilerServices;
-using State;
 using ProtoBuf;
 
 public static class ProtoIO
@@ -47,7 +46,7 @@ public static class ProtoIO
 			}
 			catch(ProtoBuf.ProtoException)
 			{
-				if(GameSystem.GetPlatformType() == GamePlatform.PC)
+				if(GameSystem.GetPlatformType() == PlatformType.pc)
 				{
 					retry = true;
 				}

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ageSimDistributed;
 
 [System.Serializable]
 public class Resources

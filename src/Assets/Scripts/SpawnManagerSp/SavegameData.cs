@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using ProtoBuf;
 using ProtoClasses;
-using State;
 
 [System.Serializable]
 public class SavedUnitData

@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Linq;
 using UnityEngine;
-using ageSimDistributed;
-using State;
 
 public class SpawnPointData
 {

@@ -48,11 +48,11 @@ public class AnimationSystem : MonoBehaviour
     }
 
 
-    public static void SetParamBool(Animator animator, AnimParams param, bool value)
+    public static void SetParamBool(Animator animator, AnimParams param, bool val)
     {
         if (!animator || !HasParam(animator, param)) return;
 
-        animator.SetBool(param.ToString(), value);
+        animator.SetBool(param.ToString(), val);
     }
 
 

@@ -154,7 +154,7 @@ public class GameStrings : MonoBehaviour
 
         SetCulture();
 
-        TextAsset gameStringsFile = Resources.Load(StringsFile()) as TextAsset;
+        TextAsset gameStringsFile = UnityEngine.Resources.Load(StringsFile()) as TextAsset;
 
         int endTagLength = m_endTag.Length;
 

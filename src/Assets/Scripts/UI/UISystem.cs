@@ -862,7 +862,7 @@ public class UISystem : UIControl
 			if (Time.unscaledTime - m_lastAltQTime <= m_altQQMaxDelay)
 			{
 				gameSystem.WriteResumeSaveToDisk();
-				gameSystem.LoadLevel(gameSystem.m_worldMapLevel.m_id, addToLoadFromStack:false, isPracticeModeTransition:true, fromWorldMap:false, forMapSelection: false);
+				gameSystem.LoadLevel(gameSystem.m_worldMapLevel.m_id, false, true, false, false);
 			}
 			m_lastAltQTime = Time.unscaledTime;
 		}

@@ -804,7 +804,7 @@ public class Player : MonoBehaviour
                 m_pointTargetingSpriteImage.transform.localScale = new Vector3( abil.m_finalRange, abil.m_currentLineTargetingWidth );
                 m_pointTargetingSpriteImage.transform.localEulerAngles = new Vector3( 0.0f,
                                                                                       0.0f,
-                                                                                      Util.AngleBetweenPoints(abil.m_caster.GetPosition(),
+                                                                                      (float)Util.AngleBetweenPoints(abil.m_caster.GetPosition(),
                                                                                                               Camera.main.ScreenToWorldPoint(Input.mousePosition)));
                 m_pointTargetingSpriteImage.sprite = abil.m_targetingSprite;
             }
@@ -845,7 +845,7 @@ public class Player : MonoBehaviour
             // spinny spin spin
             if( m_pointTargetingSpriteImage )
             {
-                m_pointTargetingSpriteImage.transform.localEulerAngles = new Vector3( 0.0f, 0.0f, angle);
+                m_pointTargetingSpriteImage.transform.localEulerAngles = new Vector3( 0.0f, 0.0f, (float)angle);
             }
 
             // check which enemies are currently in the targeting box

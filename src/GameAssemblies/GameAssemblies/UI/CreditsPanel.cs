@@ -34,7 +34,7 @@ public class CreditsPanel : UIControl
 
 		for(int itL=0;itL<m_webLinkButtons.Count;itL++)
 		{
-			if(itL < data.webLinks.Count && data.webLinks[itL].type != SocialMediaType.none)
+			if(itL < data.webLinks.Count && data.webLinks[itL].type != WebLinkType.none)
 			{
 				m_webLinkButtons[itL].SetWebLink(data.webLinks[itL]);
 				m_webLinkButtons[itL].SetVisible(true);

@@ -120,7 +120,7 @@ public class DebugPanel : UIControl
         string levelID = worldMapPanel.m_selectedNode.m_levelData.m_id;
 
         int previousVictoryLevel = PlayerProgress.GetVictoryLevelForLevel(levelID);
-        PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, 1), 20, 10);
+        PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, 1), 20, 10, 0);
 
         worldMapPanel.UpdateMap();
     }
@@ -149,7 +149,7 @@ public class DebugPanel : UIControl
             string levelID = mapNodes[i].m_levelData.m_id;
 
             int previousVictoryLevel = PlayerProgress.GetVictoryLevelForLevel(levelID);
-            PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, 3), 1, 1);
+            PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, 3), 1, 1, 0);
         }
 
         worldMapPanel.UpdateMap();

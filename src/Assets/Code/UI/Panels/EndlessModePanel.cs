@@ -173,8 +173,8 @@ public class EndlessModeOverPanel : UIControl
             if (savegame != null)
             {
                 int lastDay = Level.NumberOfDaysForLevel(activeLevelID) + 1; // number of days the game has + the one final night
-                int lastStateIndex = Util.StateIndexForSpecificState(savegame, lastDay);
-                gameSys.LoadStateAndSetDay(savegame, false, lastStateIndex, lastDay, true, true, false);
+                int lastStateIndex = Util.StateIndexForSpecificState(savegame, lastDay, true);
+                gameSys.LoadStateAndSetDay(savegame, false, lastStateIndex, lastDay, true, true, false, true);
             }
         }
     }

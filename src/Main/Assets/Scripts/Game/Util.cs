@@ -135,7 +135,7 @@ public class Util
     public static FixedPoint DistanceToLastPathablePointAlongLine(GridCoords startPos, FVector2 facing)
     {
         Grid grid = Grid.Get();
-        GridCoords currentDirection = facing;
+        GridCoords currentDirection = (GridCoords)facing;
         GridCoords currentPos = startPos;
         FixedPoint deltaForward = 0;
 

@@ -100,7 +100,7 @@ public class BroAnt : EnemyUnit
 				case RockThrowStates.throwing:
 					if ( gameSystem.m_gameLoop >= this.m_throwStartLoop + this.m_rockPickUpTime.ToGameLoops() + this.m_rockThrowTime.ToGameLoops() )
 					{
-						base.StartCoroutine( ProjectileUnit.FireAtUnit( this, m_throwProjectile, m_launchPointTransform, m_rockThrowTarget, m_throwProjectileProps ) );
+						base.StartCoroutine( ProjectileUnit.FireAtUnit( this, m_throwProjectile, m_launchPointTransform, m_rockThrowTarget, m_throwProjectileProps, (FixedPoint)0 ) );
 						this.m_throwingRock = false;
 						Buff.RemoveBuff( this.m_throwSelfStun, this );
 
@@ -174,7 +174,7 @@ public class BroAnt : EnemyUnit
 		if ( m_cakeChunks.Count > 0 )
 		{
 			//Release first chunk...
-			m_cakeChunks[0].Remove( releaseWithoutSpawn: true );
+			m_cakeChunks[0].Remove( true );
 
 			//Spawn chunks for each point of health he had.
 			GridCoords cakeChunkSpawnGridCoords = Grid.Get().GetGridCoordsFromWorldPosition( GetPosition() );
@@ -239,7 +239,7 @@ public class BroAnt : EnemyUnit
 
 	protected override IEnumerator PickUpCakeComplete()
 	{
-		yield return new WaitForSeconds( this.m_cakePickupDelay );
+		yield return new WaitForSeconds( (float)this.m_cakePickupDelay );
 
 		this.m_pickingUpCake = false;
 		UnitSystem.Get().m_cakeUnit.TakeDamage( this.m_cakeHPWhenPickedUp, this, DamageType.normal, false );

@@ -75,7 +75,7 @@ public class Centipede : EnemyUnit
 					{
 						Unit segmentUnit = UnitSystem.Get().SpawnUnit( this.m_segmentPrefab, m_spawnPoint.transform.position );
 						CentipedeSegment cSegment = segmentUnit as CentipedeSegment;
-						cSegment.SetPath( m_spawnPoint );
+						cSegment.SetPath( m_spawnPoint, new FVector2() );
 						cSegment.RegisterCentipedeHead( this );
 						m_segments.Add( cSegment );
 

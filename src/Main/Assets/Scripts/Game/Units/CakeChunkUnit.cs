@@ -18,7 +18,7 @@ public class CakeChunkUnit : Unit
         SetTintColor(GameConstants.C_NIGHT_TINT_STRUCTURES, "NightTint");
     }
 
-    public void SetCarrierUnit(Unit unit, Transform attachPoint)
+    public void SetCarrierUnit(Unit unit, Transform attachPoint = null)
     {
         m_carrierUnit = unit;
         m_carrierUnitAttachPoint = attachPoint;

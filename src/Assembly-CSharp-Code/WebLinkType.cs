@@ -1,0 +1,10 @@
+public enum WebLinkType
+{
+	none,
+	website,
+	twitter,
+	instagram,
+	facebook,
+	linkedin,
+	storePage
+}

@@ -1,0 +1,6 @@
+public enum TowerTargetPriority
+{
+	farthestAdvanced,
+	maximizeBuffs,
+	highestHP
+}

@@ -1,0 +1,5 @@
+public enum DebugOrRelease
+{
+	debug,
+	release
+}

@@ -1,0 +1,7 @@
+public enum PlatformType
+{
+	desktop,
+	pc = desktop,
+	standalone = desktop,
+	mobile
+}

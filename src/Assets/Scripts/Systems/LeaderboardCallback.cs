@@ -1,0 +1,1 @@
+public delegate void LeaderboardCallback(string levelName, string data);

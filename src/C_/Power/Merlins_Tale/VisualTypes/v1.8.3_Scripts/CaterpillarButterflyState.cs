@@ -1,0 +1,6 @@
+public enum CaterpillarButterflyState
+{
+	caterpillar,
+	cocoon,
+	butterfly
+}

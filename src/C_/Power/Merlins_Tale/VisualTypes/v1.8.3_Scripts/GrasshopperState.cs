@@ -1,0 +1,7 @@
+public enum GrasshopperState
+{
+	moving,
+	jumpPrep,
+	jumping,
+	jumpLand
+}

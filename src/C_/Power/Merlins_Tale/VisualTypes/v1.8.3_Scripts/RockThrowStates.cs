@@ -1,0 +1,5 @@
+public enum RockThrowStates
+{
+	pickingUp,
+	throwing
+}

@@ -1,0 +1,9 @@
+public enum PlacementMode
+{
+	none,
+	idle = none,
+	free,
+	grid,
+	onTowerMount,
+	rollingPin
+}

@@ -1,0 +1,9 @@
+public enum TargetTypes
+{
+	none,
+	point,
+	structure,
+	seriesOfExplosions,
+	line,
+	radialArea
+}

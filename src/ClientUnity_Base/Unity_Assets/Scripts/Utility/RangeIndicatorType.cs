@@ -1,0 +1,5 @@
+public enum RangeIndicatorType
+{
+	circle,
+	box
+}

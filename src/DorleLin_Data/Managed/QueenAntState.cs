@@ -1,0 +1,6 @@
+public enum QueenAntState
+{
+	moving,
+	droppingEggs,
+	grabbingCake
+}

@@ -1,0 +1,6 @@
+public enum SpiderState
+{
+	moving,
+	webStart,
+	webFinsh
+}

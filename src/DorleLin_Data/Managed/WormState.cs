@@ -1,0 +1,5 @@
+public enum WormState
+{
+	burrowed,
+	unburrowed
+}

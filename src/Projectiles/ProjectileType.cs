@@ -1,0 +1,8 @@
+public enum ProjectileType
+{
+	parabolic,
+	homing,
+	straightLine,
+	melee,
+	macrossHoming
+}

@@ -1,0 +1,8 @@
+public enum PathingType
+{
+	ground,
+	flyer,
+	grasshopper,
+	dynamicGround,
+	puddle
+}

@@ -1,0 +1,8 @@
+public enum StructureStates
+{
+	underConstruction,
+	active,
+	underDeconstruction,
+	upgrading,
+	workerAssigned
+}

@@ -1,0 +1,6 @@
+public enum HarvestableStates
+{
+	idle,
+	workerAssigned,
+	dead
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine: a mixer; keeps the values of its exposed parameters.
+using System.Collections.Generic;
+
+namespace UnityEngine.Audio
+{
+	public class AudioMixer : Object
+	{
+		readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
+
+		public bool SetFloat(string name, float value)
+		{
+			m_Values[name] = value;
+			return true;
+		}
+
+		public bool GetFloat(string name, out float value)
+		{
+			return m_Values.TryGetValue(name, out value);
+		}
+
+		public bool ClearFloat(string name)
+		{
+			return m_Values.Remove(name);
+		}
+	}
+}

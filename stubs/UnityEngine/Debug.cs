@@ -1,0 +1,24 @@
+// Stand-in for the Unity engine: log messages go to the console.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static void Log(object message)
+		{
+			Console.WriteLine(message);
+		}
+
+		public static void LogError(object message)
+		{
+			Console.Error.WriteLine("Error: " + message);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			PlayerLoop.LastException = exception;
+			Console.Error.WriteLine("Exception: " + exception);
+		}
+	}
+}
