@@ -6,6 +6,10 @@ using System.IO;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Paddings;
+using Org.BouncyCastle.Crypto.Parameters;
 
 // This is just a collection of usefull utility functions
 
@@ -672,69 +676,33 @@ public class Util
 
     public static string Encrypt(string text, string key, out string iv)
     {
-        byte[] encrypted;
         byte[] buffer = Encoding.Default.GetBytes(text);
-        MemoryStream ms = new MemoryStream();
-        RijndaelManaged rManaged = new RijndaelManaged();
-        rManaged.KeySize = 256;
-        rManaged.BlockSize = 256;
-        rManaged.Padding = PaddingMode.PKCS7;
-        rManaged.Mode = CipherMode.CBC;
-            
-        rManaged.GenerateIV();
-        iv = Convert.ToBase64String(rManaged.IV);
+        byte[] ivBytes = RandomNumberGenerator.GetBytes(32);
+        iv = Convert.ToBase64String(ivBytes);
 
-        ICryptoTransform encryptor = rManaged.CreateEncryptor(Convert.FromBase64String(key), rManaged.IV);
-        CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write);
-        cs.Write(buffer, 0, buffer.Length);
-        cs.FlushFinalBlock();
-        encrypted = ms.ToArray();
-        ms.Close();
-        cs.Close();
-
-        return Convert.ToBase64String(encrypted);
+        return Convert.ToBase64String(Rijndael256(true, key, ivBytes, buffer));
     }
 
     public static string EncryptWithExistingIV(string text, string key, string iv)
     {
-        byte[] encrypted;
         byte[] buffer = Encoding.Default.GetBytes(text);
-        MemoryStream ms = new MemoryStream();
-        RijndaelManaged rManaged = new RijndaelManaged();
-        rManaged.KeySize = 256;
-        rManaged.BlockSize = 256;
-        rManaged.Padding = PaddingMode.PKCS7;
-        rManaged.Mode = CipherMode.CBC;
 
-        rManaged.IV = Convert.FromBase64String(iv);
-        ICryptoTransform encryptor = rManaged.CreateEncryptor(Convert.FromBase64String(key), rManaged.IV);
-        CryptoStream cs = new CryptoStream(ms, encryptor, CryptoStreamMode.Write);
-        cs.Write(buffer, 0, buffer.Length);
-        cs.FlushFinalBlock();
-        encrypted = ms.ToArray();
-        ms.Close();
-        cs.Close();
-
-        return Convert.ToBase64String(encrypted);
+        return Convert.ToBase64String(Rijndael256(true, key, Convert.FromBase64String(iv), buffer));
     }
 
     public static string Decrypt(string text, string key, string iv)
     {
-        byte[] decrypted;
-        int rlen = 0;
-        MemoryStream ms = new MemoryStream(Convert.FromBase64String(text));
-        RijndaelManaged rManaged = new RijndaelManaged();
-        rManaged.KeySize = 256;
-        rManaged.BlockSize = 256;
-        rManaged.Padding = PaddingMode.PKCS7;
-        rManaged.Mode = CipherMode.CBC;
-
-        ICryptoTransform decryptor = rManaged.CreateDecryptor(Convert.FromBase64String(key), Convert.FromBase64String(iv));
-        CryptoStream cs = new CryptoStream(ms, decryptor, CryptoStreamMode.Read);
-        decrypted = new byte[ms.Length];
-        rlen = cs.Read(decrypted, 0, decrypted.Length);
+        byte[] decrypted = Rijndael256(false, key, Convert.FromBase64String(iv), Convert.FromBase64String(text));
         
-        return System.Text.Encoding.Default.GetString(decrypted, 0, rlen);
+        return System.Text.Encoding.Default.GetString(decrypted, 0, decrypted.Length);
+    }
+
+    // Rijndael with a 256-bit block, CBC, PKCS7: .NET's RijndaelManaged only takes 128-bit blocks
+    static byte[] Rijndael256(bool encrypt, string key, byte[] iv, byte[] input)
+    {
+        PaddedBufferedBlockCipher cipher = new PaddedBufferedBlockCipher(new CbcBlockCipher(new RijndaelEngine(256)), new Pkcs7Padding());
+        cipher.Init(encrypt, new ParametersWithIV(new KeyParameter(Convert.FromBase64String(key)), iv));
+        return cipher.DoFinal(input);
     }
 
     public static string GenerateKey()
