@@ -11,9 +11,6 @@ public class AudioEngine : MonoBehaviour
 
 	List<AudioInstance> m_activeInstances = new List<AudioInstance>();
 
-	//sounds started during the current game loop or frame, so that many units triggering the same sound at once play it only once
-	HashSet<AudioData> m_playedThisLoop = new HashSet<AudioData>();
-
 	//picks among a sound's sources without touching the gameplay random state
 	System.Random m_random = new System.Random();
 
@@ -39,11 +36,6 @@ public class AudioEngine : MonoBehaviour
 
 	AudioInstance PlayInternal(AudioData data)
 	{
-		if (m_playedThisLoop.Contains(data))
-		{
-			return null;
-		}
-
 		AudioClip clip = data.sources[m_random.Next(data.sources.Count)];
 		if (clip == null)
 		{
@@ -57,7 +49,6 @@ public class AudioEngine : MonoBehaviour
 		instance.Play(data, clip);
 
 		m_activeInstances.Add(instance);
-		m_playedThisLoop.Add(data);
 
 		return instance;
 	}
@@ -110,8 +101,6 @@ public class AudioEngine : MonoBehaviour
 	//drops the instances whose sound has ended
 	public void FrameUpdate()
 	{
-		m_playedThisLoop.Clear();
-
 		for (int i = m_activeInstances.Count - 1; i >= 0; i--)
 		{
 			AudioInstance instance = m_activeInstances[i];
@@ -129,6 +118,5 @@ public class AudioEngine : MonoBehaviour
 	//called once per game loop
 	public void Think()
 	{
-		m_playedThisLoop.Clear();
 	}
 }

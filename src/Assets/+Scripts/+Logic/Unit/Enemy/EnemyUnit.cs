@@ -852,7 +852,7 @@ public class EnemyUnit : Unit
                     movingForward = true;
                     if (m_pathingType == PathingType.flyer)
                     {
-                        pathLength = m_pathLists[PathingType.ground].Count - 1;
+                        pathLength = m_pathLists[PathingType.flyer].Count - 1;
                     }
                     destIndex = pathLength;
                 }
