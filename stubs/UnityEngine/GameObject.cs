@@ -129,7 +129,7 @@ namespace UnityEngine
 			return (T)AddComponent(typeof(T));
 		}
 
-		internal Component AddComponent(Type componentType)
+		public Component AddComponent(Type componentType)
 		{
 			if (componentType == typeof(RectTransform) || typeof(Transform).IsAssignableFrom(componentType))
 			{

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+
+// A run of the game through its start (stubs/UnityPlayer) with its own data folder and the game's server stand-in on 127.0.0.1.
+public class GameRun : IDisposable
+{
+	public readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-run-" + Guid.NewGuid().ToString("N"));
+	public readonly GameServer.Server m_server = new GameServer.Server();
+
+	public GameRun()
+	{
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		m_server.Start(port, Path.Combine(m_dataDir, "server"));
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_dataDir);
+		UnityPlayer.Host.Start();
+	}
+
+	public bool Run(params string[] lines)
+	{
+		return UnityPlayer.Host.Run(lines);
+	}
+
+	public void Dispose()
+	{
+		PlayerLoop.Reset();
+		m_server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", null);
+		if (Directory.Exists(m_dataDir))
+		{
+			Directory.Delete(m_dataDir, true);
+		}
+	}
+}
