@@ -29,6 +29,9 @@ namespace UnityEngine
 		// True once Application.Quit was called.
 		public static bool QuitRequested { get; internal set; }
 
+		// WWW requests sent and not answered yet
+		public static int RequestsInFlight { get { return WWW.s_inFlight; } }
+
 		// The last exception a script threw (Unity logs these and goes on); null after Reset.
 		public static Exception LastException { get; internal set; }
 

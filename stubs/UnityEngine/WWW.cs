@@ -9,6 +9,7 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient s_client = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+		internal static int s_inFlight;
 
 		string m_url;
 		Task m_task;
@@ -27,6 +28,7 @@ namespace UnityEngine
 			{
 				request.Content = form.ToContent();
 			}
+			System.Threading.Interlocked.Increment(ref s_inFlight);
 			m_task = Send(request);
 		}
 
@@ -57,6 +59,10 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				m_error = e is TaskCanceledException ? "Request timeout" : e.Message;
+			}
+			finally
+			{
+				System.Threading.Interlocked.Decrement(ref s_inFlight);
 			}
 		}
 
