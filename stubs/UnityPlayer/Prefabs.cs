@@ -12,18 +12,7 @@ namespace UnityPlayer
 		{
 			s_tooltip = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<UITooltip>("Tooltip", null)).gameObject);
 			s_radialMenu = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<RadialMenu>("RadialMenu", null)).gameObject);
-			PlayerLoop.RegisterPrefab("Prefabs/Units/CakeStrawberry", () =>
-			{
-				StructureUnit cake = Wiring.Create<StructureUnit>("CakeStrawberry", null);
-				cake.m_id = "CakeStrawberry";
-				cake.m_displayName = "Cake";
-				cake.m_maxHP = 1;
-				Cake slices = cake.gameObject.AddComponent<Cake>();
-				slices.m_structureUnit = cake;
-				Wiring.Fill(cake);
-				Wiring.Fill(slices);
-				return cake.gameObject;
-			});
+			Units.Register();
 		}
 	}
 }

@@ -29,7 +29,8 @@ namespace UnityPlayer
 		{
 			s_splash = NewLevelData("SplashScreen");
 			s_worldMap = NewLevelData("WorldMap");
-			s_levels = new List<LevelData> { s_splash, s_worldMap, NewLevelData("Level02") };
+			s_levels = new List<LevelData> { s_splash, s_worldMap };
+			s_levels.AddRange(Levels.Register());
 			PlayerLoop.RegisterScene(GameConstants.C_MASTER_SCENE_NAME, BuildMaster);
 			PlayerLoop.RegisterScene(C_LOADING_SCENE, BuildLoading);
 			PlayerLoop.RegisterScene(s_splash.m_id, BuildSplash);
@@ -62,7 +63,7 @@ namespace UnityPlayer
 			EventSystem eventSystem = AddSystem<EventSystem>(root.transform);
 			eventSystem.gameObject.AddComponent<StandaloneInputModule>();
 			GameStrings strings = AddSystem<GameStrings>(root.transform);
-			strings.m_supportedLanguages = new List<SupportedLanguages> { SupportedLanguages.english };
+			strings.m_supportedLanguages = new List<SupportedLanguages> { SupportedLanguages.english, SupportedLanguages.french, SupportedLanguages.italian, SupportedLanguages.german, SupportedLanguages.spanish, SupportedLanguages.vietnamese };
 			AudioEngine audio = AddSystem<AudioEngine>(root.transform);
 			audio.m_masterMixer = new AudioMixer();
 			AddSystem<Player>(root.transform);
@@ -73,12 +74,14 @@ namespace UnityPlayer
 			AddSystem<VFXManager>(root.transform);
 			AddSystem<UnitSelection>(root.transform);
 			AddSystem<AnimationSystem>(root.transform);
+			Units.WireSystems(root.transform);
 
 			UISystem ui = AddSystem<UISystem>(root.transform);
 			ui.m_tooltipPrefab = Prefabs.s_tooltip;
 			ui.m_radialMenuPrefab = Prefabs.s_radialMenu;
 			ui.m_tooltipCanvas = Wiring.Create<Canvas>("TooltipCanvas", ui.transform);
-			Canvas canvas = Wiring.Create<Canvas>("Canvas", ui.transform);
+			// the HUD's canvas is on the UISystem's object, its panels below it (a language change relabels them)
+			Canvas canvas = ui.gameObject.AddComponent<Canvas>();
 			ui.m_canvases = new List<Canvas> { canvas };
 			Wiring.Fill(ui);
 			// the panels start hidden, as in the scene; the screen fader shows at Awake
@@ -94,6 +97,9 @@ namespace UnityPlayer
 			{
 				Wiring.Fill(c);
 			}
+			Panels12.Master(ui);
+			Panels13.Wire(ui);
+			Levels.WireHud(ui);
 		}
 
 		static void BuildLoading()
@@ -108,6 +114,7 @@ namespace UnityPlayer
 			SplashScreenPanel panel = Wiring.Create<SplashScreenPanel>("SplashScreenPanel", canvas.transform);
 			panel.m_canvas = canvas;
 			Wiring.Fill(panel);
+			Panels12.Splash(panel);
 		}
 
 		static void BuildWorldMap()
@@ -138,6 +145,8 @@ namespace UnityPlayer
 			panel.m_showLeaderboardString = "UI/WorldMapPanel/ShowLeaderboard";
 			panel.m_hideLeaderboardString = "UI/WorldMapPanel/HideLeaderboard";
 			Wiring.Fill(panel);
+			Levels.WireWorldMap(panel);
+			Panels13.WireWorldMap(panel);
 		}
 	}
 }

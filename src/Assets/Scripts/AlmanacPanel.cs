@@ -210,10 +210,7 @@ public class AlmanacPanel : UIControl
                 m_towerPageIndex = i;
                 PopulateTowerPanel();
 
-                if (m_towerPageIndex == 0)
-                {
-                    m_previousPageButton.SetVisible(false);
-                }
+                m_previousPageButton.SetVisible(m_towerPageIndex != 0);
 
                 m_nextPageButton.SetVisible(true);
             }

@@ -56,7 +56,7 @@ public class NewThingUnlockedPanel : UIControl
         }
 
         AlmanacPanel almanacPanel = UISystem.Get().m_almanacPanel;
-        almanacPanel.JumpToTower(m_towerPage.m_tower.m_structureUnit);
         almanacPanel.SetVisible(true);
+        almanacPanel.JumpToTower(m_towerPage.m_tower.m_structureUnit);
     }
 }  
