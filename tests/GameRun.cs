@@ -10,7 +10,7 @@ public class GameRun : IDisposable
 	public readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-run-" + Guid.NewGuid().ToString("N"));
 	public readonly GameServer.Server m_server = new GameServer.Server();
 
-	public GameRun()
+	public GameRun(RunMode runMode = RunMode.standalone)
 	{
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
@@ -19,7 +19,7 @@ public class GameRun : IDisposable
 		m_server.Start(port, Path.Combine(m_dataDir, "server"));
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:" + port);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_dataDir);
-		UnityPlayer.Host.Start();
+		UnityPlayer.Host.Start(runMode);
 	}
 
 	public bool Run(params string[] lines)

@@ -1,117 +1,199 @@
+using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
 
+// A level played through the start's input lines, as a player clicks: world map node, popup, Play; cake, buildings, Ready; nights; the end.
 [Collection("Engine")]
 public class LevelTests
 {
-	readonly ITestOutputHelper m_out;
+	const string C_LEVEL = "Level02";
 
-	public LevelTests(ITestOutputHelper output)
+	// From the splash screen to the level, by the world map's node and its popup's Play button.
+	static GameRun StartLevel()
 	{
-		m_out = output;
+		GameRun game = new GameRun();
+		game.Run("frames 90", "click m_playButton", "frames 120", "click " + C_LEVEL, "frames 2");
+		Assert.True(WorldMapPanel.Get().m_mapNodePopupPanel.GetVisibleInHierarchy());
+		game.Run("click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
+		Assert.Equal(C_LEVEL, SceneManager.GetActiveScene().name);
+		Assert.True(GameSystem.Get().m_levelLoaded);
+		return game;
 	}
 
-	string State()
+	// Runs frames until the condition holds (at most the given number).
+	static void RunUntil(GameRun game, Func<bool> condition, int maxFrames)
 	{
-		GameSystem gs = GameSystem.Get();
-		UnitSystem us = UnitSystem.Get();
-		Player p = Player.Get();
-		string s = "t=" + System.DateTime.Now.ToString("mm:ss") + " inflight=" + PlayerLoop.RequestsInFlight + " scene=" + SceneManager.GetActiveScene().name + " loaded=" + gs.m_levelLoaded + " day=" + gs.m_currentDay + " isDay=" + gs.m_isDay + " loop=" + gs.m_gameLoop;
-		if (p.m_resources != null)
+		for (int i = 0; i < maxFrames && !condition(); i += 10)
 		{
-			s += " gold=" + p.m_resources.gold + " workers=" + p.m_resources.workers + " spice=" + p.m_resources.upgradium;
+			game.Run("frames 10");
 		}
-		if (us.m_cakeUnit)
-		{
-			s += " cake=" + us.m_cakeUnit.m_currentHP + "@" + us.m_cakeUnit.m_gridPosition;
-		}
-		s += " structs=" + us.m_activeStructureUnits.Count + " enemies=" + us.m_activeEnemyUnits.Count + " chunks=" + us.m_activeCakeChunks.Count + " spiceUnits=" + us.m_activeSpiceUnits.Count + " proj=" + us.m_activeProjectileUnits.Count + " birds=" + us.m_activeCakeRetrievalWorkers.Count;
-		s += " vic=" + gs.m_victoryLevel + " vdPanel=" + UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy();
-		if (PlayerLoop.LastException != null)
-		{
-			s += " EXC=" + PlayerLoop.LastException;
-		}
-		return s;
+		Assert.True(condition(), "condition not reached in " + maxFrames + " frames");
+	}
+
+	// A click on the grid square (x, y), the mouse moved there first as a player's would be.
+	static string[] ClickSquare(int x, int y)
+	{
+		string at = (x + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + (y + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture);
+		return new[] { "mouse " + at, "clickworld " + at, "frames 1" };
+	}
+
+	// The 2x2 cake on squares (x..x+1, y..y+1): the mouse on the corner between them.
+	static string[] PlaceCake(int x, int y)
+	{
+		string at = (x + 1) + " " + (y + 1);
+		return new[] { "key PlaceCake", "mouse " + at, "clickworld " + at, "frames 1" };
+	}
+
+	static void NextNightAndDay(GameRun game)
+	{
+		int day = GameSystem.Get().m_currentDay;
+		game.Run("click m_readyDefendButton", "frames 1");
+		Assert.False(GameSystem.Get().m_isDay);
+		RunUntil(game, () => GameSystem.Get().m_currentDay > day || UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(), 3000);
 	}
 
 	[Fact]
-	public void Probe()
+	public void LevelIsWonWithTowersAndLostWithout()
 	{
-		using (GameRun game = new GameRun())
+		using (GameRun game = StartLevel())
 		{
-			game.Run("frames 90", "click m_playButton", "frames 120", "click Level02", "frames 5", "click m_mapNodePopupPanel.m_playResumeButton", "frames 120");
-			m_out.WriteLine(State());
-			m_out.WriteLine("objects=" + Object.FindObjectsOfType(typeof(GameObject)).Length + " components=" + Object.FindObjectsOfType(typeof(Component)).Length);
-			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+			game.Run(PlaceCake(3, 2));
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(1, 4));
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(2, 2));
+			Assert.Equal(3, UnitSystem.Get().m_activeStructureUnits.Count - 1); // cake and two towers, beside the map's wall
+			NextNightAndDay(game);
+			Assert.Equal(2, GameSystem.Get().m_currentDay);
+			NextNightAndDay(game);
+
+			// victory after the last day: the panel, and the level's progress in the progress file
+			RunUntil(game, () => UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(), 60);
+			VictoryDefeatPanel panel = UISystem.Get().m_victoryDefeatPanel;
+			Assert.True(panel.m_worldMapButton.GetVisibleInHierarchy());
+			Assert.False(panel.m_restartLevelButton.GetVisibleInHierarchy());
+			Assert.Equal(GameConstants.C_MAX_VIC_LEVEL, PlayerProgress.GetVictoryLevelForLevel(C_LEVEL));
+			Assert.True(File.Exists(Path.Combine(game.m_dataDir, GameConstants.C_PROGRESS_FILE)));
+			Assert.Null(PlayerLoop.LastException);
+
+			game.Run("click m_victoryDefeatPanel.m_worldMapButton", "frames 60");
+			Assert.Equal(GameSystem.Get().m_worldMapLevel.m_id, SceneManager.GetActiveScene().name);
+		}
+
+		using (GameRun game = StartLevel())
+		{
+			game.Run(PlaceCake(3, 2));
+			NextNightAndDay(game);
+			Assert.Equal(2, UnitSystem.Get().m_cakeUnit.m_currentHP); // two ants took a slice each home
+			NextNightAndDay(game);
+
+			// defeat when all the cake is stolen; Restart plays the level again from its first day
+			RunUntil(game, () => UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(), 60);
+			Assert.Equal(0, GameSystem.Get().m_victoryLevel);
+			Assert.True(UISystem.Get().m_victoryDefeatPanel.m_restartLevelButton.GetVisibleInHierarchy());
+			game.Run("click m_victoryDefeatPanel.m_restartLevelButton", "frames 60");
+			Assert.Equal(C_LEVEL, SceneManager.GetActiveScene().name);
+			Assert.Equal(1, GameSystem.Get().m_currentDay);
+			Assert.Null(UnitSystem.Get().m_cakeUnit);
+			Assert.False(UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy());
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	[Fact]
+	public void PlacementIsRefusedWhereASpawnPointWouldHaveNoPath()
+	{
+		using (GameRun game = StartLevel())
+		{
+			// the top-right corner is walled in by rocks: no path from the spawn point, the cake stays in hand
+			game.Run(PlaceCake(10, 6));
+			Assert.Null(UnitSystem.Get().m_cakeUnit);
+			Assert.Equal(PlacementMode.grid, Player.Get().m_placementMode);
+			game.Run("mouse 4 3", "clickworld 4 3", "frames 1");
+			Assert.Equal(new GridCoords(3, 2), UnitSystem.Get().m_cakeUnit.m_gridPosition);
+
+			// walls round the spawn point (0, 3): the one that would close its last way out is refused
+			game.Run("click BuildingButton1");
+			game.Run(ClickSquare(0, 2));
+			game.Run("click BuildingButton1");
+			game.Run(ClickSquare(0, 4));
+			int structures = UnitSystem.Get().m_activeStructureUnits.Count;
+			int gold = Player.Get().m_resources.gold;
+			game.Run("click BuildingButton1");
+			game.Run(ClickSquare(1, 3));
+			Assert.Equal(structures, UnitSystem.Get().m_activeStructureUnits.Count);
+			Assert.Equal(gold, Player.Get().m_resources.gold);
+			Assert.True(Level.Get().ArePathsValid());
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	[Fact]
+	public void BuildingsCostTheirGoldAndWorkerAndAreRefusedWhenUnpaidOrOnATakenSquare()
+	{
+		using (GameRun game = StartLevel())
+		{
+			Player player = Player.Get();
+			Assert.Equal(20, player.m_resources.gold);
+			Assert.Equal(3, player.m_resources.workers);
+			game.Run(PlaceCake(8, 2));
+
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(4, 5));
+			Assert.Equal(15, player.m_resources.gold);
+			Assert.Equal(2, player.m_resources.workers);
+
+			// the square is taken: nothing built, nothing paid
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(4, 5));
+			Assert.Equal(15, player.m_resources.gold);
+			game.Run("key Cancel");
+			Assert.Equal(PlacementMode.none, player.m_placementMode);
+
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(6, 5));
+			game.Run("click BuildingButton1");
+			game.Run(ClickSquare(6, 6));
+			Assert.Equal(9, player.m_resources.gold);
+			Assert.Equal(0, player.m_resources.workers);
+
+			// no worker left: the buttons are disabled and a click starts no placement
+			BuildingButton tower = UISystem.Get().m_buildingPanel.m_buildingButtons[1];
+			Assert.False(tower.IsEnabled());
+			game.Run("click BuildingButton2");
+			Assert.Equal(PlacementMode.none, player.m_placementMode);
+			Assert.Equal(5, UnitSystem.Get().m_activeStructureUnits.Count); // the map's wall, cake, two towers, a wall
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	[Fact]
+	public void NightEndsOnlyWhenSpawningIsDoneAndNoCreepIsLeftThenTheDayPays()
+	{
+		using (GameRun game = StartLevel())
+		{
+			game.Run(PlaceCake(8, 2));
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(4, 5));
+			game.Run("click m_readyDefendButton", "frames 1");
+			GameSystem gameSystem = GameSystem.Get();
+			UnitSystem units = UnitSystem.Get();
+			Assert.False(gameSystem.m_isDay);
+
+			// the spawn point's waves: two ants, then nothing more; the night goes on while they walk
+			RunUntil(game, () => units.m_activeEnemyUnits.Count == 2, 300);
 			game.Run("frames 60");
-			m_out.WriteLine("60 frames ms=" + sw.ElapsedMilliseconds);
-			foreach (System.Action a in new System.Action[] { () => UISystem.Get().FrameUpdate(), () => UnitSystem.Get().FrameUpdate(), () => Level.Get().FrameUpdate(), () => Player.Get().FrameUpdate(), () => Grid.Get().FrameUpdate(), () => AudioEngine.Get().FrameUpdate(), () => DataQuerySystem.Get().FrameUpdate(),
-				() => typeof(GameSystem).GetMethod("FixedUpdate", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(GameSystem.Get(), null), () => PlayerLoop.RunFrame() })
-			{
-				sw.Restart();
-				for (int k = 0; k < 60; k++) a();
-				m_out.WriteLine("ms=" + sw.ElapsedMilliseconds);
-			}
-			System.Collections.Generic.Dictionary<string, long> times = new System.Collections.Generic.Dictionary<string, long>();
-			foreach (MonoBehaviour mb in Object.FindObjectsOfType(typeof(MonoBehaviour)))
-			{
-				foreach (string m in new[] { "Update", "LateUpdate", "FixedUpdate" })
-				{
-					System.Reflection.MethodInfo mi = mb.GetType().GetMethod(m, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-					if (mi == null || mi.GetParameters().Length > 0) continue;
-					sw.Restart();
-					for (int k = 0; k < 10; k++) mi.Invoke(mb, null);
-					string key = mb.GetType().Name + "." + m;
-					times[key] = (times.ContainsKey(key) ? times[key] : 0) + sw.ElapsedTicks;
-				}
-			}
-			System.Reflection.MethodInfo up = typeof(GameSystem).GetMethod("Update", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-			for (int k = 0; k < 5; k++) { sw.Restart(); up.Invoke(GameSystem.Get(), null); m_out.WriteLine("gsupdate ms=" + sw.ElapsedMilliseconds); }
-			for (int k = 0; k < 5; k++) { sw.Restart(); UISystem.Get().FrameUpdate(); m_out.WriteLine("ui ms=" + sw.ElapsedMilliseconds); }
-			for (int k = 0; k < 5; k++) { sw.Restart(); GameSystem.Get().m_fpsCounter.FrameUpdate(); AudioEngine.Get().FrameUpdate(); m_out.WriteLine("fa ms=" + sw.ElapsedMilliseconds); }
-			System.Type pl = typeof(PlayerLoop);
-			foreach (string f in new[] { "s_gameObjects", "s_coroutines", "s_toStart", "s_delayedDestroys", "s_deferred" })
-			{
-				System.Collections.ICollection c = (System.Collections.ICollection)pl.GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-				m_out.WriteLine(f + " count=" + c.Count);
-			}
-			foreach (string m in new[] { "RunStarts", "ProcessDestroys" })
-			{
-				System.Reflection.MethodInfo mi = pl.GetMethod(m, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-				sw.Restart(); for (int k = 0; k < 60; k++) mi.Invoke(null, null); m_out.WriteLine(m + " ms=" + sw.ElapsedMilliseconds);
-			}
-			foreach (string m in new[] { "Update", "LateUpdate", "FixedUpdate" })
-			{
-				System.Reflection.MethodInfo mi = pl.GetMethod("CallOnAll", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-				sw.Restart(); for (int k = 0; k < 60; k++) mi.Invoke(null, new object[] { m }); m_out.WriteLine("CallOnAll " + m + " ms=" + sw.ElapsedMilliseconds);
-			}
-			{
-				System.Reflection.MethodInfo mi = pl.GetMethod("ResumeCoroutines", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-				sw.Restart(); for (int k = 0; k < 60; k++) mi.Invoke(null, new object[] { false }); m_out.WriteLine("coroutines ms=" + sw.ElapsedMilliseconds);
-			}
-			foreach (var kv in times) if (kv.Value > 10000) m_out.WriteLine("slow " + kv.Key + " " + kv.Value / 10000 + "ms/10");
-			game.Run("key PlaceCake", "mouse 10 3", "clickworld 10 3", "frames 5");
-			m_out.WriteLine(State());
-			game.Run("click BuildingButton2", "mouse 3.5 4.5", "clickworld 3.5 4.5", "frames 2");
-			m_out.WriteLine(State());
-			game.Run("click BuildingButton2", "mouse 6.5 1.5", "clickworld 6.5 1.5", "frames 2");
-			m_out.WriteLine(State());
-			game.Run("click m_readyDefendButton", "frames 2");
-			m_out.WriteLine(State());
-			for (int i = 0; i < 6; i++)
-			{
-				game.Run("frames 60");
-				m_out.WriteLine(State());
-			}
-			game.Run("click m_readyDefendButton", "frames 2");
-			for (int i = 0; i < 6; i++)
-			{
-				game.Run("frames 60");
-				m_out.WriteLine(State());
-			}
+			Assert.False(gameSystem.m_isDay);
+			Assert.True(units.m_activeEnemyUnits.Count > 0);
+
+			RunUntil(game, () => gameSystem.m_isDay, 3000);
+			Assert.Empty(units.m_activeEnemyUnits);
+			Assert.Equal(2, gameSystem.m_currentDay);
+			Assert.Equal(15 + 10, Player.Get().m_resources.gold); // what was left, and the second day's gold
+			Assert.Equal(3, Player.Get().m_resources.workers);
+			Assert.Null(PlayerLoop.LastException);
 		}
 	}
 }

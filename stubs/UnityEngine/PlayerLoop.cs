@@ -407,22 +407,23 @@ namespace UnityEngine
 
 		static void RunStarts()
 		{
-			while (s_toStart.Count > 0)
+			bool any = true;
+			while (any && s_toStart.Count > 0)
 			{
-				List<MonoBehaviour> batch = new List<MonoBehaviour>(s_toStart);
-				bool any = false;
+				List<MonoBehaviour> batch = s_toStart;
+				s_toStart = new List<MonoBehaviour>();
+				any = false;
 				foreach (MonoBehaviour mb in batch)
 				{
 					if (mb.m_destroyed || mb.m_started)
 					{
-						s_toStart.Remove(mb);
 						continue;
 					}
 					if (!mb.isActiveAndEnabled)
 					{
+						s_toStart.Add(mb);
 						continue;
 					}
-					s_toStart.Remove(mb);
 					mb.m_started = true;
 					any = true;
 					IEnumerator routine = CallMagic(mb, "Start") as IEnumerator;

@@ -35,6 +35,7 @@ namespace UnityPlayer
 			PlayerLoop.RegisterScene(C_LOADING_SCENE, BuildLoading);
 			PlayerLoop.RegisterScene(s_splash.m_id, BuildSplash);
 			PlayerLoop.RegisterScene(s_worldMap.m_id, BuildWorldMap);
+			RunModes.Register();
 		}
 
 		static T AddSystem<T>(Transform parent) where T : Component
@@ -56,7 +57,7 @@ namespace UnityPlayer
 			game.m_defaultStartupLevel = s_worldMap;
 			game.m_demoLevels = new List<string>();
 			game.m_tutorialLevels = new List<string>();
-			game.m_runMode = RunMode.standalone;
+			game.m_runMode = RunModes.s_runMode;
 
 			Camera camera = AddSystem<Camera>(root.transform);
 			camera.gameObject.tag = "MainCamera";
@@ -100,6 +101,7 @@ namespace UnityPlayer
 			Panels12.Master(ui);
 			Panels13.Wire(ui);
 			Levels.WireHud(ui);
+			RunModes.Master(game, ui);
 		}
 
 		static void BuildLoading()
@@ -147,6 +149,7 @@ namespace UnityPlayer
 			Wiring.Fill(panel);
 			Levels.WireWorldMap(panel);
 			Panels13.WireWorldMap(panel);
+			RunModes.WorldMap(panel);
 		}
 	}
 }
