@@ -10,8 +10,15 @@ public class GameRun : IDisposable
 	public readonly string m_dataDir = Path.Combine(Path.GetTempPath(), "game-run-" + Guid.NewGuid().ToString("N"));
 	public readonly GameServer.Server m_server = new GameServer.Server();
 
-	public GameRun(RunMode runMode = RunMode.standalone)
+	// tutorialsDone: the progress of a player who has played the tutorial levels (Play goes to the world map), else a fresh one
+	public GameRun(RunMode runMode = RunMode.standalone, bool tutorialsDone = true)
 	{
+		if (tutorialsDone)
+		{
+			ProtoClasses.PlayerProgressProto progress = new ProtoClasses.PlayerProgressProto();
+			progress.m_tutorialLevelsCompleted = UnityPlayer.Levels.s_tutorialLevels.Length;
+			ProtoIO.SaveObjectToFile(progress, m_dataDir, "/" + GameConstants.C_PROGRESS_FILE);
+		}
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;

@@ -72,6 +72,7 @@ namespace UnityEngine
 			RunStarts();
 			CallOnAll("Update");
 			ResumeCoroutines(false);
+			Animator.UpdateAll(Time.deltaTime);
 			RunStarts();
 			CallOnAll("LateUpdate");
 			ResumeCoroutines(true);

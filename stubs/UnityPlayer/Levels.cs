@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace UnityPlayer
 {
-	public static class Levels
+	public static partial class Levels
 	{
 		public const string C_LEVEL02 = "Level02";
 
@@ -37,6 +37,10 @@ namespace UnityPlayer
 		{
 			List<LevelData> levels = new List<LevelData>();
 			levels.Add(NewLevel(C_LEVEL02, BuildLevel02));
+			levels.AddRange(RegisterTutorials());
+			levels.Add(RegisterActions());
+			RegisterUnits(levels);
+			RegisterDevTools();
 			return levels;
 		}
 
@@ -80,6 +84,7 @@ namespace UnityPlayer
 			Level level = root.AddComponent<Level>();
 			level.m_cakeUnit = Units.Prefab<StructureUnit>("CakeStrawberry");
 			level.m_spawnDataFile = UnityEngine.Resources.Load<TextAsset>(GameConstants.C_SPAWN_DATA_DIR_RESOURCES + id);
+			EndlessValues(level, id);
 			level.m_spawnPointPrefab = PlayerLoop.BuildAsset(SpawnPoint);
 			level.m_terrainObjectPrefabs = new List<TerrainObject> { PlayerLoop.BuildAsset(Rock) };
 			level.m_borderDoodads = Child(root, "BorderDoodads", 0f, 0f);
@@ -166,6 +171,7 @@ namespace UnityPlayer
 		// The master scene's HUD: building panel buttons, ready button, victory/defeat panel.
 		public static void WireHud(UISystem ui)
 		{
+			WireUnitsHud(ui);
 			BuildingPanel panel = ui.m_buildingPanel;
 			// the building panel is part of the HUD: shown (its buttons and cake button show and hide with the level)
 			panel.m_visible = true;
@@ -200,6 +206,8 @@ namespace UnityPlayer
 			victory.m_restartLevelButton.m_buttonComponent.onClick.AddListener(() => victory.ResetButtonClick());
 			victory.m_demoRestartLevelButton.m_buttonComponent.onClick.AddListener(() => victory.ResetButtonClick());
 			victory.m_demoContinueButton.m_buttonComponent.onClick.AddListener(() => victory.ContinueButtonClick());
+			WireActionsHud(ui);
+			WireEndless(ui);
 		}
 
 		// A creep shown in a spawn preview: its tooltip names it and points to the almanac.
@@ -227,6 +235,7 @@ namespace UnityPlayer
 			popup.m_scoreAttackNoNetworkString = "UI/MapNodePopupPanel/ScoreAttackNoNetwork";
 			popup.m_playResumeButton.m_buttonComponent.onClick.AddListener(() => popup.PlayButtonClick());
 			SpawnPreviewWave(popup.m_spawnPreviewPrefab);
+			WireEndlessWorldMap(panel);
 		}
 	}
 }

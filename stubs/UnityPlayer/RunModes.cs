@@ -43,11 +43,11 @@ namespace UnityPlayer
 			Panels12.Splash(panel);
 		}
 
-		// The master scene's run mode values: the demo lists name the levels the start has (the first is the free and stage demo).
+		// The master scene's run mode values: the demo lists name the level a demo build plays, the start's first (Level02).
 		public static void Master(GameSystem game, UISystem ui)
 		{
 			List<LevelData> levels = game.m_levelList.FindAll(l => l != game.m_splashScreenLevel && l != game.m_worldMapLevel);
-			game.m_demoLevels = levels.ConvertAll(l => l.m_id);
+			game.m_demoLevels = new List<string> { levels[0].m_id };
 			game.m_freeDemoLevelList = new List<LevelData> { levels[0] };
 			game.m_stageDemoLevel = levels[0].m_id;
 			game.m_stageDemoCompleteSplashScreenLevel = s_stageDemoComplete;

@@ -56,7 +56,7 @@ namespace UnityPlayer
 			game.m_worldMapLevel = s_worldMap;
 			game.m_defaultStartupLevel = s_worldMap;
 			game.m_demoLevels = new List<string>();
-			game.m_tutorialLevels = new List<string>();
+			game.m_tutorialLevels = new List<string>(Levels.s_tutorialLevels);
 			game.m_runMode = RunModes.s_runMode;
 
 			Camera camera = AddSystem<Camera>(root.transform);
@@ -94,14 +94,17 @@ namespace UnityPlayer
 					panel.m_visible = false;
 				}
 			}
-			foreach (Component c in new Component[] { game, camera, strings, audio, ui })
+			foreach (Component c in new Component[] { game, camera, strings, audio }) // ui filled above: a second fill would add its button listeners twice
 			{
 				Wiring.Fill(c);
 			}
 			Panels12.Master(ui);
 			Panels13.Wire(ui);
 			Levels.WireHud(ui);
+			Levels.WireLevelPanels(ui);
 			RunModes.Master(game, ui);
+			Levels.WireDevTools(game, ui);
+			Levels.WireSaves(ui);
 		}
 
 		static void BuildLoading()

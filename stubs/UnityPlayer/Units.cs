@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace UnityPlayer
 {
-	public static class Units
+	public static partial class Units
 	{
 		public const string C_UNITS = "Prefabs/Units/";
 		public const string C_SWARM_PATTERNS = "Prefabs/SwarmPatterns/";
@@ -29,6 +29,9 @@ namespace UnityPlayer
 			PlayerLoop.RegisterPrefab(C_UNITS + "Spice", Spice);
 			PlayerLoop.RegisterPrefab(C_SWARM_PATTERNS + "Ant1", () => Swarm("Ant1", 0.5f, "Ant").gameObject);
 			PlayerLoop.RegisterPrefab(C_SWARM_PATTERNS + "Ant2", () => Swarm("Ant2", 1f, "Ant", "Ant").gameObject);
+			RegisterEndless();
+			RegisterAllTypes();
+			RegisterActions();
 		}
 
 		// ---- the master scene's systems ----
@@ -116,6 +119,72 @@ namespace UnityPlayer
 			child.SetParent(parent.transform, false);
 			child.localPosition = new Vector3(x, y, 0f);
 			return child;
+		}
+
+		// A creep's animator as its controller is set up: walks, and on `dead` plays its death clip, which drops the spice
+		// (SpawnSpiceFromAnim) and rings it (TriggerSoundFromAnim) partway.
+		static Animator CreepAnimator(EnemyUnit creep, params string[] triggers)
+		{
+			creep.m_animator = creep.gameObject.AddComponent<Animator>();
+			RuntimeAnimatorController controller = Controller("walk", "dead", "hasCake", "up", "down", "left", "right", "direction").Triggers(triggers);
+			controller.Clip("dead", 0.5f, Event("SpawnSpice", 0.125f), Event("TriggerSpiceSound", 0.25f));
+			controller.Transition("", "dead", "dead");
+			creep.m_animator.runtimeAnimatorController = controller;
+			creep.m_facingHandledInAnimation = true;
+			creep.m_animBoolsToReset.Add(AnimParams.dead);
+			creep.m_animBoolsToReset.Add(AnimParams.hasCake);
+			creep.gameObject.AddComponent<SpawnSpiceFromAnim>();
+			TriggerSoundFromAnim sound = creep.gameObject.AddComponent<TriggerSoundFromAnim>();
+			sound.m_sounds = new List<AudioData> { null };
+			return creep.m_animator;
+		}
+
+		public static AnimationEvent Event(string function, float time, int intParameter = 0)
+		{
+			return new AnimationEvent { functionName = function, time = time, intParameter = intParameter };
+		}
+
+		// More bool parameters of the controller.
+		public static RuntimeAnimatorController Bools(this RuntimeAnimatorController controller, params string[] bools)
+		{
+			List<AnimatorControllerParameter> list = new List<AnimatorControllerParameter>(controller.parameters);
+			list.AddRange(Controller("", bools).parameters);
+			controller.parameters = list.ToArray();
+			return controller;
+		}
+
+		// The controller's triggers (AnimationSystem fires only declared ones).
+		public static RuntimeAnimatorController Triggers(this RuntimeAnimatorController controller, params string[] triggers)
+		{
+			List<AnimatorControllerParameter> list = new List<AnimatorControllerParameter>(controller.parameters);
+			foreach (string name in triggers)
+			{
+				list.Add(new AnimatorControllerParameter { name = name, type = AnimatorControllerParameterType.Trigger });
+			}
+			controller.parameters = list.ToArray();
+			return controller;
+		}
+
+		// A state's clip: its length and events.
+		public static RuntimeAnimatorController Clip(this RuntimeAnimatorController controller, string state, float length, params AnimationEvent[] events)
+		{
+			List<AnimationClip> clips = new List<AnimationClip>(controller.animationClips);
+			AnimationClip clip = new AnimationClip();
+			clip.name = state;
+			clip.length = length;
+			clip.events = events;
+			clips.Add(clip);
+			controller.animationClips = clips.ToArray();
+			return controller;
+		}
+
+		// A transition from the state ("" any state) when the parameter holds (null: once the state's clip has played).
+		public static RuntimeAnimatorController Transition(this RuntimeAnimatorController controller, string from, string to, string parameter, bool value = true)
+		{
+			List<AnimatorControllerTransition> list = new List<AnimatorControllerTransition>(controller.transitions);
+			list.Add(new AnimatorControllerTransition { from = from, to = to, parameter = parameter, value = value });
+			controller.transitions = list.ToArray();
+			return controller;
 		}
 
 		// An animator controller declaring these parameters (the game sets only the ones declared), starting in the state.
@@ -288,12 +357,7 @@ namespace UnityPlayer
 			ant.m_pathingType = PathingType.ground;
 			ant.m_speedTier = EnemySpeedTiers.tier3Medium;
 			ant.m_spiceTransforms = new List<Transform> { Child(ant, "SpiceAttachPoint", 0f, 0.25f) };
-			ant.m_animator = ant.gameObject.AddComponent<Animator>();
-			ant.m_animator.runtimeAnimatorController = Controller("walk", "dead", "hasCake", "up", "down", "left", "right");
-			ant.m_facingHandledInAnimation = true;
-			ant.m_animBoolsToReset.Add(AnimParams.dead);
-			ant.m_animBoolsToReset.Add(AnimParams.hasCake);
-			ant.gameObject.AddComponent<SpawnSpiceFromAnim>();
+			CreepAnimator(ant);
 			return Values(ant).gameObject;
 		}
 
@@ -313,7 +377,371 @@ namespace UnityPlayer
 
 		static GameObject Spice()
 		{
-			return Values(NewUnit<SpiceUnit>("Spice", 0.25f, 0)).gameObject;
+			SpiceUnit spice = NewUnit<SpiceUnit>("Spice", 0.25f, 0);
+			// the player clicks it: a collider on the layer of the other things clicked (Layers.playerClickable)
+			spice.gameObject.layer = 10;
+			spice.gameObject.AddComponent<CircleCollider2D>().radius = 0.25f;
+			return Values(spice).gameObject;
+		}
+
+		// ---- every other unit type of the game (issue 9) ----
+
+		static void RegisterAllTypes()
+		{
+			PlayerLoop.RegisterPrefab(C_UNITS + "WatermelonProjectile", () => Projectile<ProjectileUnit>("WatermelonProjectile").gameObject);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Watermelon", Watermelon);
+			PlayerLoop.RegisterPrefab(C_UNITS + "CleaverProjectile", () => Projectile<ProjectileUnit>("CleaverProjectile").gameObject);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Cleaver", Cleaver);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Doughball", Doughball);
+			PlayerLoop.RegisterPrefab(C_UNITS + "RollingPin", RollingPin);
+			PlayerLoop.RegisterPrefab(C_UNITS + "SyrupPuddle", SyrupPuddle);
+			PlayerLoop.RegisterPrefab(C_UNITS + "BroAntThrowable", BroAntThrowable);
+			PlayerLoop.RegisterPrefab(C_UNITS + "BroAntRock", () => Projectile<ProjectileUnit>("BroAntRock").gameObject);
+			PlayerLoop.RegisterPrefab(C_UNITS + "WebProjectile", () => Projectile<ProjectileUnit>("WebProjectile").gameObject);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Spider", Spider);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Grasshopper", Grasshopper);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Worm", Worm);
+			PlayerLoop.RegisterPrefab(C_UNITS + "CrabApple", CrabApple);
+			PlayerLoop.RegisterPrefab(C_UNITS + "RocketSnail", RocketSnail);
+			PlayerLoop.RegisterPrefab(C_UNITS + "CaterpillarButterfly", CaterpillarButterfly);
+			PlayerLoop.RegisterPrefab(C_UNITS + "TrojanHorse", TrojanHorse);
+			PlayerLoop.RegisterPrefab(C_UNITS + "CentipedeSegment", CentipedeSegment);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Centipede", Centipede);
+			PlayerLoop.RegisterPrefab(C_UNITS + "QueenAnt", QueenAnt);
+			PlayerLoop.RegisterPrefab(C_UNITS + "BroAnt", BroAnt);
+			PlayerLoop.RegisterPrefab(C_UNITS + "DoughballUpgraded", DoughballUpgraded);
+			foreach (string id in new[] { "Spider", "Grasshopper", "Worm", "CrabApple", "RocketSnail", "CaterpillarButterfly", "TrojanHorse", "Centipede", "QueenAnt", "BroAnt" })
+			{
+				string creep = id;
+				PlayerLoop.RegisterPrefab(C_SWARM_PATTERNS + creep, () => Swarm(creep, 1f, creep).gameObject);
+			}
+		}
+
+		static T NewBuff<T>(string id, float duration, bool stunned = false, bool invulnerable = false) where T : Buff
+		{
+			T buff = new GameObject(id).AddComponent<T>();
+			buff.m_id = id;
+			buff.m_duration = (FixedPoint)duration;
+			buff.m_stunned = stunned;
+			buff.m_invulnerable = invulnerable;
+			return buff;
+		}
+
+		static EnemyBuff Slow(string id, float duration, float speedFactor)
+		{
+			EnemyBuff buff = NewBuff<EnemyBuff>(id, duration);
+			buff.m_speedFactor = (FixedPoint)speedFactor;
+			return buff;
+		}
+
+		static ProjectileProps Props(ProjectileType type, float speed, int damage, Buff impactBuff = null)
+		{
+			ProjectileProps props = new ProjectileProps();
+			props.m_projectileType = type;
+			props.m_speed = (FixedPoint)speed;
+			props.m_damage = damage;
+			props.m_impactBuff = impactBuff;
+			return props;
+		}
+
+		static T Projectile<T>(string id) where T : ProjectileUnit
+		{
+			return Values(NewUnit<T>(id, 0.125f, 0));
+		}
+
+		// A tower on its own square shooting the projectile as the props say.
+		static Tower NewTower(string id, float range, float attacksPerSecond, string projectile, ProjectileProps props)
+		{
+			StructureUnit unit = Structure<StructureUnit>(id, 1, 1);
+			unit.m_buildCost = new Resources(1, 5);
+			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
+			Tower tower = unit.gameObject.AddComponent<Tower>();
+			tower.m_structureUnit = unit;
+			tower.m_range = (FixedPoint)range;
+			tower.m_attacksPerSecond = (FixedPoint)attacksPerSecond;
+			tower.m_targetPriority = TowerTargetPriority.farthestAdvanced;
+			tower.m_scanCollider = Child(unit, "Scan").gameObject.AddComponent<SyncColliderCircle>();
+			tower.m_rotationTransform = Child(unit, "Rotation");
+			tower.m_launchPointTransform = Child(tower.m_rotationTransform, "LaunchPoint");
+			tower.m_rangeIndicatorPrefab = PlayerLoop.BuildAsset(() => new GameObject("RangeIndicator").AddComponent<RangeIndicator>().gameObject);
+			tower.m_projectile = Prefab<ProjectileUnit>(projectile);
+			tower.m_projectileProps = props;
+			tower.m_splitProjectileProps = new ProjectileProps();
+			unit.m_towerComponent = tower;
+			return tower;
+		}
+
+		// Lobs melons that splash where the creep will be.
+		static GameObject Watermelon()
+		{
+			ProjectileProps props = Props(ProjectileType.parabolic, 6f, 3);
+			props.m_damageRadius = (FixedPoint)1f;
+			return NewTower("Watermelon", 3f, 1f, "WatermelonProjectile", props).gameObject;
+		}
+
+		// Chops what stands beside it.
+		static GameObject Cleaver()
+		{
+			return NewTower("Cleaver", 1.5f, 2f, "CleaverProjectile", Props(ProjectileType.melee, 1f, 4)).gameObject;
+		}
+
+		// Rolls a doughball down the line it faces, flattening every creep on the way; placed by its facing.
+		static GameObject RollingPin()
+		{
+			ProjectileProps props = Props(ProjectileType.straightLine, 6f, 2);
+			props.m_dealDamageOnCollision = true;
+			props.m_alwaysFaceTarget = false;
+			Tower tower = NewTower("RollingPin", 0f, 0.5f, "Doughball", props);
+			tower.m_rangeAffectedByPathing = true;
+			tower.m_scanCollider = Child(tower, "ScanLine").gameObject.AddComponent<SyncColliderBox>();
+			tower.m_structureUnit.m_placementMode = PlacementMode.rollingPin;
+			tower.m_structureUnit.m_blocksPathing = false;
+			tower.m_structureUnit.m_hotkey = "3";
+			return tower.gameObject;
+		}
+
+		static GameObject Doughball()
+		{
+			RollingPinDoughball ball = Projectile<RollingPinDoughball>("Doughball");
+			ball.m_damageIncreasePerSquareTraveled = 1;
+			ball.m_spriteScalingPerDistanceTraveled = 0.1f;
+			ball.m_distanceCapForScaling = (FixedPoint)4f;
+			ball.m_rotationalVelocity = (FixedPoint)720f;
+			ball.m_minimumRotationalVelocity = (FixedPoint)180f;
+			ball.m_rotationalDecelerationPerLoop = (FixedPoint)4f;
+			return ball.gameObject;
+		}
+
+		// The upgraded doughball picks up the creeps it meets head-on and drops them where it stops; bosses are only knocked back.
+		static GameObject DoughballUpgraded()
+		{
+			RollingPinDoughballUpgraded ball = Projectile<RollingPinDoughballUpgraded>("DoughballUpgraded");
+			ball.m_rotationalVelocity = (FixedPoint)720f;
+			ball.m_distanceCapForScaling = (FixedPoint)4f;
+			ball.m_creepAttachPoints = new List<Transform> { Child(ball, "Attach0", 0.25f, 0f), Child(ball, "Attach1", -0.25f, 0f) };
+			ball.m_creepPickupBuff = NewBuff<EnemyBuff>("DoughballPickup", 0f, true);
+			ball.m_creepSpecialCaseBuff = Slow("DoughballKnockback", 0.5f, 0.5f);
+			ball.m_specialCaseUnits = new List<EnemyUnit> { Prefab<EnemyUnit>("Centipede"), Prefab<EnemyUnit>("CentipedeSegment"), Prefab<EnemyUnit>("QueenAnt"), Prefab<EnemyUnit>("BroAnt") };
+			return ball.gameObject;
+		}
+
+		// A puddle left by an ability: slows the creeps in it while it lasts.
+		static GameObject SyrupPuddle()
+		{
+			PersistentEffect puddle = new GameObject("SyrupPuddle").AddComponent<PersistentEffect>();
+			puddle.m_duration = (FixedPoint)3f;
+			puddle.m_damage = 1;
+			puddle.m_buffApplied = Slow("Syrup", 1f, 0.5f);
+			return puddle.gameObject;
+		}
+
+		// A rock of the map that BroAnt picks up and throws at a tower; its break clip destroys it.
+		static GameObject BroAntThrowable()
+		{
+			BroAntThrowable rock = Structure<BroAntThrowable>("BroAntThrowable", 1, 1);
+			rock.m_blocksPathing = false;
+			rock.m_ignoreInFreeDemo = true;
+			rock.m_deathTime = 1f;
+			rock.m_animator = rock.gameObject.AddComponent<Animator>();
+			rock.m_animator.runtimeAnimatorController = Controller("idle", "dead").Clip("dead", 0.25f, Event("DestroyUnit", 0.2f)).Transition("", "dead", "dead");
+			rock.gameObject.AddComponent<DestroyOnAnimCallback>();
+			return rock.gameObject;
+		}
+
+		static T Creep<T>(string id, float radius, int hp, EnemySpeedTiers tier, PathingType pathing, params string[] triggers) where T : EnemyUnit
+		{
+			T creep = NewUnit<T>(id, radius, hp);
+			creep.m_poolUnit = true;
+			creep.m_deathTime = 0.5f;
+			creep.m_pathingType = pathing;
+			creep.m_speedTier = tier;
+			creep.m_spiceTransforms = new List<Transform> { Child(creep, "SpiceAttachPoint", 0f, 0.25f) };
+			CreepAnimator(creep, triggers);
+			return creep;
+		}
+
+		// Stops to web the nearest tower in range, which is stunned a while.
+		static GameObject Spider()
+		{
+			Spider spider = Creep<Spider>("Spider", 0.25f, 4, EnemySpeedTiers.tier3Medium, PathingType.ground, "web", "webDone");
+			spider.m_initialWebCooldown = (FixedPoint)0.5f;
+			spider.m_webCooldown = (FixedPoint)3f;
+			spider.m_webRange = (FixedPoint)4f;
+			spider.m_webStartTime = (FixedPoint)0.25f;
+			spider.m_webFinishTime = (FixedPoint)0.25f;
+			spider.m_webProjectile = Prefab<ProjectileUnit>("WebProjectile");
+			spider.m_webProjectileProps = Props(ProjectileType.homing, 8f, 0, NewBuff<Buff>("Webbed", 2f, true));
+			spider.m_webLaunchPoint = Child(spider, "WebLaunchPoint", 0f, 0.25f);
+			spider.m_webProjectileMarker = NewBuff<Buff>("WebMarker", 1f);
+			spider.m_webProjectileMarker.m_isProjectileMarker = true;
+			return Values(spider).gameObject;
+		}
+
+		// Jumps over what blocks the ground.
+		static GameObject Grasshopper()
+		{
+			return Values(Creep<Grasshopper>("Grasshopper", 0.25f, 4, EnemySpeedTiers.tier3Medium, PathingType.grasshopper, "jumpStart", "jumpExecute", "jumpEnd")).gameObject;
+		}
+
+		// Moves burrowed (out of reach), comes up for a while, dives again; gets away with its spice at the path's end.
+		static GameObject Worm()
+		{
+			Worm worm = Creep<Worm>("Worm", 0.25f, 4, EnemySpeedTiers.tier3Medium, PathingType.ground, "up", "move");
+			worm.m_facingHandledInAnimation = false;
+			worm.m_moveBurrowedTime = (FixedPoint)1f;
+			worm.m_emergeTime = (FixedPoint)0.5f;
+			worm.m_burrowDownTime = (FixedPoint)0.5f;
+			worm.m_wiggleTime = (FixedPoint)0.5f;
+			worm.m_burrowBuff = NewBuff<Buff>("Burrowed", 0f, false, true);
+			worm.m_enterPoint = Child(worm, "EnterPoint", -0.5f, 0f);
+			worm.m_exitPoint = Child(worm, "ExitPoint", 0.5f, 0f);
+			worm.m_spiceTransforms.Add(Child(worm, "SpiceAttachPoint2", 0f, 0.5f));
+			worm.m_animator.runtimeAnimatorController.Clip("rise", 0.5f).Clip("dive", 0.5f).Transition("", "rise", "up").Transition("rise", "dive", null).Transition("", "burrowed", "move");
+			worm.m_animator.runtimeAnimatorController.defaultState = "burrowed";
+			return Values(worm).gameObject;
+		}
+
+		// Loses speed with each bite taken out of it; carries its slice hidden and drops it when it goes.
+		static GameObject CrabApple()
+		{
+			CrabApple crab = Creep<CrabApple>("CrabApple", 0.25f, 6, EnemySpeedTiers.tier4Fast, PathingType.ground);
+			crab.m_initialSpeedTier = EnemySpeedTiers.tier4Fast;
+			crab.m_cakeSpeedTier = EnemySpeedTiers.tier2Slow;
+			crab.m_transformHPThresholds = new List<int> { 4, 2 };
+			crab.m_transformSpeedTiers = new List<EnemySpeedTiers> { EnemySpeedTiers.tier3Medium, EnemySpeedTiers.tier1Slowest };
+			crab.m_animator.runtimeAnimatorController.Bools("bites", "cakeSliceType");
+			return Values(crab).gameObject;
+		}
+
+		// Fast on its rocket until the rocket's HP is shot off, then slow (stunned a moment).
+		static GameObject RocketSnail()
+		{
+			RocketSnail snail = Creep<RocketSnail>("RocketSnail", 0.25f, 6, EnemySpeedTiers.tier5Fastest, PathingType.ground, "loseRocket");
+			snail.m_overlayHP = 2;
+			snail.m_initialSpeedTier = EnemySpeedTiers.tier5Fastest;
+			snail.m_transformSpeedTier = EnemySpeedTiers.tier1Slowest;
+			snail.m_loseRocketStunBuff = NewBuff<EnemyBuff>("RocketLost", 0.5f, true);
+			return Values(snail).gameObject;
+		}
+
+		// Killed the first time it spins a cocoon; the butterfly that comes out flies straight to the cake.
+		static GameObject CaterpillarButterfly()
+		{
+			CaterpillarButterfly c = Creep<CaterpillarButterfly>("CaterpillarButterfly", 0.25f, 3, EnemySpeedTiers.tier2Slow, PathingType.ground, "cocoonStart", "cocoonEnd");
+			c.m_caterpillarSpeedTier = EnemySpeedTiers.tier2Slow;
+			c.m_butterflySpeedTier = EnemySpeedTiers.tier4Fast;
+			c.m_cocoonTime = (FixedPoint)2f;
+			c.m_cocoonTransformTime = (FixedPoint)0.5f;
+			c.m_butterflyEmergeSoundDelay = (FixedPoint)1.75f;
+			c.m_cocoonStartingHP = 1;
+			c.m_cocoonMaxHP = 3;
+			c.m_cocoonBuff = NewBuff<EnemyBuff>("Cocoon", 2f, true);
+			c.m_cocoonBuff.m_damagePerSecond = -1;
+			c.m_lineRenderer = Child(c, "FlightLine").gameObject.AddComponent<LineRenderer>();
+			return Values(c).gameObject;
+		}
+
+		// Rolls up to the cake and breaks open there (or where it dies): the ants inside come out.
+		static GameObject TrojanHorse()
+		{
+			TrojanHorse horse = Creep<TrojanHorse>("TrojanHorse", 0.4f, 8, EnemySpeedTiers.tier2Slow, PathingType.ground);
+			horse.m_picksUpCake = false;
+			horse.m_transformHP = 4;
+			horse.m_transformBuff = Slow("TrojanDamaged", 0f, 1.5f);
+			horse.m_swarmToSpawnOnDeath = Swarm("TrojanAnts", 0f, "Ant", "Ant", "Ant");
+			horse.m_animator.runtimeAnimatorController.Bools("damaged", "reachedCake");
+			return Values(horse).gameObject;
+		}
+
+		static GameObject CentipedeSegment()
+		{
+			CentipedeSegment segment = Creep<CentipedeSegment>("CentipedeSegment", 0.25f, 1, EnemySpeedTiers.tier2Slow, PathingType.ground);
+			segment.m_ignoreInFreeDemo = true;
+			segment.m_spiceTransforms.Clear();
+			return Values(segment).gameObject;
+		}
+
+		// A boss: its body segments follow it out of the spawn point and die off as its HP falls; its death waits a stun.
+		static GameObject Centipede()
+		{
+			Centipede head = Creep<Centipede>("Centipede", 0.3f, 50, EnemySpeedTiers.tier2Slow, PathingType.ground);
+			head.m_ignoreInFreeDemo = true;
+			head.m_customHPPerBar = 50;
+			head.m_hpBarSegmentAmount = 10;
+			head.m_hpBarTicksPerLargeSegment = 5;
+			head.m_maxSegmentCount = 4;
+			head.m_distancePerSegment = (FixedPoint)0.5f;
+			head.m_segmentPrefab = Prefab<CentipedeSegment>("CentipedeSegment");
+			head.m_buffsToShare = new List<Buff> { Slow("Syrup", 1f, 0.5f) };
+			head.m_upgradedDoughballKnockbackDistance = (FixedPoint)1f;
+			head.m_deathDelayLoops = 30;
+			head.m_deathStunBuff = NewBuff<EnemyBuff>("BossDeath", 0f, true, true);
+			return Values(head).gameObject;
+		}
+
+		// A boss that flies in and lays eggs on open ground, where new spawn points open; takes the whole cake and walks off with it.
+		static GameObject QueenAnt()
+		{
+			QueenAnt queen = Creep<QueenAnt>("QueenAnt", 0.4f, 20, EnemySpeedTiers.antQueen, PathingType.flyer, "layEggs", "grabCake", "grabSlice");
+			queen.m_ignoreInFreeDemo = true;
+			queen.m_cakeAttachPoints.Add(Child(queen, "CakeAttachPoint2"));
+			queen.m_cakeAttachPoints.Add(Child(queen, "CakeAttachPoint3"));
+			queen.m_cakeAttachPoints.Add(Child(queen, "CakeAttachPoint4"));
+			queen.m_customHPPerBar = 20;
+			queen.m_hpBarSegmentAmount = 5;
+			queen.m_hpBarTicksPerLargeSegment = 2;
+			queen.m_spawnPointPrefab = PlayerLoop.BuildAsset(QueenSpawnPoint);
+			queen.m_spawnDataFile = UnityEngine.Resources.Load<TextAsset>(GameConstants.C_SPAWN_DATA_DIR_RESOURCES + "QueenAntEggs");
+			queen.m_eggDropBuff = Slow("LayingEggs", 0.5f, 0f);
+			queen.m_eggDropSpawnDelay = (FixedPoint)0.25f;
+			queen.m_grabCakeTimeTilPoof = (FixedPoint)0.25f;
+			queen.m_cakePoofLoops = 5;
+			queen.m_grabCakeTime = (FixedPoint)0.5f;
+			queen.m_cakePoof = PlayerLoop.BuildAsset(() => Values(new GameObject("CakePoof").AddComponent<VisualFX>()));
+			queen.m_deathDelayLoops = 30;
+			queen.m_deathStunBuff = NewBuff<EnemyBuff>("BossDeath", 0f, true, true);
+			return Values(queen).gameObject;
+		}
+
+		// The spawn point the queen's eggs open: its eggs hatch one by one as its creeps come out.
+		static SpawnPoint QueenSpawnPoint()
+		{
+			SpawnPoint spawn = Wiring.Fill(Wiring.Create<SpawnPoint>("QueenSpawnPoint", null));
+			foreach (PathingLine line in new[] { spawn.m_pathingLine, spawn.m_flyerPathingLine, spawn.m_grasshopperPathingLine })
+			{
+				line.m_grasshopperLinePrefab = PlayerLoop.BuildAsset(() => Line("GrasshopperLine"));
+			}
+			spawn.m_queenEggs.m_eggAnimators = new List<Animator>();
+			for (int i = 0; i < 2; i++)
+			{
+				Animator egg = Child(spawn.m_queenEggs, "Egg" + i).gameObject.AddComponent<Animator>();
+				egg.runtimeAnimatorController = Controller("egg").Triggers("eggHatch").Clip("hatched", 0.25f).Transition("", "hatched", "eggHatch");
+				spawn.m_queenEggs.m_eggAnimators.Add(egg);
+			}
+			return spawn;
+		}
+
+		// A boss that drinks to heal, throws the map's rocks at towers and takes the whole cake at once.
+		static GameObject BroAnt()
+		{
+			BroAnt bro = Creep<BroAnt>("BroAnt", 0.4f, 30, EnemySpeedTiers.tier2Slow, PathingType.ground, "throwRock");
+			bro.m_ignoreInFreeDemo = true;
+			bro.m_customHPPerBar = 30;
+			bro.m_hpBarSegmentAmount = 5;
+			bro.m_hpBarTicksPerLargeSegment = 2;
+			bro.m_launchPointTransform = Child(bro, "LaunchPoint", 0f, 0.5f);
+			bro.m_rockPickUpTime = (FixedPoint)0.25f;
+			bro.m_rockThrowTime = (FixedPoint)0.25f;
+			bro.m_throwableScanRadius = (FixedPoint)1f;
+			bro.m_throwProjectile = Prefab<ProjectileUnit>("BroAntRock");
+			bro.m_throwProjectileProps = Props(ProjectileType.homing, 8f, 0, NewBuff<Buff>("RockStun", 2f, true));
+			bro.m_throwSelfStun = NewBuff<EnemyBuff>("Throwing", 0f, true);
+			bro.m_drinkTimeInterval = (FixedPoint)3f;
+			bro.m_drinkBuff = NewBuff<EnemyBuff>("Drink", 1f);
+			bro.m_drinkBuff.m_damagePerSecond = -2;
+			bro.m_drinkBuff.m_speedFactor = (FixedPoint)0f;
+			bro.m_animator.runtimeAnimatorController.Bools("walk", "drink");
+			return Values(bro).gameObject;
 		}
 	}
 }

@@ -1,11 +1,16 @@
-// Stand-in for the Unity engine: keeps its parameters, speed and current state as set; plays nothing and makes no transitions.
+// Stand-in for the Unity engine: keeps its parameters and speed as set; plays its controller's states as time passes
+// (after the scripts' Update, as Unity does): takes the controller's transitions, consuming triggers, and fires the
+// events of the clip a state plays on the object's scripts. Enabled again (the object reactivated) it starts over in the default state.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
 	public class Animator : Behaviour
 	{
 		static uint[] s_crcTable;
+		static List<Animator> s_enabled = new List<Animator>();
 
 		[SerializeField]
 		RuntimeAnimatorController m_Controller;
@@ -13,6 +18,7 @@ namespace UnityEngine
 		// Play state, not saved with the object: a clone (other instance id) starts afresh, as in Unity.
 		int m_StateOwner;
 		string m_State;
+		float m_StateTime;
 		Dictionary<string, float> m_Floats;
 		Dictionary<string, int> m_Ints;
 		Dictionary<string, bool> m_Bools;
@@ -21,6 +27,7 @@ namespace UnityEngine
 		{
 			m_StateOwner = GetInstanceID();
 			m_State = null;
+			m_StateTime = 0f;
 			m_Floats = new Dictionary<string, float>();
 			m_Ints = new Dictionary<string, int>();
 			m_Bools = new Dictionary<string, bool>();
@@ -166,6 +173,7 @@ namespace UnityEngine
 				ResetState();
 			}
 			m_State = stateName;
+			m_StateTime = 0f;
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -176,6 +184,179 @@ namespace UnityEngine
 			}
 			string state = m_State ?? (m_Controller != null ? m_Controller.defaultState : "");
 			return new AnimatorStateInfo(state ?? "");
+		}
+
+		void OnEnable()
+		{
+			if (m_StateOwner == GetInstanceID())
+			{
+				m_State = null;
+				m_StateTime = 0f;
+			}
+			if (!s_enabled.Contains(this))
+			{
+				s_enabled.Add(this);
+			}
+		}
+
+		void OnDisable()
+		{
+			s_enabled.Remove(this);
+		}
+
+		// Advances every enabled animator by the frame's time (the engine's frame loop calls this after Update).
+		internal static void UpdateAll(float deltaTime)
+		{
+			foreach (Animator animator in s_enabled.ToArray())
+			{
+				if (animator.m_destroyed || !animator.isActiveAndEnabled)
+				{
+					s_enabled.Remove(animator);
+					continue;
+				}
+				animator.Advance(deltaTime * animator.m_Speed);
+			}
+		}
+
+		string CurrentState
+		{
+			get
+			{
+				if (m_StateOwner != GetInstanceID())
+				{
+					ResetState();
+				}
+				return m_State ?? (m_Controller != null ? m_Controller.defaultState : "") ?? "";
+			}
+		}
+
+		AnimationClip Clip(string state)
+		{
+			foreach (AnimationClip clip in m_Controller.animationClips)
+			{
+				if (clip != null && clip.name == state)
+				{
+					return clip;
+				}
+			}
+			return null;
+		}
+
+		// One transition at most, then the state's clip plays on; its events between the old and the new time fire.
+		void Advance(float dt)
+		{
+			if (m_Controller == null)
+			{
+				return;
+			}
+			string state = CurrentState;
+			AnimationClip clip = Clip(state);
+			foreach (AnimatorControllerTransition t in m_Controller.transitions)
+			{
+				if (t.from != "" && t.from != state)
+				{
+					continue;
+				}
+				AnimatorControllerParameter p = t.parameter != null ? FindParameter(t.parameter) : null;
+				bool isTrigger = p != null && p.type == AnimatorControllerParameterType.Trigger;
+				bool take;
+				if (t.parameter == null)
+				{
+					// exit time (not from any state)
+					take = t.from != "" && m_StateTime >= (clip != null ? clip.length : 0f);
+				}
+				else if (isTrigger)
+				{
+					take = GetBool(t.parameter);
+					if (take)
+					{
+						Bools[t.parameter] = false;
+					}
+				}
+				else
+				{
+					// from any state on a bool: not again into the state it is in
+					take = GetBool(t.parameter) == t.value && !(t.from == "" && t.to == state);
+				}
+				if (take)
+				{
+					Play(t.to);
+					state = t.to;
+					clip = Clip(state);
+					break;
+				}
+			}
+			float from = m_StateTime;
+			m_StateTime += dt;
+			if (clip == null)
+			{
+				return;
+			}
+			FireEvents(clip, from, m_StateTime, state);
+			if (clip.isLooping && clip.length > 0f)
+			{
+				while (m_StateTime >= clip.length && m_State == state)
+				{
+					m_StateTime -= clip.length;
+					FireEvents(clip, 0f, m_StateTime, state);
+				}
+			}
+		}
+
+		void FireEvents(AnimationClip clip, float from, float to, string state)
+		{
+			foreach (AnimationEvent e in clip.events)
+			{
+				if (e.time >= from && e.time < to && !m_destroyed && isActiveAndEnabled && CurrentState == state)
+				{
+					SendEvent(e);
+				}
+			}
+		}
+
+		// As Unity: the method of that name on each script of the object, with the event's parameter if it takes one.
+		void SendEvent(AnimationEvent e)
+		{
+			bool received = false;
+			foreach (Component c in gameObject.GetComponents<MonoBehaviour>())
+			{
+				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					MethodInfo method = null;
+					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					{
+						if (m.Name == e.functionName && m.GetParameters().Length <= 1)
+						{
+							method = m;
+							break;
+						}
+					}
+					if (method == null)
+					{
+						continue;
+					}
+					received = true;
+					object[] args = new object[0];
+					if (method.GetParameters().Length == 1)
+					{
+						Type pt = method.GetParameters()[0].ParameterType;
+						args = new object[] { pt == typeof(int) ? e.intParameter : pt == typeof(float) ? e.floatParameter : pt == typeof(string) ? (object)e.stringParameter : e };
+					}
+					try
+					{
+						method.Invoke(c, args);
+					}
+					catch (TargetInvocationException ex)
+					{
+						Debug.LogException(ex.InnerException ?? ex);
+					}
+					break;
+				}
+			}
+			if (!received)
+			{
+				Debug.LogError("'" + name + "' AnimationEvent '" + e.functionName + "' has no receiver! Are you missing a component?");
+			}
 		}
 
 		// CRC-32 of the name, as Unity computes it.

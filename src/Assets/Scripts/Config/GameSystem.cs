@@ -1693,6 +1693,7 @@ public class GameSystem : MonoBehaviour
         }
 
         string levelName = m_saveGame.m_levelName;
+        GameStateProto nightState = null;
 
         if (m_isDay)
         {
@@ -1704,12 +1705,19 @@ public class GameSystem : MonoBehaviour
         }
         else
         {
+            nightState = m_saveGame.m_gameStates[m_saveGame.m_gameStates.Count - 1];
             m_saveGame.m_gameStates.RemoveAt(m_saveGame.m_gameStates.Count - 1);
         }
 
         m_saveGame.m_signedChecksum = GetSignedSaveChecksum(m_saveGame);
 
         ProtoIO.SaveObjectToFile(m_saveGame, Application.persistentDataPath + "/" + GameConstants.C_RESUME_SAVE_DIR, levelName);
+
+        //only the resume save ends with the day: the game going on keeps its night state
+        if (nightState != null)
+        {
+            m_saveGame.m_gameStates.Add(nightState);
+        }
 
         PlayerProgress.SetResumeActiveForLevel(levelName, true);
     }

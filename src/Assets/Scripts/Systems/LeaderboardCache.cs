@@ -14,7 +14,7 @@ public static class LeaderboardCache
 
 	static LeaderboardCacheProto m_cache = new LeaderboardCacheProto();
 
-	//the last query made, for RetryLastQuery
+	//the last level query and whether the total was queried, for RetryLastQuery (a board's Retry redoes both)
 	static List<string> m_lastQueryLevels = new List<string>();
 	static bool m_lastQueryWasTotal = false;
 
@@ -96,7 +96,6 @@ public static class LeaderboardCache
 		}
 
 		m_lastQueryLevels = levelsToQuery;
-		m_lastQueryWasTotal = false;
 
 		DataQuerySystem.Get().QueryLeaderboards(levelsToQuery);
 	}
@@ -117,7 +116,7 @@ public static class LeaderboardCache
 			MarkQueried(C_TOTAL_LEADERBOARD_NAME, true);
 			DataQuerySystem.Get().QueryTotalLeaderboard();
 		}
-		else if (m_lastQueryLevels.Count > 0)
+		if (m_lastQueryLevels.Count > 0)
 		{
 			QueryData(m_lastQueryLevels, true);
 		}

@@ -34,6 +34,10 @@ public class UIList : UIControl
 
     public virtual void ListButtonClicked(string buttonText)
     {
-
+        BalanceTestEditorPanel balanceTestEditor = GetComponentInParent<BalanceTestEditorPanel>();
+        if (balanceTestEditor)
+        {
+            balanceTestEditor.TestSelected(buttonText);
+        }
     }
 }

@@ -1,0 +1,53 @@
+// The start: Level03, a level with the other things a player does (Units.Actions.cs): wheat to harvest, rocks to chop,
+// and the upgradable and ability towers in the building panel beside the wall and the strawberry tower.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace UnityPlayer
+{
+	public static partial class Levels
+	{
+		public const string C_ACTIONS_LEVEL = "Level03";
+
+		public static LevelData RegisterActions()
+		{
+			return NewLevel(C_ACTIONS_LEVEL, BuildActionsLevel);
+		}
+
+		// The HUD's speed toggle (shown at night) calls its Click, as its listener set in the scene does; the time rewinder shown, with its tooltips.
+		static void WireActionsHud(UISystem ui)
+		{
+			SpeedToggleButton speed = ui.m_speedToggleButton;
+			speed.m_normalSpeedTooltip = "UI/SpeedToggleButton/Normal";
+			speed.m_fastSpeedTooltip = "UI/SpeedToggleButton/Fast";
+			speed.m_buttonComponent.onClick.AddListener(speed.Click);
+			// the rewinder is part of the HUD, shown (only the tutorial hides it a while); the level's days enable it
+			ui.m_timeRewinderButton.m_visible = true;
+			ui.m_timeRewinderDayTooltip = "UI/TimeRewinderButton/Day";
+			ui.m_timeRewinderNightTooltip = "UI/TimeRewinderButton/Night";
+		}
+
+		// Level02's 12x8 field with ants from the west; wheat at (6, 6) and (7, 6), breakable rocks at (6, 1) and (7, 1).
+		static void BuildActionsLevel()
+		{
+			Map map = new Map();
+			map.m_width = 12;
+			map.m_height = 8;
+			map.m_spawnPoints.Add(new Vector2Int(0, 3));
+			map.m_units.Add(new KeyValuePair<string, Vector2Int>("Wheat", new Vector2Int(6, 6)));
+			map.m_units.Add(new KeyValuePair<string, Vector2Int>("Wheat", new Vector2Int(7, 6)));
+			map.m_units.Add(new KeyValuePair<string, Vector2Int>("BreakableRock", new Vector2Int(6, 1)));
+			map.m_units.Add(new KeyValuePair<string, Vector2Int>("BreakableRock", new Vector2Int(7, 1)));
+
+			Level level = NewLevel(C_ACTIONS_LEVEL, map);
+			level.m_workerCount = 3;
+			level.m_goldPerDay = new List<int> { 20, 10, 10 };
+			level.m_nightSpawnDelay = (FixedPoint)1f;
+			level.m_structuresAvailable = new List<StructureUnit>
+			{
+				Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry"),
+				Units.Prefab<StructureUnit>("UpgradeTower"), Units.Prefab<StructureUnit>("AbilityTower"),
+			};
+		}
+	}
+}
