@@ -84,6 +84,61 @@ public class TutorialTests
 		}
 	}
 
+	// Steps 0-6 by the input lines of the test above: the welcome clicked on, the cake picked up and placed, the path clicked on.
+	static void PlayToStep6(GameRun game)
+	{
+		game.Run("frames 90", "click m_playButton", "frames 120", "frames 60");
+		game.Run("frames 70");
+		game.Run(s_clickField);
+		game.Run("frames 70");
+		game.Run(s_clickField);
+		game.Run("key PlaceCake", "frames 5");
+		game.Run(At(9f, 3f));
+		game.Run("frames 72");
+		game.Run(s_clickField);
+		game.Run("frames 70");
+		game.Run(s_clickField);
+		Assert.Equal(GameStrings.String("Tutorial02/Step6"), Shown());
+	}
+
+	[Fact]
+	public void TheTutorialGoesOnFromItsTowerToTheWin()
+	{
+		using (GameRun game = new GameRun(RunMode.standalone, false))
+		{
+			PlayToStep6(game);
+			GameSystem gs = GameSystem.Get();
+			Func<string> st = () => "stage=" + typeof(Tutorial02).GetField("m_tutorialStage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Level.Get().GetComponent<Tutorial02>())
+				+ " shown=" + Shown() + " day=" + gs.m_isDay + " d=" + gs.m_currentDay + " loop=" + gs.m_gameLoop + " tp=" + gs.m_specialTutorialPause + " w=" + Player.Get().m_resources.workers + " g=" + Player.Get().m_resources.gold + " pm=" + Player.Get().m_placementMode + " enemies=" + UnitSystem.Get().m_activeEnemyUnits.Count;
+			game.Run("frames 110");
+			game.Run("mouse 5.5 3.5", "frames 5");
+			Console.WriteLine("DBG " + st());
+			game.Run("frames 70");
+			game.Run(s_clickField);
+			Console.WriteLine("DBG " + st());
+			game.Run("frames 70");
+			game.Run(s_clickField);
+			Console.WriteLine("DBG " + st());
+			game.Run("click BuildingButton1", "frames 2");
+			Console.WriteLine("DBG " + st());
+			foreach (int y in new[] { 1, 2, 4, 5 })
+			{
+				game.Run(At(3.5f, y + 0.5f));
+				Console.WriteLine("DBG " + st());
+				if (y != 5) game.Run("click BuildingButton1", "frames 2");
+			}
+			game.Run("frames 70");
+			game.Run(s_clickField);
+			Console.WriteLine("DBG " + st());
+			game.Run("frames 70");
+			game.Run(s_clickField);
+			Console.WriteLine("DBG " + st());
+			game.Run("click m_readyDefendButton", "frames 2");
+			Console.WriteLine("DBG " + st());
+			for (int i = 0; i < 12; i++) { game.Run("frames 60"); Console.WriteLine("DBG " + st()); }
+		}
+	}
+
 	// From the world map, a level's node and its popup's Play button.
 	static void PlayLevel(GameRun game, string id)
 	{

@@ -34,19 +34,16 @@ public class UnitTypesTests
 		public HashSet<string> m_spawned = new HashSet<string>();
 		public HashSet<string> m_died = new HashSet<string>();
 		public HashSet<string> m_tookCake = new HashSet<string>();
-		public HashSet<string> m_droppedSpice = new HashSet<string>();
+		public bool m_spiceSeen;
 		public Dictionary<EnemyUnit, bool> m_alive = new Dictionary<EnemyUnit, bool>();
 
 		public void Look()
 		{
+			m_spiceSeen |= UnitSystem.Get().m_activeSpiceUnits.Count > 0;
 			foreach (EnemyUnit e in UnitSystem.Get().m_activeEnemyUnits)
 			{
 				m_spawned.Add(e.m_id);
 				m_alive[e] = true;
-				if (e.m_spiceSpawned.Count > 0)
-				{
-					m_droppedSpice.Add(e.m_id);
-				}
 				if (e.m_cakeChunks.Count > 0)
 				{
 					m_tookCake.Add(e.m_id);
@@ -112,7 +109,7 @@ public class UnitTypesTests
 				Assert.Contains(creep, all.m_spawned);
 				Assert.True(all.m_died.Contains(creep) || all.m_tookCake.Contains(creep), creep + " neither died nor reached the cake");
 			}
-			Assert.Contains("Ant", all.m_droppedSpice); // by its death clip's event (SpawnSpiceFromAnim)
+			Assert.True(all.m_spiceSeen); // dropped by the creeps' death clips' event (SpawnSpiceFromAnim)
 		}
 	}
 

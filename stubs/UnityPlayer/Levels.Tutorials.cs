@@ -173,6 +173,31 @@ namespace UnityPlayer
 			submit.m_buttonComponent.onClick.AddListener(panel.SubmitButtonClick);
 		}
 	}
+	public static partial class Units
+	{
+		// The strawberry tower's ability (Almanac/Strawberry/Ability), cast at night by a click on the tower (no target):
+		// a worker activates it, then it shoots twice as fast for a few seconds.
+		static AbilCommand RapidFire(StructureUnit unit)
+		{
+			AbilCommand abil = Child(unit, "Ability").gameObject.AddComponent<AbilCommand>();
+			abil.m_tooltip = "";
+			abil.m_caster = unit;
+			abil.m_targetType = TargetTypes.none;
+			abil.m_targetingCursor = CursorTypes.normal;
+			abil.m_cooldown = (FixedPoint)10f;
+			abil.m_activationDuration = (FixedPoint)0.25f;
+			abil.m_buff = PlayerLoop.BuildAsset(() =>
+			{
+				StructureBuff buff = new GameObject("StrawberryRapidFire").AddComponent<StructureBuff>();
+				buff.m_id = "StrawberryRapidFire";
+				buff.m_duration = (FixedPoint)3f;
+				buff.m_attacksPerSecondMultiplier = (FixedPoint)2f;
+				return buff;
+			});
+			return abil;
+		}
+	}
+
 	// Stands for the spawn preview wave prefab's persistent click listener, which Unity keeps in each clone.
 	public class SpawnPreviewWaveListener : MonoBehaviour
 	{

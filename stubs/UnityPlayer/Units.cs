@@ -289,6 +289,7 @@ namespace UnityPlayer
 			cake.m_maxHP = 4;
 			cake.m_blocksPathing = false;
 			cake.m_hotkey = "C";
+			cake.m_animator = cake.gameObject.AddComponent<Animator>();
 			Cake slices = cake.gameObject.AddComponent<Cake>();
 			slices.m_structureUnit = cake;
 			slices.m_damageStates = new Sprite[3];
@@ -309,6 +310,7 @@ namespace UnityPlayer
 			Wall wall = Structure<Wall>("Wall", 1, 1);
 			wall.m_buildCost = new Resources(1, 1);
 			wall.m_hotkey = "1";
+			wall.m_animator = wall.gameObject.AddComponent<Animator>();
 			wall.m_towerMount = true;
 			wall.m_towerAttachPoint = Child(wall, "TowerAttachPoint", 0f, 0.25f);
 			wall.m_workerAttachPoint = Child(wall, "WorkerAttachPoint");
@@ -318,9 +320,11 @@ namespace UnityPlayer
 		// The strawberry tower shoots homing strawberries at the farthest advanced creep in range.
 		static GameObject Strawberry()
 		{
-			StructureUnit unit = Structure<StructureUnit>("Strawberry", 1, 1);
+			StructureUnit unit = Clickable(Structure<StructureUnit>("Strawberry", 1, 1));
 			unit.m_buildCost = new Resources(1, 5);
 			unit.m_hotkey = "2";
+			unit.m_abil = RapidFire(unit);
+			unit.m_animator = unit.gameObject.AddComponent<Animator>();
 			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
 			Tower tower = unit.gameObject.AddComponent<Tower>();
 			tower.m_structureUnit = unit;
