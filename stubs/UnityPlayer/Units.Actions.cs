@@ -77,23 +77,7 @@ namespace UnityPlayer
 			unit.m_buildCost = new Resources(1, 4);
 			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
 			unit.m_structureUIPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<StructureUI>("StructureUI", null)).gameObject);
-			Tower tower = unit.gameObject.AddComponent<Tower>();
-			tower.m_structureUnit = unit;
-			tower.m_range = (FixedPoint)2f;
-			tower.m_attacksPerSecond = (FixedPoint)1f;
-			tower.m_targetPriority = TowerTargetPriority.farthestAdvanced;
-			tower.m_scanCollider = Child(unit, "Scan").gameObject.AddComponent<SyncColliderCircle>();
-			((SyncColliderCircle)tower.m_scanCollider).m_radius = (FixedPoint)0f;
-			tower.m_rotationTransform = Child(unit, "Rotation");
-			tower.m_rangeIndicatorPrefab = PlayerLoop.BuildAsset(() => new GameObject("RangeIndicator").AddComponent<RangeIndicator>().gameObject);
-			tower.m_projectile = Prefab<ProjectileUnit>("StrawberryProjectile");
-			tower.m_projectileProps = new ProjectileProps();
-			tower.m_projectileProps.m_projectileType = ProjectileType.homing;
-			tower.m_projectileProps.m_speed = (FixedPoint)10f;
-			tower.m_projectileProps.m_damage = 1;
-			tower.m_projectileProps.m_hitsFlying = false;
-			tower.m_splitProjectileProps = new ProjectileProps();
-			unit.m_towerComponent = tower;
+			Tower tower = AddTower(unit, 2f, 1f, "StrawberryProjectile", StrawberryProps());
 			for (int level = 0; level <= upgradeLevels; level++)
 			{
 				Transform art = Child(unit.m_artTransform, "Level" + level);

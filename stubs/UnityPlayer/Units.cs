@@ -326,24 +326,7 @@ namespace UnityPlayer
 			unit.m_abil = RapidFire(unit);
 			unit.m_animator = unit.gameObject.AddComponent<Animator>();
 			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
-			Tower tower = unit.gameObject.AddComponent<Tower>();
-			tower.m_structureUnit = unit;
-			tower.m_range = (FixedPoint)2.5f;
-			tower.m_attacksPerSecond = (FixedPoint)2f;
-			tower.m_targetPriority = TowerTargetPriority.farthestAdvanced;
-			tower.m_scanCollider = Child(unit, "Scan").gameObject.AddComponent<SyncColliderCircle>();
-			((SyncColliderCircle)tower.m_scanCollider).m_radius = (FixedPoint)0f;
-			tower.m_rotationTransform = Child(unit, "Rotation");
-			tower.m_launchPointTransform = Child(tower.m_rotationTransform, "LaunchPoint");
-			tower.m_rangeIndicatorPrefab = PlayerLoop.BuildAsset(() => new GameObject("RangeIndicator").AddComponent<RangeIndicator>().gameObject);
-			tower.m_projectile = Prefab<ProjectileUnit>("StrawberryProjectile");
-			tower.m_projectileProps = new ProjectileProps();
-			tower.m_projectileProps.m_projectileType = ProjectileType.homing;
-			tower.m_projectileProps.m_speed = (FixedPoint)10f;
-			tower.m_projectileProps.m_damage = 1;
-			tower.m_projectileProps.m_hitsFlying = false;
-			tower.m_splitProjectileProps = new ProjectileProps();
-			unit.m_towerComponent = tower;
+			AddTower(unit, 2.5f, 2f, "StrawberryProjectile", StrawberryProps());
 			return unit.gameObject;
 		}
 
@@ -453,12 +436,26 @@ namespace UnityPlayer
 			return Values(NewUnit<T>(id, 0.125f, 0));
 		}
 
+		// Homing strawberries that hit ground creeps.
+		static ProjectileProps StrawberryProps()
+		{
+			ProjectileProps props = Props(ProjectileType.homing, 10f, 1);
+			props.m_hitsFlying = false;
+			return props;
+		}
+
 		// A tower on its own square shooting the projectile as the props say.
 		static Tower NewTower(string id, float range, float attacksPerSecond, string projectile, ProjectileProps props)
 		{
 			StructureUnit unit = Structure<StructureUnit>(id, 1, 1);
 			unit.m_buildCost = new Resources(1, 5);
 			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
+			return AddTower(unit, range, attacksPerSecond, projectile, props);
+		}
+
+		// The tower part of a structure: it scans its range and shoots the projectile as the props say.
+		static Tower AddTower(StructureUnit unit, float range, float attacksPerSecond, string projectile, ProjectileProps props)
+		{
 			Tower tower = unit.gameObject.AddComponent<Tower>();
 			tower.m_structureUnit = unit;
 			tower.m_range = (FixedPoint)range;
