@@ -101,41 +101,120 @@ public class TutorialTests
 		Assert.Equal(GameStrings.String("Tutorial02/Step6"), Shown());
 	}
 
+	// The shown step's click-to-continue, once it is ready; then the step that follows.
+	static string Continue(GameRun game)
+	{
+		RunUntil(game, () => Panel().m_clickToContinueReady, 70);
+		game.Run(s_clickField);
+		return Shown();
+	}
+
+	static string Step(int step)
+	{
+		return GameStrings.String("Tutorial02/Step" + step);
+	}
+
 	[Fact]
-	public void TheTutorialGoesOnFromItsTowerToTheWin()
+	public void TheTutorialGoesOnFromItsTowerThroughTwoNightsToTheWin()
 	{
 		using (GameRun game = new GameRun(RunMode.standalone, false))
 		{
 			PlayToStep6(game);
 			GameSystem gs = GameSystem.Get();
-			Func<string> st = () => "stage=" + typeof(Tutorial02).GetField("m_tutorialStage", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Level.Get().GetComponent<Tutorial02>())
-				+ " shown=" + Shown() + " day=" + gs.m_isDay + " d=" + gs.m_currentDay + " loop=" + gs.m_gameLoop + " tp=" + gs.m_specialTutorialPause + " w=" + Player.Get().m_resources.workers + " g=" + Player.Get().m_resources.gold + " pm=" + Player.Get().m_placementMode + " enemies=" + UnitSystem.Get().m_activeEnemyUnits.Count;
+			UISystem ui = UISystem.Get();
+			StructureUnit tower = UnitSystem.Get().m_activeStructureUnits.Find(u => u.m_id == "Strawberry");
+			Assert.Equal(new GridCoords(5, 3), tower.m_gridPosition);
+
+			// the tower's range shows when the mouse points at it (by day it is then selected)
 			game.Run("frames 110");
-			game.Run("mouse 5.5 3.5", "frames 5");
-			Console.WriteLine("DBG " + st());
-			game.Run("frames 70");
-			game.Run(s_clickField);
-			Console.WriteLine("DBG " + st());
-			game.Run("frames 70");
-			game.Run(s_clickField);
-			Console.WriteLine("DBG " + st());
-			game.Run("click BuildingButton1", "frames 2");
-			Console.WriteLine("DBG " + st());
+			Assert.Equal(Step(6), Shown());
+			Assert.False(tower.m_towerComponent.RangeIndicatorVisible());
+			game.Run("mouse 5.5 3.5", "frames 1");
+			Assert.True(tower.m_towerComponent.RangeIndicatorVisible());
+			Assert.Equal(Step(8), Shown());
+			Assert.Equal(Step(9), Continue(game));
+			Assert.Equal(Step(10), Continue(game));
+
+			// four walls, one at a time from the flashing wall button
+			BuildingButton wallButton = ui.m_buildingPanel.m_buildingButtons[0];
+			Assert.True(Flashing(wallButton));
 			foreach (int y in new[] { 1, 2, 4, 5 })
 			{
+				game.Run("click BuildingButton1", "frames 2");
+				Assert.Equal(Step(11), Shown());
 				game.Run(At(3.5f, y + 0.5f));
-				Console.WriteLine("DBG " + st());
-				if (y != 5) game.Run("click BuildingButton1", "frames 2");
 			}
-			game.Run("frames 70");
+			Assert.Equal(4, UnitSystem.Get().StructureCount(UnitSystem.Get().m_wallUnit));
+			Assert.Equal(Step(12), Shown());
+			Assert.False(Flashing(wallButton));
+			Assert.Equal(Step(13), Continue(game));
+			Assert.False(ui.m_readyDefendButton.GetVisibleInHierarchy());
+			Assert.Equal(Step(15), Continue(game));
+			Assert.True(ui.m_readyDefendButton.GetVisibleInHierarchy());
+
+			// the night: the panel hides; 7.75 s on the game stops in the tutorial pause until the tower's ability is used
+			game.Run("click m_readyDefendButton", "frames 5");
+			Assert.False(gs.m_isDay);
+			Assert.Null(Shown());
+			RunUntil(game, () => Shown() != null, 500);
+			Assert.Equal(Step(19), Shown());
+			Assert.True(gs.m_specialTutorialPause);
+			int pausedLoop = gs.m_gameLoop;
 			game.Run(s_clickField);
-			Console.WriteLine("DBG " + st());
-			game.Run("frames 70");
-			game.Run(s_clickField);
-			Console.WriteLine("DBG " + st());
-			game.Run("click m_readyDefendButton", "frames 2");
-			Console.WriteLine("DBG " + st());
-			for (int i = 0; i < 12; i++) { game.Run("frames 60"); Console.WriteLine("DBG " + st()); }
+			game.Run("frames 60");
+			Assert.Equal(pausedLoop, gs.m_gameLoop);
+			Assert.Equal(Step(19), Shown());
+			game.Run(At(5.5f, 3.5f));
+			Assert.False(gs.m_specialTutorialPause);
+			Assert.Null(Shown());
+			RunUntil(game, () => tower.m_abil.m_useCount == 1, 30);
+			Assert.NotNull(Buff.GetUnitBuffByID("StrawberryRapidFire", tower));
+
+			// 3.2 s on, the spice explanation; the game stops again a second before the next creep comes, until the last click
+			RunUntil(game, () => Shown() != null, 250);
+			Assert.Equal(Step(22), Shown());
+			RunUntil(game, () => gs.m_specialTutorialPause, 120);
+			pausedLoop = gs.m_gameLoop;
+			Assert.Equal(Step(23), Continue(game));
+			Assert.Equal(Step(24), Continue(game));
+			Assert.Equal(pausedLoop, gs.m_gameLoop);
+			Assert.True(gs.m_specialTutorialPause);
+			Assert.Null(Continue(game));
+			Assert.False(gs.m_specialTutorialPause);
+
+			// day 2: the coming night's creeps, Ready disabled until a second strawberry tower is built from its flashing button
+			RunUntil(game, () => gs.m_isDay, 900);
+			Assert.Equal(2, gs.m_currentDay);
+			Assert.Equal(Step(26), Shown());
+			Assert.False(ui.m_readyDefendButton.m_buttonComponent.interactable);
+			Assert.Equal(Step(27), Continue(game));
+			Assert.Equal(Step(28), Continue(game));
+			BuildingButton towerButton = ui.m_buildingPanel.m_buildingButtons[1];
+			Assert.True(Flashing(towerButton));
+			game.Run("click BuildingButton2", "frames 1");
+			game.Run(At(6.5f, 5.5f));
+			Assert.Equal(2, UnitSystem.Get().StructureCount(tower));
+			Assert.Equal(Step(29), Shown());
+			Assert.False(Flashing(towerButton));
+			Assert.True(ui.m_readyDefendButton.m_buttonComponent.interactable);
+
+			// night 2: 9 s on, with workers free, the ability again; then the last creep and the tutorial is won
+			game.Run("click m_readyDefendButton", "frames 5");
+			Assert.Null(Shown());
+			RunUntil(game, () => Shown() != null, 600);
+			Assert.Equal(Step(32), Shown());
+			game.Run(At(5.5f, 3.5f));
+			Assert.Null(Shown());
+			RunUntil(game, () => tower.m_abil.m_useCount == 2, 30);
+			RunUntil(game, () => ui.m_victoryDefeatPanel.GetVisibleInHierarchy(), 900);
+			Assert.Equal(1, PlayerProgress.GetTutorialLevelsCompleted());
+			Assert.True(ui.m_victoryDefeatPanel.m_continueButton.GetVisibleInHierarchy());
+			Assert.False(ui.m_victoryDefeatPanel.m_worldMapButton.GetVisibleInHierarchy());
+			Assert.Null(PlayerLoop.LastException);
+
+			// Continue: the tutorials done, the world map
+			game.Run("click m_victoryDefeatPanel.m_continueButton", "frames 60");
+			Assert.Equal(gs.m_worldMapLevel.m_id, SceneManager.GetActiveScene().name);
 		}
 	}
 
@@ -198,6 +277,96 @@ public class TutorialTests
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
+	static bool UnitFlashing(Unit unit)
+	{
+		return (bool)typeof(Unit).GetField("m_flashing", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(unit);
+	}
+
+	static StructureUnit StructureAt(int x, int y)
+	{
+		return UnitSystem.Get().m_activeStructureUnits.Find(u => u.m_isAlive && u.m_gridPosition == new GridCoords(x, y));
+	}
+
+	// The radial menu's command of the structure on the square (x, y): a worker sent to harvest or chop it.
+	static readonly Func<int, int, string[]> s_interact = (x, y) => new[] { "mouse " + (x + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + (y + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 1", "click m_commandButtonCenter", "frames 2" };
+
+	// Level01 and Level05Demo: the wheat hint until a worker harvests; Level08: the chopping hint until clicked or a worker chops;
+	// Level06: the rocks on the path flash while a placement is shown; a won level's script shows nothing.
+	[Fact]
+	public void TheLevelsHintsShowUntilTheirActionIsDoneAndNotOnceTheLevelIsWon()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Run("frames 90", "click m_playButton", "frames 120");
+
+			// Level01: once the cake is down, the wheat hint and its arrow; gone when a worker harvests the wheat
+			PlayLevel(game, "Level01");
+			Level01 level01 = Level.Get().GetComponent<Level01>();
+			game.Run("key PlaceCake", "frames 1");
+			game.Run(At(9f, 3f));
+			game.Run("frames 2");
+			Assert.Equal(GameStrings.String("Level01/Step3"), Shown());
+			Assert.True(level01.m_wheatArrow.activeSelf);
+			game.Run(s_interact(6, 6));
+			Assert.Equal(WorkerJob.harvest, StructureAt(6, 6).m_workerAssigned.m_job);
+			game.Run("frames 2");
+			Assert.Null(Shown());
+			Assert.False(level01.m_wheatArrow.activeSelf);
+
+			// Level05Demo: the same hint, from the second day
+			game.Run(s_returnToMap);
+			PlayLevel(game, "Level05Demo");
+			game.Run("key PlaceCake", "frames 1");
+			game.Run(At(9f, 3f));
+			game.Run("frames 30");
+			Assert.Null(Shown());
+			game.Run("click m_readyDefendButton", "frames 1", "click m_speedToggleButton", "frames 1");
+			RunUntil(game, () => GameSystem.Get().m_isDay, 3000);
+			game.Run("frames 2");
+			Assert.Equal(GameStrings.String("Level01/Step3"), Shown());
+			game.Run(s_interact(6, 6));
+			game.Run("frames 2");
+			Assert.Null(Shown());
+
+			// Level08: the chopping hint, gone once a worker chops the rock
+			game.Run(s_returnToMap);
+			PlayLevel(game, "Level08");
+			game.Run("key PlaceCake", "frames 1");
+			game.Run(At(9f, 3f));
+			game.Run("frames 2");
+			Assert.Equal(GameStrings.String("Level08/Step1"), Shown());
+			game.Run(s_interact(6, 1));
+			Assert.Equal(WorkerJob.chop, StructureAt(6, 1).m_workerAssigned.m_job);
+			game.Run("frames 2");
+			Assert.Null(Shown());
+
+			// Level06: while the cake is being placed, the rock on the creeps' path flashes, the other not; placed, neither
+			game.Run(s_returnToMap);
+			PlayLevel(game, "Level06");
+			StructureUnit onPath = StructureAt(2, 3);
+			StructureUnit offPath = StructureAt(2, 6);
+			game.Run("key PlaceCake", "frames 1", "mouse 9 3", "frames 1");
+			Assert.True(UnitFlashing(onPath));
+			Assert.False(UnitFlashing(offPath));
+			game.Run("clickworld 9 3", "frames 1");
+			Assert.NotNull(UnitSystem.Get().m_cakeUnit);
+			Assert.False(UnitFlashing(onPath));
+
+			// won: Level08's hint no more
+			game.Run(s_returnToMap);
+			PlayerProgress.SaveLevelProgress("Level08", GameConstants.C_MAX_VIC_LEVEL, 4, 4, 0);
+			PlayerProgress.SetResumeActiveForLevel("Level08", false);
+			PlayLevel(game, "Level08");
+			game.Run("key PlaceCake", "frames 1");
+			game.Run(At(9f, 3f));
+			game.Run("frames 30");
+			Assert.Null(Shown());
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	static readonly string[] s_returnToMap = { "click m_settingsButton", "frames 1", "click m_settingsPanel.m_returnToMapButton", "frames 120" };
+
 	// Level07 brings a new creep and unlocks a tower: both panels open the almanac; the spawn preview and all the nights' creeps; Restart.
 	[Fact]
 	public void ALevelsNewCreepAndUnlockPanelsAndItsSpawnPreviewsOpenTheAlmanac()

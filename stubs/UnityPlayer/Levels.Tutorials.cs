@@ -51,6 +51,16 @@ namespace UnityPlayer
 				map.m_units.Add(new KeyValuePair<string, Vector2Int>("BroAntThrowable", new Vector2Int(2, 3)));
 				map.m_units.Add(new KeyValuePair<string, Vector2Int>("BroAntThrowable", new Vector2Int(2, 6)));
 			}
+			else if (id == "Level01" || id == "Level05Demo")
+			{
+				// the wheat field whose harvest the hint explains
+				map.m_units.Add(new KeyValuePair<string, Vector2Int>("Wheat", new Vector2Int(6, 6)));
+			}
+			else if (id == "Level08")
+			{
+				// a rock a worker chops out of the way
+				map.m_units.Add(new KeyValuePair<string, Vector2Int>("BreakableRock", new Vector2Int(6, 1)));
+			}
 			return map;
 		}
 
