@@ -169,6 +169,7 @@ public class TutorialTests
 			Assert.Null(Shown());
 			RunUntil(game, () => tower.m_abil.m_useCount == 1, 30);
 			Assert.NotNull(Buff.GetUnitBuffByID("StrawberryRapidFire", tower));
+			Assert.Equal(1, DataCollection.Get().abilityUsageData.Single(night => night.night == 1).strawberryFired);
 
 			// 3.2 s on, the spice explanation; the game stops again a second before the next creep comes, until the last click
 			RunUntil(game, () => Shown() != null, 250);

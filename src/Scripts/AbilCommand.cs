@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using ProtoClasses;
 
 // A tower's ability, cast at night. The player clicks the tower, picks a target (point, line, series of explosions or
 // another structure; radial-area and untargeted abilities cast at once), a worker comes to activate the tower for
@@ -328,6 +329,7 @@ public class AbilCommand : Command
 	{
 		m_useCount++;
 		m_caster.LogStructureFired();
+		RecordAbilityUsage();
 
 		FVector2 casterPosition = m_caster.GetPosition();
 
@@ -391,6 +393,43 @@ public class AbilCommand : Command
 				FireMissilesInRadialArea(casterPosition);
 				CreatePersistentEffect(casterPosition);
 				break;
+		}
+	}
+
+	// counts the ability in the night's ability usage, which the play session reports and the level scripts read
+	private void RecordAbilityUsage()
+	{
+		int night = GameSystem.Get().m_currentDay;
+		AbilityUsageDataProto usage = DataCollection.Get().abilityUsageData.Find(data => data.night == night);
+		if (usage == null)
+		{
+			return;
+		}
+
+		UnitSystem unitSys = UnitSystem.Get();
+		if (m_caster.m_id == unitSys.m_strawberryUnit.m_id)
+		{
+			usage.strawberryFired++;
+		}
+		else if (m_caster.m_id == unitSys.m_frostingUnit.m_id)
+		{
+			usage.frostingFired++;
+		}
+		else if (m_caster.m_id == unitSys.m_watermelonUnit.m_id)
+		{
+			usage.watermelonFired++;
+		}
+		else if (m_caster.m_id == unitSys.m_cleaverUnit.m_id)
+		{
+			usage.cleaverFired++;
+		}
+		else if (m_caster.m_id == unitSys.m_carrotUnit.m_id)
+		{
+			usage.carrotFired++;
+		}
+		else if (m_caster.m_id == unitSys.m_rollingPinUnit.m_id)
+		{
+			usage.rollingPinFired++;
 		}
 	}
 
