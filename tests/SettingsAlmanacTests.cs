@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 13 through the start: settings, languages, almanac, credits and the new-unlock panel, from the splash screen and the world map.
+// Through the start: settings, languages, almanac, credits and the new-unlock panel, from the splash screen and the world map.
 [Collection("Engine")]
 public class SettingsAlmanacTests
 {
@@ -29,7 +29,7 @@ public class SettingsAlmanacTests
 	// the name the almanac shows for a creep: its unit's (the start's unit prefab where it has one)
 	static string CreepName(string page)
 	{
-		return GameStrings.String(UnityPlayer.Panels13.s_creepPages.Find(p => p.name == page).m_creep.m_displayName);
+		return GameStrings.String(UnityPlayer.MasterPanels.s_creepPages.Find(p => p.name == page).m_creep.m_displayName);
 	}
 
 	static void ToWorldMap(GameRun game)
@@ -218,7 +218,7 @@ public class SettingsAlmanacTests
 			UnlockData unlock = ScriptableObject.CreateInstance<UnlockData>();
 			unlock.m_panelTitle = "UI/AlmanacPanel/Towers";
 			unlock.m_name = "Almanac/Frosting/Name";
-			unlock.m_almanacPage = UnityPlayer.Panels13.s_towerPages[1];
+			unlock.m_almanacPage = UnityPlayer.MasterPanels.s_towerPages[1];
 			NewThingUnlockedPanel panel = UISystem.Get().m_newThingUnlockedPanel;
 			// shown by the level after its victory
 			panel.ShowPanel(unlock);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 12's post-level survey through the start: after a won level (a build with surveys on), Submit posts it, Skip doesn't; then the victory panel.
+// The post-level survey through the start: after a won level (a build with surveys on), Submit posts it, Skip doesn't; then the victory panel.
 [Collection("Engine")]
 public class SurveyTests
 {
@@ -53,6 +53,8 @@ public class SurveyTests
 			WinLevel02(game);
 			PostLevelSurveyPanel survey = UISystem.Get().m_postLevelSurveyPanel;
 			Assert.True(survey.m_surveyControls.GetVisibleInHierarchy());
+			// the play session the survey refers to is posted at the win; a player answers after its answer came
+			RunUntil(game, () => GameSystem.Get().m_playSessionDataID != -1, 120);
 
 			// a pick of another difficulty replaces the first; the fourth star fills the first four
 			game.Run("click m_postLevelSurveyPanel.m_tooHardRadio", "click m_postLevelSurveyPanel.m_justRightRadio", "click SurveyStar4",

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Issue 13 through the start: the tutorial level from a fresh progress, its steps, pause and click-to-continue; the levels' hints until won.
+// Through the start: the tutorial level from a fresh progress, its steps, pause and click-to-continue; the levels' hints until won.
 [Collection("Engine")]
 public class TutorialTests
 {

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using Xunit.Abstractions;
 
-// Every creep and structure type of the game in Level09 (issue 9), played through the start's input lines.
+// Every creep and structure type of the game in Level09, played through the start's input lines.
 [Collection("Engine")]
 public class UnitTypesTests
 {

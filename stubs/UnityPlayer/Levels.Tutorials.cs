@@ -29,10 +29,10 @@ namespace UnityPlayer
 			level07 = NewLevel("Level07", () =>
 			{
 				Level07 script = HintLevel<Level07>("Level07");
-				level07.m_newCreep = Panels13.s_creepPages[0];
+				level07.m_newCreep = MasterPanels.s_creepPages[0];
 				Level level = script.GetComponent<Level>();
-				level.m_unlock = Unlock(Panels13.s_towerPages[0]);
-				level.m_towerPagesUnlocked = new List<TowerAlmanacData> { Panels13.s_towerPages[0] };
+				level.m_unlock = Unlock(MasterPanels.s_towerPages[0]);
+				level.m_towerPagesUnlocked = new List<TowerAlmanacData> { MasterPanels.s_towerPages[0] };
 			});
 			levels.Add(level07);
 			levels.Add(NewLevel("Level08", () => HintLevel<Level08>("Level08")));

@@ -1,4 +1,4 @@
-// The start: Level09, whose nights bring on every creep type of the game (issue 9), with a tower of each kind on the map
+// The start: Level09, whose nights bring on every creep type of the game, with a tower of each kind on the map
 // and a rock that BroAnt throws.
 using System.Collections.Generic;
 using UnityEngine;

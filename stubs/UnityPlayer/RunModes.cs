@@ -40,7 +40,7 @@ namespace UnityPlayer
 			SplashScreenPanel panel = Wiring.Create<SplashScreenPanel>("SplashScreenPanel", canvas.transform);
 			panel.m_canvas = canvas;
 			Wiring.Fill(panel);
-			Panels12.Splash(panel);
+			SceneButtons.Splash(panel);
 		}
 
 		// The master scene's run mode values: the demo lists name the level a demo build plays, the start's first (Level02).
@@ -52,8 +52,8 @@ namespace UnityPlayer
 			game.m_stageDemoLevel = levels[0].m_id;
 			game.m_stageDemoCompleteSplashScreenLevel = s_stageDemoComplete;
 			game.m_levelList.Add(s_stageDemoComplete);
-			game.m_demoTowerPagesUnlocked = new List<TowerAlmanacData> { Panels13.s_towerPages[0] };
-			game.m_demoCreepPagesUnlocked = new List<CreepAlmanacData> { Panels13.s_creepPages[0] };
+			game.m_demoTowerPagesUnlocked = new List<TowerAlmanacData> { MasterPanels.s_towerPages[0] };
+			game.m_demoCreepPagesUnlocked = new List<CreepAlmanacData> { MasterPanels.s_creepPages[0] };
 			game.m_steamworksPrefab = PlayerLoop.BuildAsset(() => new GameObject("Steamworks").AddComponent<SteamManager>().gameObject);
 
 			DemoCompletePanel demo = ui.m_demoCompletePanel;

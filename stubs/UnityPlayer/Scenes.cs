@@ -98,8 +98,8 @@ namespace UnityPlayer
 			{
 				Wiring.Fill(c);
 			}
-			Panels12.Master(ui);
-			Panels13.Wire(ui);
+			SceneButtons.Master(ui);
+			MasterPanels.Wire(ui);
 			Levels.WireHud(ui);
 			Levels.WireLevelPanels(ui);
 			RunModes.Master(game, ui);
@@ -119,7 +119,7 @@ namespace UnityPlayer
 			SplashScreenPanel panel = Wiring.Create<SplashScreenPanel>("SplashScreenPanel", canvas.transform);
 			panel.m_canvas = canvas;
 			Wiring.Fill(panel);
-			Panels12.Splash(panel);
+			SceneButtons.Splash(panel);
 		}
 
 		static void BuildWorldMap()
@@ -151,7 +151,7 @@ namespace UnityPlayer
 			panel.m_hideLeaderboardString = "UI/WorldMapPanel/HideLeaderboard";
 			Wiring.Fill(panel);
 			Levels.WireWorldMap(panel);
-			Panels13.WireWorldMap(panel);
+			MasterPanels.WireWorldMap(panel);
 			RunModes.WorldMap(panel);
 		}
 	}

@@ -371,7 +371,7 @@ namespace UnityPlayer
 			return Values(spice).gameObject;
 		}
 
-		// ---- every other unit type of the game (issue 9) ----
+		// ---- every other unit type of the game ----
 
 		static void RegisterAllTypes()
 		{

@@ -6,7 +6,7 @@ using UnityEngine.Events;
 
 namespace UnityPlayer
 {
-	public static class Panels13
+	public static class MasterPanels
 	{
 		public static List<TowerAlmanacData> s_towerPages;
 		public static List<CreepAlmanacData> s_creepPages;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace UnityPlayer
 {
-	public static class Panels12
+	public static class SceneButtons
 	{
 		// the settings panel's button that opens the bug report panel
 		public static void Master(UISystem ui)
