@@ -34,6 +34,17 @@ public class GameRun : IDisposable
 		return UnityPlayer.Host.Run(lines);
 	}
 
+	// On the world map: the player has won the level before this one (its node's prerequisite), so that its node is open.
+	public void Unlock(string level)
+	{
+		MapNode node = WorldMapPanel.Get().m_mapNodes.Find(n => n.m_levelData.m_id == level);
+		if (node.m_prerequisiteLevel != null)
+		{
+			PlayerProgress.SaveLevelProgress(node.m_prerequisiteLevel.m_levelData.m_id, GameConstants.C_MAX_VIC_LEVEL, 4, 4, 0);
+			WorldMapPanel.Get().UpdateMap();
+		}
+	}
+
 	public void Dispose()
 	{
 		PlayerLoop.Reset();

@@ -13,7 +13,9 @@ public class LevelActionsTests
 	static GameRun StartLevel()
 	{
 		GameRun game = new GameRun();
-		game.Run("frames 90", "click m_playButton", "frames 120", "click " + C_LEVEL, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
+		game.Run("frames 90", "click m_playButton", "frames 120");
+		game.Unlock(C_LEVEL);
+		game.Run("click " + C_LEVEL, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
 		Assert.True(GameSystem.Get().m_levelLoaded);
 		Assert.Equal(C_LEVEL, Level.Get().name);
 		return game;
@@ -88,7 +90,7 @@ public class LevelActionsTests
 	}
 
 	[Fact]
-	public void WheatIsHarvestedAndRocksChoppedByAWorkerAndCancelGivesBackWhatWasTaken()
+	public void WheatIsHarvestedRocksChoppedAndWallsBuiltByAWorkerAndCancelGivesBackWhatWasTaken()
 	{
 		using (GameRun game = StartLevel())
 		{
@@ -155,6 +157,15 @@ public class LevelActionsTests
 			// the broken rock offers nothing any more
 			game.Run(Hover(6, 1));
 			Assert.Null(UnitSelection.Get().m_selectedUnit);
+
+			// a wall being built: its radial menu calls the worker back, the wall goes and its cost comes back
+			game.Run(Build(1, 2, 6));
+			Assert.Equal(32, player.m_resources.gold);
+			game.Run(Hover(2, 6));
+			Assert.Same(RadialMenu.Get().m_commandCancel, CenterCommand());
+			game.Run("click m_commandButtonCenter", "frames 1");
+			Assert.Null(StructureAt(2, 6));
+			Assert.Equal(33, player.m_resources.gold);
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}

@@ -102,6 +102,32 @@ public class LevelTests
 		}
 	}
 
+	// The world map: a node opens once the level before it is won. With the last level won, the map opens with the challenge
+	// list, whose level shows its cake as won with slices lost, and plays it.
+	[Fact]
+	public void ANodeOpensOnceTheLevelBeforeIsWonAndTheChallengeListPlaysItsLevel()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Run("frames 90", "click m_playButton", "frames 120");
+			WorldMapPanel map = WorldMapPanel.Get();
+			MapNode next = map.m_mapNodes.Find(n => n.m_prerequisiteLevel != null && n.m_prerequisiteLevel.m_levelData.m_id == C_LEVEL);
+			Assert.False(next.GetVisibleInHierarchy());
+			// won with slices lost (the debug panel's Complete Selected Level)
+			game.Run("click " + C_LEVEL, "frames 2", "key DebugMenu", "click DebugCompleteSelectedLevelButton", "click DebugCloseButton");
+			Assert.True(next.GetVisibleInHierarchy());
+
+			PlayerProgress.SaveLevelProgress(map.m_endOfGameLevel.m_id, GameConstants.C_MAX_VIC_LEVEL, 4, 4, 0);
+			game.Run("click " + next.m_levelData.m_id, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60",
+				"click m_settingsButton", "frames 2", "click m_settingsPanel.m_returnToMapButton", "frames 120", "click m_challengeLevelButton", "frames 2");
+			ChallengeLevelListButton row = WorldMapPanel.Get().m_challengeLevelPanel.m_levelList.m_contentPanel.GetComponentInChildren<ChallengeLevelListButton>();
+			Assert.Equal("NodeCakeDamaged2", row.m_victoryLevelImage.m_imageComponent.sprite.name);
+			game.Run("click m_challengeLevelPanel.m_playResumeButton", "frames 60");
+			Assert.Equal(C_LEVEL, SceneManager.GetActiveScene().name);
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
 	[Fact]
 	public void PlacementIsRefusedWhereASpawnPointWouldHaveNoPath()
 	{

@@ -23,6 +23,7 @@ public class SaveResumeTests
 
 	static void PlayLevelFromMap(GameRun game, string level)
 	{
+		game.Unlock(level);
 		game.Run("click " + level, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
 		Assert.Equal(level, SceneManager.GetActiveScene().name);
 		Assert.True(GameSystem.Get().m_levelLoaded);

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The post-level survey through the start: after a won level (a build with surveys on), Submit posts it, Skip doesn't; then the victory panel.
+// The post-level survey through the start: after a won level in the alpha (playtest) build, Submit posts it, Skip doesn't; then the victory panel.
 [Collection("Engine")]
 public class SurveyTests
 {
@@ -46,10 +46,9 @@ public class SurveyTests
 	[Fact]
 	public void ASubmittedSurveyIsPostedWithItsAnswersThenTheVictoryPanelShows()
 	{
-		using (GameRun game = new GameRun())
+		using (GameRun game = new GameRun(RunMode.alpha))
 		{
 			game.Run("frames 90", "click m_playButton", "frames 120");
-			GameSystem.Get().m_postLevelSurveysEnabled = true;
 			WinLevel02(game);
 			PostLevelSurveyPanel survey = UISystem.Get().m_postLevelSurveyPanel;
 			Assert.True(survey.m_surveyControls.GetVisibleInHierarchy());
@@ -83,10 +82,9 @@ public class SurveyTests
 	[Fact]
 	public void SkipWithDontShowAgainPostsNothingAndIsKeptInTheProgressFile()
 	{
-		using (GameRun game = new GameRun())
+		using (GameRun game = new GameRun(RunMode.alpha))
 		{
 			game.Run("frames 90", "click m_playButton", "frames 120");
-			GameSystem.Get().m_postLevelSurveysEnabled = true;
 			WinLevel02(game);
 			game.Run("click m_postLevelSurveyPanel.m_tooEasyRadio", "set m_postLevelSurveyPanel.m_dontShowMeThisCheckbox true", "click SurveySkipButton", "frames 2");
 			Assert.True(UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy());

@@ -216,12 +216,17 @@ public class TutorialTests
 			// Continue: the tutorials done, the world map
 			game.Run("click m_victoryDefeatPanel.m_continueButton", "frames 60");
 			Assert.Equal(gs.m_worldMapLevel.m_id, SceneManager.GetActiveScene().name);
+			// the almanac opens on the tower the tutorial brought
+			game.Run("click m_almanacButton", "frames 2");
+			Assert.Equal(GameStrings.String("Almanac/Strawberry/Name"), ui.m_almanacPanel.m_towerNameLabel.GetText());
+			Assert.Null(PlayerLoop.LastException);
 		}
 	}
 
 	// From the world map, a level's node and its popup's Play button.
 	static void PlayLevel(GameRun game, string id)
 	{
+		game.Unlock(id);
 		game.Run("click " + id, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
 		Assert.Equal(id, SceneManager.GetActiveScene().name);
 	}

@@ -21,7 +21,9 @@ public class UnitTypesTests
 	static GameRun StartLevel()
 	{
 		GameRun game = new GameRun();
-		game.Run("frames 90", "click m_playButton", "frames 120", "click " + C_LEVEL, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
+		game.Run("frames 90", "click m_playButton", "frames 120");
+		game.Unlock(C_LEVEL);
+		game.Run("click " + C_LEVEL, "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
 		Assert.Equal(C_LEVEL, SceneManager.GetActiveScene().name);
 		game.Run("key PlaceCake", "mouse 13 5", "clickworld 13 5", "frames 1");
 		Assert.NotNull(UnitSystem.Get().m_cakeUnit);
@@ -156,6 +158,15 @@ public class UnitTypesTests
 			Assert.True(worm.m_invulnerable);
 			Assert.True(worm.m_animator.GetCurrentAnimatorStateInfo(0).IsName("burrowed"));
 			Assert.NotEqual(up, worm.GetPosition());
+			// up again and killed: its death clip plays through to the spice it drops
+			for (int i = 0; i < 20 && worm.m_wormState != WormState.unburrowed; i++)
+			{
+				Frames(game, 5);
+			}
+			int spice = UnitSystem.Get().m_activeSpiceUnits.Count;
+			worm.TakeDamage(worm.m_currentHP);
+			Frames(game, 40);
+			Assert.True(UnitSystem.Get().m_activeSpiceUnits.Count > spice);
 
 			// the trojan horse: killed, the three ants inside come out where it was, on its path
 			EnemyUnit horse = Spawn("TrojanHorse");

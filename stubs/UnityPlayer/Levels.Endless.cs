@@ -42,7 +42,9 @@ namespace UnityPlayer
 			ChallengeLevelPanel challenge = panel.m_challengeLevelPanel;
 			challenge.m_nodePopupPanel = panel.m_mapNodePopupPanel;
 			challenge.m_levelList.m_challengeLevelPanel = challenge;
-			challenge.m_levelList.m_listButtonTemplate.gameObject.SetActive(false);
+			// its rows are clones of a row prefab (the one the panel's fill left in the scene goes)
+			Object.Destroy(challenge.m_levelList.m_listButtonTemplate.gameObject);
+			challenge.m_levelList.m_listButtonTemplate = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<ChallengeLevelListButton>("ChallengeLevelListButton", null)));
 			challenge.m_challengeLevels = new List<LevelData>();
 			foreach (MapNode node in panel.m_strawberryLevels)
 			{

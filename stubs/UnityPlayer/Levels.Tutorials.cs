@@ -99,6 +99,8 @@ namespace UnityPlayer
 			level.m_goldPerDay = new List<int> { 20, 10 };
 			level.m_nightSpawnDelay = (FixedPoint)1f;
 			level.m_structuresAvailable = new List<StructureUnit> { Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry") };
+			// the tower it introduces has its almanac page from here on (the ant's unlocks as the spawn preview shows it)
+			level.m_towerPagesUnlocked = new List<TowerAlmanacData> { MasterPanels.s_towerPages[0] };
 
 			Tutorial02 tutorial = level.gameObject.AddComponent<Tutorial02>();
 			tutorial.m_strawberryTowerPrefab = Units.Prefab<StructureUnit>("Strawberry");
@@ -189,13 +191,7 @@ namespace UnityPlayer
 		// a worker activates it, then it shoots twice as fast for a few seconds.
 		static AbilCommand RapidFire(StructureUnit unit)
 		{
-			AbilCommand abil = Child(unit, "Ability").gameObject.AddComponent<AbilCommand>();
-			abil.m_tooltip = "";
-			abil.m_caster = unit;
-			abil.m_targetType = TargetTypes.none;
-			abil.m_targetingCursor = CursorTypes.normal;
-			abil.m_cooldown = (FixedPoint)10f;
-			abil.m_activationDuration = (FixedPoint)0.25f;
+			AbilCommand abil = Abil(unit, TargetTypes.none, 10f, 0f);
 			abil.m_buff = PlayerLoop.BuildAsset(() =>
 			{
 				StructureBuff buff = new GameObject("StrawberryRapidFire").AddComponent<StructureBuff>();
@@ -204,6 +200,22 @@ namespace UnityPlayer
 				buff.m_attacksPerSecondMultiplier = (FixedPoint)2f;
 				return buff;
 			});
+			return abil;
+		}
+
+		// A tower's ability (its StructureUnit.m_abil), cast at night: a worker activates it for a quarter second, then it fires
+		// (range 0: no limit); then it cools down.
+		static AbilCommand Abil(StructureUnit unit, TargetTypes target, float cooldown, float range)
+		{
+			AbilCommand abil = Child(unit, "Ability").gameObject.AddComponent<AbilCommand>();
+			abil.m_tooltip = "";
+			abil.m_caster = unit;
+			abil.m_targetType = target;
+			abil.m_targetingCursor = CursorTypes.normal;
+			abil.m_cooldown = (FixedPoint)cooldown;
+			abil.m_activationDuration = (FixedPoint)0.25f;
+			abil.m_range = (FixedPoint)range;
+			unit.m_abil = abil;
 			return abil;
 		}
 	}

@@ -1,5 +1,5 @@
-// The start: Level09, whose nights bring on every creep type of the game, with a tower of each kind on the map
-// and a rock that BroAnt throws.
+// The start: Level09, whose nights bring on every creep type of the game, with a tower of each kind on the map or in its
+// building panel, and a rock that BroAnt throws.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -51,7 +51,11 @@ namespace UnityPlayer
 			level.m_workerCount = 3;
 			level.m_goldPerDay = new List<int> { 20, 10, 10, 10, 10, 10 };
 			level.m_nightSpawnDelay = (FixedPoint)1f;
-			level.m_structuresAvailable = new List<StructureUnit> { Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry"), Units.Prefab<StructureUnit>("RollingPin") };
+			level.m_structuresAvailable = new List<StructureUnit>
+			{
+				Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry"), Units.Prefab<StructureUnit>("RollingPin"),
+				Units.Prefab<StructureUnit>("Frosting"), Units.Prefab<StructureUnit>("Carrot"),
+			};
 		}
 	}
 }

@@ -148,6 +148,8 @@ namespace UnityPlayer
 		{
 			SpawnPoint spawn = Wiring.Fill(Wiring.Create<SpawnPoint>("SpawnPoint", null));
 			spawn.m_queenEggs = null;
+			// its path length shows with the debug overlays only (DebugPanel)
+			spawn.m_pathLengthLabel.m_visible = false;
 			foreach (PathingLine line in new[] { spawn.m_pathingLine, spawn.m_flyerPathingLine, spawn.m_grasshopperPathingLine })
 			{
 				line.m_grasshopperLinePrefab = PlayerLoop.BuildAsset(() => Units.Line("GrasshopperLine"));
@@ -176,7 +178,7 @@ namespace UnityPlayer
 			// the building panel is part of the HUD: shown (its buttons and cake button show and hide with the level)
 			panel.m_visible = true;
 			panel.m_buildingButtons = new List<BuildingButton>();
-			for (int i = 0; i < 4; i++)
+			for (int i = 0; i < 5; i++)
 			{
 				panel.m_buildingButtons.Add(Wiring.Fill(Wiring.Create<BuildingButton>("BuildingButton" + (i + 1), panel.m_buildingButtonsContainer.transform)));
 			}
@@ -221,12 +223,26 @@ namespace UnityPlayer
 		// The world map's nodes open their popup; the popup's Play button plays the level.
 		public static void WireWorldMap(WorldMapPanel panel)
 		{
+			// a level's cake as the nodes and the challenge list show it by its victory level: not won, won with slices lost
+			// (by how many), with a bandaid, whole
+			Sprite empty = Units.Blank("NodeCakeEmpty");
+			List<Sprite> damaged = new List<Sprite> { Units.Blank("NodeCakeDamaged1"), Units.Blank("NodeCakeDamaged2"), Units.Blank("NodeCakeDamaged3") };
+			Sprite bandaid = Units.Blank("NodeCakeBandaid");
+			Sprite happy = Units.Blank("NodeCakeHappy");
 			foreach (MapNode node in panel.m_strawberryLevels)
 			{
 				MapNode n = node;
-				n.m_nodeNormalDamagedImages = new List<Sprite> { null, null, null };
+				n.m_nodeEmptyImage = empty;
+				n.m_nodeNormalDamagedImages = damaged;
+				n.m_nodeNormalBandaidImage = bandaid;
+				n.m_nodeNormalHappyImage = happy;
 				n.m_buttonComponent.onClick.AddListener(() => n.MapNodeClick());
 			}
+			ChallengeLevelList list = panel.m_challengeLevelPanel.m_levelList;
+			list.m_nodeEmptyImage = empty;
+			list.m_nodeNormalDamagedImages = damaged;
+			list.m_nodeNormalBandaidImage = bandaid;
+			list.m_nodeNormalHappyImage = happy;
 			MapNodePopupPanel popup = panel.m_mapNodePopupPanel;
 			popup.m_playString = "UI/MapNodePopupPanel/Play";
 			popup.m_resumeString = "UI/MapNodePopupPanel/Resume";

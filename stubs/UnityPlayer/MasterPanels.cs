@@ -56,8 +56,8 @@ namespace UnityPlayer
 			panel.m_variableRangeString = "UI/AlmanacPanel/VariableRange";
 			s_towerPages = new List<TowerAlmanacData>
 			{
-				TowerPage("Strawberry", 2, 1.5f, 3f, false),
-				TowerPage("Frosting", 1, 1f, 2.5f, true),
+				TowerPage("Strawberry", false),
+				TowerPage("Frosting", true),
 			};
 			s_creepPages = new List<CreepAlmanacData>
 			{
@@ -75,31 +75,12 @@ namespace UnityPlayer
 			Button(panel, "AlmanacCloseButton", "UI/Close", panel.CloseButtonClicked);
 		}
 
-		// A tower's page; the tower is the game's unit prefab of that id when the start has one.
-		static TowerAlmanacData TowerPage(string id, int damage, float attacksPerSecond, float range, bool splash)
+		// A tower's page, of the game's unit prefab of that id.
+		static TowerAlmanacData TowerPage(string id, bool splash)
 		{
 			TowerAlmanacData page = ScriptableObject.CreateInstance<TowerAlmanacData>();
 			page.name = id;
-			GameObject prefab = UnityEngine.Resources.Load("Prefabs/Units/" + id) as GameObject;
-			Tower tower = prefab != null ? prefab.GetComponent<Tower>() : null;
-			if (tower == null)
-			{
-				tower = PlayerLoop.BuildAsset(() =>
-				{
-					StructureUnit unit = Wiring.Create<StructureUnit>(id, null);
-					unit.m_id = id;
-					unit.m_displayName = "Almanac/" + id + "/Name";
-					Tower t = unit.gameObject.AddComponent<Tower>();
-					t.m_structureUnit = unit;
-					t.m_projectileProps = new ProjectileProps();
-					t.m_projectileProps.m_damage = damage;
-					t.m_attacksPerSecond = attacksPerSecond;
-					t.m_range = range;
-					Wiring.Fill(unit);
-					Wiring.Fill(t);
-					return t;
-				});
-			}
+			Tower tower = Units.Prefab<Tower>(id);
 			tower.m_structureUnit.m_almanacPage = page;
 			page.m_tower = tower;
 			page.m_name = "Almanac/" + id + "/Name";

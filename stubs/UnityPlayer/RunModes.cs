@@ -54,6 +54,8 @@ namespace UnityPlayer
 			game.m_levelList.Add(s_stageDemoComplete);
 			game.m_demoTowerPagesUnlocked = new List<TowerAlmanacData> { MasterPanels.s_towerPages[0] };
 			game.m_demoCreepPagesUnlocked = new List<CreepAlmanacData> { MasterPanels.s_creepPages[0] };
+			// the alpha build (the game's default run mode) is its playtest build: it asks the post-level survey
+			game.m_postLevelSurveysEnabled = game.m_runMode == RunMode.alpha;
 			game.m_steamworksPrefab = PlayerLoop.BuildAsset(() => new GameObject("Steamworks").AddComponent<SteamManager>().gameObject);
 
 			DemoCompletePanel demo = ui.m_demoCompletePanel;

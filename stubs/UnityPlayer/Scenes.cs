@@ -85,6 +85,8 @@ namespace UnityPlayer
 			Canvas canvas = ui.gameObject.AddComponent<Canvas>();
 			ui.m_canvases = new List<Canvas> { canvas };
 			Wiring.Fill(ui);
+			// the panels that pause the game while one of them is open
+			ui.m_pausePanels = new List<UIControl> { ui.m_settingsPanel, ui.m_almanacPanel, ui.m_creditsPanel };
 			// the panels start hidden, as in the scene; the screen fader shows at Awake
 			foreach (FieldInfo field in typeof(UISystem).GetFields())
 			{
@@ -128,6 +130,9 @@ namespace UnityPlayer
 			WorldMapPanel panel = Wiring.Create<WorldMapPanel>("WorldMapPanel", canvas.transform);
 			panel.m_canvas = canvas;
 			List<MapNode> nodes = new List<MapNode>();
+			// the levels open one after the other in the order of the list, from the one played after the tutorial on: each node's
+			// prerequisite is the level before it (a tutorial level, played before the map opens, is none's)
+			MapNode previous = null;
 			foreach (LevelData level in s_levels)
 			{
 				if (level == s_splash || level == s_worldMap)
@@ -136,6 +141,11 @@ namespace UnityPlayer
 				}
 				MapNode node = Wiring.Create<MapNode>(level.m_id, panel.transform);
 				node.m_levelData = level;
+				if (System.Array.IndexOf(Levels.s_tutorialLevels, level.m_id) < 0)
+				{
+					node.m_prerequisiteLevel = previous;
+					previous = node;
+				}
 				Wiring.Fill(node);
 				nodes.Add(node);
 			}
@@ -150,6 +160,11 @@ namespace UnityPlayer
 			panel.m_showLeaderboardString = "UI/WorldMapPanel/ShowLeaderboard";
 			panel.m_hideLeaderboardString = "UI/WorldMapPanel/HideLeaderboard";
 			Wiring.Fill(panel);
+			// the challenge panel and the tutorial panels start hidden, as in the scene; the panel shows them when its code decides
+			foreach (UIControl hidden in new UIControl[] { panel.m_challengeLevelPanel, panel.m_tutorialPanel1, panel.m_tutorialArrow1, panel.m_tutorialPanel2, panel.m_tutorialArrow2, panel.m_tutorialPanel3, panel.m_tutorialArrow3 })
+			{
+				hidden.m_visible = false;
+			}
 			Levels.WireWorldMap(panel);
 			MasterPanels.WireWorldMap(panel);
 			RunModes.WorldMap(panel);

@@ -133,14 +133,7 @@ namespace UnityPlayer
 		static GameObject AbilityTower()
 		{
 			StructureUnit unit = UpgradableTower("AbilityTower", 1);
-			AbilCommand abil = Child(unit, "Ability").gameObject.AddComponent<AbilCommand>();
-			abil.m_tooltip = "";
-			abil.m_caster = unit;
-			abil.m_targetType = TargetTypes.point;
-			abil.m_targetingCursor = CursorTypes.normal;
-			abil.m_cooldown = (FixedPoint)4f;
-			abil.m_activationDuration = (FixedPoint)0.25f;
-			abil.m_range = (FixedPoint)4f;
+			AbilCommand abil = Abil(unit, TargetTypes.point, 4f, 4f);
 			abil.m_projectile = Prefab<ProjectileUnit>("AbilityProjectile");
 			abil.m_projectileProps = new ProjectileProps();
 			abil.m_projectileProps.m_projectileType = ProjectileType.parabolic;
@@ -156,7 +149,6 @@ namespace UnityPlayer
 				slow.m_speedFactor = (FixedPoint)0.5f;
 				return slow;
 			});
-			unit.m_abil = abil;
 			StructureBuff cooldown = UpgradeBuff("AbilityTowerCooldown");
 			cooldown.m_abilityCooldownReduction = (FixedPoint)0.5f;
 			unit.m_possibleUpgrades = new List<UpgradeData> { Upgrade("AbilityTowerCooldown", new Resources(1, 3), cooldown) };

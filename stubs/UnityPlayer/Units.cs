@@ -52,7 +52,7 @@ namespace UnityPlayer
 			foreach (string id in s_towerIDs)
 			{
 				FieldInfo field = typeof(UnitSystem).GetField("m_" + char.ToLowerInvariant(id[0]) + id.Substring(1) + "Unit");
-				field.SetValue(units, Prefab<StructureUnit>(id) ?? Placeholder(id));
+				field.SetValue(units, Prefab<StructureUnit>(id));
 			}
 
 			Player player = root.GetComponentInChildren<Player>();
@@ -64,12 +64,6 @@ namespace UnityPlayer
 			Grid grid = root.GetComponentInChildren<Grid>();
 			grid.m_gridLinePrefab = PlayerLoop.BuildAsset(() => Line("GridLine"));
 			grid.m_footprintVizPulseDuration = 0.5f;
-		}
-
-		// A tower the scene names that has no prefab here yet: only its id, never built.
-		static StructureUnit Placeholder(string id)
-		{
-			return PlayerLoop.BuildAsset(() => Structure<StructureUnit>(id, 1, 1));
 		}
 
 		public static T Prefab<T>(string id) where T : Component
@@ -122,11 +116,14 @@ namespace UnityPlayer
 		}
 
 		// A creep's animator as its controller is set up: walks, and on `dead` plays its death clip, which drops the spice
-		// (SpawnSpiceFromAnim) and rings it (TriggerSoundFromAnim) partway.
+		// (SpawnSpiceFromAnim) and rings it (TriggerSoundFromAnim) partway. A name is one parameter, as in Unity: a creep's
+		// trigger (the worm's `up`) is not also a facing bool.
 		static Animator CreepAnimator(EnemyUnit creep, params string[] triggers)
 		{
 			creep.m_animator = creep.gameObject.AddComponent<Animator>();
-			RuntimeAnimatorController controller = Controller("walk", "dead", "hasCake", "up", "down", "left", "right", "direction").Triggers(triggers);
+			List<string> bools = new List<string> { "dead", "hasCake", "up", "down", "left", "right", "direction" };
+			bools.RemoveAll(b => Array.IndexOf(triggers, b) >= 0);
+			RuntimeAnimatorController controller = Controller("walk", bools.ToArray()).Triggers(triggers);
 			controller.Clip("dead", 0.5f, Event("SpawnSpice", 0.125f), Event("TriggerSpiceSound", 0.25f));
 			controller.Transition("", "dead", "dead");
 			creep.m_animator.runtimeAnimatorController = controller;
@@ -246,6 +243,14 @@ namespace UnityPlayer
 			return bar;
 		}
 
+		// Missing art: a blank sprite named for what it stands for, so that the one the game picks can be seen.
+		public static Sprite Blank(string name)
+		{
+			Sprite sprite = UnityEngine.Sprite.Create(new Texture2D(1, 1, TextureFormat.ARGB32, false), new Rect(0f, 0f, 1f, 1f), new Vector2(0.5f, 0.5f));
+			sprite.name = name;
+			return sprite;
+		}
+
 		static GameObject Sprite(string name)
 		{
 			return new GameObject(name).AddComponent<SpriteRenderer>().gameObject;
@@ -292,7 +297,10 @@ namespace UnityPlayer
 			cake.m_animator = cake.gameObject.AddComponent<Animator>();
 			Cake slices = cake.gameObject.AddComponent<Cake>();
 			slices.m_structureUnit = cake;
-			slices.m_damageStates = new Sprite[3];
+			slices.m_normalSprite = Blank("CakeNormal");
+			slices.m_nervousSprite = Blank("CakeNervous");
+			slices.m_damageStates = new[] { Blank("CakeDamaged1"), Blank("CakeDamaged2"), Blank("CakeDamaged3") };
+			slices.m_crumbsState = Blank("CakeCrumbs");
 			slices.m_bandaid = Child(cake, "Bandaid").gameObject;
 			slices.m_cakeSliceTrigger = AnimTriggers.sliceWholeStrawberryCake0;
 			cake.m_cakeComponent = slices;
@@ -307,7 +315,7 @@ namespace UnityPlayer
 
 		static GameObject Wall()
 		{
-			Wall wall = Structure<Wall>("Wall", 1, 1);
+			Wall wall = Clickable(Structure<Wall>("Wall", 1, 1));
 			wall.m_buildCost = new Resources(1, 1);
 			wall.m_hotkey = "1";
 			wall.m_animator = wall.gameObject.AddComponent<Animator>();
@@ -375,6 +383,10 @@ namespace UnityPlayer
 
 		static void RegisterAllTypes()
 		{
+			PlayerLoop.RegisterPrefab(C_UNITS + "FrostingProjectile", () => Projectile<ProjectileUnit>("FrostingProjectile").gameObject);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Frosting", Frosting);
+			PlayerLoop.RegisterPrefab(C_UNITS + "CarrotProjectile", () => Projectile<ProjectileUnit>("CarrotProjectile").gameObject);
+			PlayerLoop.RegisterPrefab(C_UNITS + "Carrot", Carrot);
 			PlayerLoop.RegisterPrefab(C_UNITS + "WatermelonProjectile", () => Projectile<ProjectileUnit>("WatermelonProjectile").gameObject);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Watermelon", Watermelon);
 			PlayerLoop.RegisterPrefab(C_UNITS + "CleaverProjectile", () => Projectile<ProjectileUnit>("CleaverProjectile").gameObject);
@@ -447,7 +459,7 @@ namespace UnityPlayer
 		// A tower on its own square shooting the projectile as the props say.
 		static Tower NewTower(string id, float range, float attacksPerSecond, string projectile, ProjectileProps props)
 		{
-			StructureUnit unit = Structure<StructureUnit>(id, 1, 1);
+			StructureUnit unit = Clickable(Structure<StructureUnit>(id, 1, 1));
 			unit.m_buildCost = new Resources(1, 5);
 			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
 			return AddTower(unit, range, attacksPerSecond, projectile, props);
@@ -478,6 +490,35 @@ namespace UnityPlayer
 			ProjectileProps props = Props(ProjectileType.parabolic, 6f, 3);
 			props.m_damageRadius = (FixedPoint)1f;
 			return NewTower("Watermelon", 3f, 1f, "WatermelonProjectile", props).gameObject;
+		}
+
+		// Splashes frosting that slows every creep it hits. Its ability, a frost blast, freezes the creeps nearby a while.
+		static GameObject Frosting()
+		{
+			ProjectileProps props = Props(ProjectileType.parabolic, 6f, 1, Slow("Frosted", 2f, 0.5f));
+			props.m_damageRadius = (FixedPoint)1f;
+			Tower tower = NewTower("Frosting", 2.5f, 1f, "FrostingProjectile", props);
+			tower.m_structureUnit.m_hotkey = "4";
+			AbilCommand blast = Abil(tower.m_structureUnit, TargetTypes.radialArea, 10f, 2.5f);
+			blast.m_projectile = Prefab<ProjectileUnit>("FrostingProjectile");
+			blast.m_projectileProps = Props(ProjectileType.homing, 10f, 1, NewBuff<EnemyBuff>("Frozen", 2f, true));
+			blast.m_numberOfMissiles = 4;
+			return tower.gameObject;
+		}
+
+		// Shoots carrots at creeps on the ground and in the air. Its ability sends a volley of carrot missiles that spread out
+		// round the tower, then home in on the creeps in range.
+		static GameObject Carrot()
+		{
+			Tower tower = NewTower("Carrot", 3f, 1f, "CarrotProjectile", Props(ProjectileType.homing, 10f, 2));
+			tower.m_structureUnit.m_hotkey = "5";
+			AbilCommand volley = Abil(tower.m_structureUnit, TargetTypes.radialArea, 10f, 4f);
+			volley.m_projectile = Prefab<ProjectileUnit>("CarrotProjectile");
+			volley.m_projectileProps = Props(ProjectileType.macrossHoming, 8f, 2);
+			volley.m_projectileProps.m_macrossFlightTimeBeforeRedirect = (FixedPoint)0.25f;
+			volley.m_numberOfMissiles = 6;
+			volley.m_delayBetweenMissiles = (FixedPoint)0.1f;
+			return tower.gameObject;
 		}
 
 		// Chops what stands beside it.
@@ -708,6 +749,7 @@ namespace UnityPlayer
 		static SpawnPoint QueenSpawnPoint()
 		{
 			SpawnPoint spawn = Wiring.Fill(Wiring.Create<SpawnPoint>("QueenSpawnPoint", null));
+			spawn.m_pathLengthLabel.m_visible = false;
 			foreach (PathingLine line in new[] { spawn.m_pathingLine, spawn.m_flyerPathingLine, spawn.m_grasshopperPathingLine })
 			{
 				line.m_grasshopperLinePrefab = PlayerLoop.BuildAsset(() => Line("GrasshopperLine"));
