@@ -144,6 +144,27 @@ public class SettingsAlmanacTests
 	}
 
 	[Fact]
+	public void EveryKeyOfTheEnglishStringsHasATextInEachLanguage()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Run("frames 90", "click m_settingsButton", "frames 2");
+			string[] lines = UnityEngine.Resources.Load<TextAsset>("GameStrings").text.Split('\n');
+			foreach (SupportedLanguages language in Enum.GetValues(typeof(SupportedLanguages)))
+			{
+				game.Run("set m_settingsPanel.m_languageDropdown " + (int)language, "frames 1");
+				Assert.Equal(language, GameStrings.Get().m_language);
+				foreach (string line in lines)
+				{
+					string key = line.Substring(0, line.IndexOf('='));
+					Assert.True(GameStrings.String(key) != "", language + " has no text for " + key);
+				}
+			}
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	[Fact]
 	public void TheAlmanacShowsOnlyUnlockedPagesAndRecordsTheViewedOnes()
 	{
 		using (GameRun game = new GameRun())

@@ -55,9 +55,13 @@ namespace UnityPlayer
 			Leaderboard(challenge.m_leaderboard);
 		}
 
+		// a leaderboard's strings: the name of a player without one, its loading and error labels and its Retry button's label
 		static void Leaderboard(UILeaderboard leaderboard)
 		{
 			leaderboard.m_leaderboardDefaultName = "UI/Leaderboard/DefaultName";
+			leaderboard.m_loadingLabel.m_textComponent.text = "UI/Leaderboard/Loading";
+			leaderboard.m_errorLabel.m_textComponent.text = "UI/Leaderboard/Error";
+			leaderboard.m_retryButton.m_buttonLabel.m_textComponent.text = "UI/Leaderboard/Retry";
 		}
 	}
 }

@@ -113,7 +113,7 @@ namespace UnityPlayer
 			return page;
 		}
 
-		// A creep's page; the creep is the game's unit prefab of that id when the start has one.
+		// A creep's page, which shows the creep's description; the creep is the game's unit prefab of that id when the start has one.
 		static CreepAlmanacData CreepPage(string id, int hp, EnemySpeedTiers speed)
 		{
 			CreepAlmanacData page = ScriptableObject.CreateInstance<CreepAlmanacData>();
@@ -127,13 +127,13 @@ namespace UnityPlayer
 					EnemyUnit unit = Wiring.Create<EnemyUnit>(id, null);
 					unit.m_id = id;
 					unit.m_displayName = "Almanac/" + id + "/Name";
-					unit.m_description = "Almanac/" + id + "/Description";
 					unit.m_maxHP = hp;
 					unit.m_speedTier = speed;
 					return Wiring.Fill(unit);
 				});
 			}
 			creep.m_almanacPage = page;
+			creep.m_description = "Almanac/" + id + "/Description";
 			page.m_creep = creep;
 			return page;
 		}
