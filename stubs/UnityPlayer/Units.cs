@@ -630,6 +630,8 @@ namespace UnityPlayer
 		{
 			Worm worm = Creep<Worm>("Worm", 0.25f, 4, EnemySpeedTiers.tier3Medium, PathingType.ground, "up", "move");
 			worm.m_facingHandledInAnimation = false;
+			// rated as strong as the spider, so that endless mode's one-worm swarm makes a wave of its own
+			worm.m_STRFactor = (FixedPoint)1.5f;
 			worm.m_moveBurrowedTime = (FixedPoint)1f;
 			worm.m_emergeTime = (FixedPoint)0.5f;
 			worm.m_burrowDownTime = (FixedPoint)0.5f;
