@@ -156,6 +156,7 @@ namespace GameServer
 				case "getTotalLeaderboard.php":
 					return Text(TotalLeaderboard(posted));
 				case "bugSubmit.php":
+				case "hardwareInfoSubmit.php":
 				case "postLevelSurveySubmit.php":
 					return Text("OK");
 				case "queryLatestBuildID.php":

@@ -335,6 +335,12 @@ public class GameSystem : MonoBehaviour
             StartCoroutine(CheckForNewBuilds());
         }
 
+        //upload the hardware info once
+        if (PlayerProgress.HasUploadedHardwareInfo() == false)
+        {
+            StartCoroutine(UploadHardwareInfo());
+        }
+
         //authenticate for mobile game center services
         if (GetPlatformType() == PlatformType.mobile && m_runMode != RunMode.eventDemo)
         {
