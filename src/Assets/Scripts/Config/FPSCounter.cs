@@ -1,6 +1,6 @@
 using UnityEngine;
 
-//counts rendered frames over real time, for the debug overlay
+//counts rendered frames over real time, for the debug overlay; a level's night's frame times go to the data collection
 public class FPSCounter
 {
 	const float c_updateInterval = 0.5f;
@@ -12,6 +12,12 @@ public class FPSCounter
 	public void FrameUpdate()
 	{
 		float now = Time.unscaledTime;
+
+		GameSystem gameSys = GameSystem.Get();
+		if (gameSys.m_levelLoaded && !gameSys.m_isDay)
+		{
+			DataCollection.UpdatePerfData(gameSys.m_currentDay, Time.unscaledDeltaTime);
+		}
 
 		if (m_intervalStartTime < 0f)
 		{
