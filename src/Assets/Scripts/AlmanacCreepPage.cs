@@ -25,7 +25,7 @@ public class AlmanacCreepPage : UIControl
 		m_creepNameLabel.SetTextFromGamestringPath(creep.m_displayName);
 		m_creepImage.SetImage(creepData.m_image ? creepData.m_image : creep.CreepIcon());
 		m_creepHPValueLabel.SetText(creep.m_maxHP.ToString("N0", GameStrings.m_cultureInfo));
-		m_creepSpeedValueLabel.SetText(((float)EnemyUnit.SpeedFromTier(creep.m_speedTier)).ToString("n1", GameStrings.m_cultureInfo));
+		m_creepSpeedValueLabel.SetText(creep.SpeedValue());
 		m_creepDescriptionLabel.SetTextFromGamestringPath(creep.m_description);
 	}
 }
