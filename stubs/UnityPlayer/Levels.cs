@@ -189,6 +189,8 @@ namespace UnityPlayer
 				b.m_buttonComponent.onClick.AddListener(() => b.BuildingButtonClick());
 			}
 
+			ui.m_resourcesPanel.m_cartonButton.m_buttonComponent.onClick.AddListener(ui.m_resourcesPanel.EggCartonClick);
+
 			ui.m_spawnPreviewPanel.m_waveStringLink = "UI/SpawnPreviewPanel/Wave";
 			ui.m_spawnPreviewPanel.m_spawnWavePrefab = PlayerLoop.BuildAsset(() => SpawnPreviewWave(Wiring.Create<SpawnPreviewWave>("SpawnPreviewWave", null)).gameObject);
 

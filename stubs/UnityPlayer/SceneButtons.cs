@@ -6,11 +6,12 @@ namespace UnityPlayer
 {
 	public static class SceneButtons
 	{
-		// the settings panel's button that opens the bug report panel
+		// the settings panel's button that opens the bug report panel, and the bug report panel's Close button
 		public static void Master(UISystem ui)
 		{
 			UIButton button = SceneButton("BugReportButton", ui.m_settingsPanel.transform);
 			button.m_buttonComponent.onClick.AddListener(() => ui.m_bugReportPanel.SetVisible(true));
+			SceneButton("BugReportCloseButton", ui.m_bugReportPanel.transform).m_buttonComponent.onClick.AddListener(ui.m_bugReportPanel.CloseButtonClicked);
 		}
 
 		// the update panel's Download button; the update and download panels and the error start hidden, as in the scene
