@@ -170,6 +170,28 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void HoveringABuildingButtonShowsItsTooltipAndABuildingDraggedOntoTheMapIsPlacedThere()
+	{
+		using (GameRun game = StartLevel())
+		{
+			game.Run(PlaceCake(3, 2));
+			BuildingButton tower = UISystem.Get().m_buildingPanel.m_buildingButtons[1];
+			game.Run("hover BuildingButton2");
+			UITooltip tooltip = (UITooltip)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(UITooltip)));
+			Assert.NotEmpty(tooltip.m_textComponent.text);
+			Assert.Equal(tower.m_tooltipText, tooltip.m_textComponent.text);
+
+			// the pointer leaves the button for the map, the tooltip hides; the tower stands where the drag ends, paid
+			game.Run("drag BuildingButton2 1.5 4.5", "frames 1");
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(UITooltip)));
+			Assert.Contains(UnitSystem.Get().m_activeStructureUnits, u => u.m_id == "Strawberry" && new GridCoords(1, 4).Equals(u.m_gridPosition));
+			Assert.Equal(15, Player.Get().m_resources.gold);
+			Assert.Equal(PlacementMode.none, Player.Get().m_placementMode);
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	[Fact]
 	public void NightEndsOnlyWhenSpawningIsDoneAndNoCreepIsLeftThenTheDayPays()
 	{
 		using (GameRun game = StartLevel())

@@ -11,6 +11,7 @@ namespace UnityPlayer
 		public static void Register()
 		{
 			s_tooltip = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<UITooltip>("Tooltip", null)).gameObject);
+			s_tooltip.SetActive(false); // shown by a control the pointer enters
 			s_radialMenu = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<RadialMenu>("RadialMenu", null)).gameObject);
 			Units.Register();
 		}
