@@ -236,7 +236,7 @@ public class DevToolsTests
 	}
 
 	[Fact]
-	public void ABalanceTestSavedInTheLevelAndPickedFromTheListRunsAtTheTestSpeedAndWritesItsResults()
+	public void ABalanceTestSavedInTheLevelAndPickedFromTheListRunsAtTheTestSpeedAndWritesItsResultsThenAllTestsRun()
 	{
 		using (DevRun run = new DevRun())
 		{
@@ -276,6 +276,16 @@ public class DevToolsTests
 			Assert.Equal("Test Name,Ant1,Ant2", results[1]);
 			Assert.StartsWith("towers,", results[2]);
 			Assert.True(int.Parse(results[2].Split(',')[1]) > 0);
+
+			// the results are written beside the tests' folder, not listed as a test: all the tests run through
+			Assert.Equal(new[] { "towers" }, panel.GetTestList().ToArray());
+			run.Run("click BalanceRunTestsButton", "frames 90");
+			for (int i = 0; i < 400 && GameSystem.Get().m_runningBalanceTest; i++)
+			{
+				run.Run("frames 10");
+			}
+			Assert.False(GameSystem.Get().m_runningBalanceTest);
+			Assert.Null(PlayerLoop.LastException);
 		}
 	}
 

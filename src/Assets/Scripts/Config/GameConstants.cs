@@ -37,7 +37,7 @@ public static class GameConstants
 
 	// balance tests
 	public const string C_BALANCE_TEST_DIR = "BalanceTests/";
-	public const string C_BALANCE_TEST_OUTPUT_FILE = "BalanceTests/Results";
+	public const string C_BALANCE_TEST_OUTPUT_FILE = "BalanceTestResults"; // beside the tests' folder: a file in it would be listed as a test
 	public const string C_BALANCE_TEST_OUTPUT_EXT = ".csv";
 
 	// screenshots
