@@ -291,7 +291,7 @@ public class TutorialTests
 	// The radial menu's command of the structure on the square (x, y): a worker sent to harvest or chop it.
 	static readonly Func<int, int, string[]> s_interact = (x, y) => new[] { "mouse " + (x + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + (y + 0.5f).ToString(System.Globalization.CultureInfo.InvariantCulture), "frames 1", "click m_commandButtonCenter", "frames 2" };
 
-	// Level01 and Level05Demo: the wheat hint until a worker harvests; Level08: the chopping hint until clicked or a worker chops;
+	// Level01 and Level05Demo: the wheat hint until a worker harvests; Level08: the chopping hint until clicked or a worker has chopped;
 	// Level06: the rocks on the path flash while a placement is shown; a won level's script shows nothing.
 	[Fact]
 	public void TheLevelsHintsShowUntilTheirActionIsDoneAndNotOnceTheLevelIsWon()
@@ -341,6 +341,15 @@ public class TutorialTests
 			game.Run("frames 2");
 			Assert.Null(Shown());
 
+			// played anew, not won: the player has chopped, no hint
+			game.Run(s_returnToMap);
+			PlayerProgress.SetResumeActiveForLevel("Level08", false);
+			PlayLevel(game, "Level08");
+			game.Run("key PlaceCake", "frames 1");
+			game.Run(At(9f, 3f));
+			game.Run("frames 30");
+			Assert.Null(Shown());
+
 			// Level06: while the cake is being placed, the rock on the creeps' path flashes, the other not; placed, neither
 			game.Run(s_returnToMap);
 			PlayLevel(game, "Level06");
@@ -353,11 +362,11 @@ public class TutorialTests
 			Assert.NotNull(UnitSystem.Get().m_cakeUnit);
 			Assert.False(UnitFlashing(onPath));
 
-			// won: Level08's hint no more
+			// won: Level01's hint no more
 			game.Run(s_returnToMap);
-			PlayerProgress.SaveLevelProgress("Level08", GameConstants.C_MAX_VIC_LEVEL, 4, 4, 0);
-			PlayerProgress.SetResumeActiveForLevel("Level08", false);
-			PlayLevel(game, "Level08");
+			PlayerProgress.SaveLevelProgress("Level01", GameConstants.C_MAX_VIC_LEVEL, 4, 4, 0);
+			PlayerProgress.SetResumeActiveForLevel("Level01", false);
+			PlayLevel(game, "Level01");
 			game.Run("key PlaceCake", "frames 1");
 			game.Run(At(9f, 3f));
 			game.Run("frames 30");

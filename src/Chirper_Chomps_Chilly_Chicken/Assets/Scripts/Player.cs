@@ -725,6 +725,7 @@ public class Player : MonoBehaviour
         breakable.TransitionToState( BreakableStates.workerAssigned );
         sUnit.TransitionToState( StructureStates.workerAssigned );
         ModifyWorkers( -1 );
+        PlayerProgress.SetHasChopped();
 
         if( GameSystem.GetPlatformType() == PlatformType.mobile )
         {
