@@ -52,6 +52,8 @@ public class BuildingButton : UIButton
 
 	public void FrameUpdate()
 	{
+		UpdateEnabledState(); // what the player can pay also changes with the debug setting Unlimited Resources
+
 		if (!m_flashing || !m_imageComponent)
 		{
 			return;
