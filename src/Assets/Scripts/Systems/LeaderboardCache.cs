@@ -139,6 +139,7 @@ public static class LeaderboardCache
 				leaderboard.queryError = true;
 			}
 			leaderboard.waitingOnQuery = false;
+			UpdateTotalBoard(levelName);
 			return;
 		}
 
@@ -149,6 +150,16 @@ public static class LeaderboardCache
 		leaderboard.queryError = false;
 
 		Save();
+		UpdateTotalBoard(levelName);
+	}
+
+	//the world map's total board has no frame update of its own: it is shown the total's answer when it comes (a Retry made on any board)
+	static void UpdateTotalBoard(string levelName)
+	{
+		if (levelName == C_TOTAL_LEADERBOARD_NAME && WorldMapPanel.Get())
+		{
+			WorldMapPanel.Get().m_totalHighScoreLeaderboard.UpdateLeaderboard();
+		}
 	}
 
 	static bool ParseResponse(string data, List<string> names, List<int> scores, out int localPlayerRank)
