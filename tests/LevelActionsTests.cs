@@ -230,7 +230,7 @@ public class LevelActionsTests
 		}
 	}
 	[Fact]
-	public void AbilityIsTargetedAndCastAtNightThenCoolsDownItsProjectileHurtsAndItsBuffWearsOff()
+	public void AbilityIsTargetedAndCastAtNightThenCoolsDownItsProjectileHurtsItsBuffWearsOffAndItsWorkerRests()
 	{
 		using (GameRun game = StartLevel())
 		{
@@ -289,6 +289,25 @@ public class LevelActionsTests
 			game.Run("key Cancel");
 			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
 			Assert.Equal(1, abil.m_useCount);
+
+			// each cast takes one of the 3 workers, which rests 2 seconds once the tower has fired: with Free Abils (no cooldown)
+			// three casts leave none, and the tower is held back until the first is back
+			Assert.Equal(3, Player.Get().m_resources.workers);
+			game.Run("key DebugMenu", "set DebugFreeAbilsCheckbox true", "key DebugMenu");
+			for (int i = 0; i < 3; i++)
+			{
+				game.Run(ClickSquare(2, 6));
+				game.Run(ClickPoint(10.5f, 7.5f));
+				Assert.Equal(2 - i, Player.Get().m_resources.workers);
+				RunUntil(game, () => abil.m_useCount == 2 + i, 60);
+				fireLoop = i == 0 ? gameSystem.m_gameLoop : fireLoop;
+			}
+			game.Run(ClickSquare(2, 6));
+			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
+			RunUntil(game, () => Player.Get().m_resources.workers == 1, 200);
+			Assert.InRange(gameSystem.m_gameLoop, fireLoop + 32, fireLoop + 33);
+			game.Run(ClickSquare(2, 6));
+			Assert.Equal(TargetTypes.point, Player.Get().m_abilTargetingMode);
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}

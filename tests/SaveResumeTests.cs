@@ -177,9 +177,23 @@ public class SaveResumeTests
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
-	[Fact]
-	public void ASavedNightIsPlayedBackFromTheSaveListReCastingItsAbilities()
+	// The first creep's x at the game loop given (one loop runs in a frame at most).
+	static float CreepXAtLoop(GameRun game, int loop)
 	{
+		while (GameSystem.Get().m_gameLoop < loop)
+		{
+			game.Run("frames 1");
+		}
+		return (float)UnitSystem.Get().m_activeEnemyUnits[0].GetPosition().x;
+	}
+
+	[Fact]
+	public void ASavedNightIsPlayedBackFromTheSaveListReCastingItsAbilitiesAlsoAsARunsFirstAct()
+	{
+		string saveName;
+		byte[] saved;
+		AbilityCastDataProto cast;
+		float creepX;
 		using (GameRun game = StartLevel(Levels.C_ACTIONS_LEVEL))
 		{
 			GameSystem gameSystem = GameSystem.Get();
@@ -190,12 +204,14 @@ public class SaveResumeTests
 			FVector2 antAt = UnitSystem.Get().m_activeEnemyUnits[0].GetPosition();
 			game.Run(ClickPoint(2.5f, 6.5f));
 			game.Run(ClickPoint((float)antAt.x + 0.5f, (float)antAt.y));
-			AbilityCastDataProto cast = gameSystem.m_saveGame.m_gameStates[1].m_abilitiesCast[0];
+			cast = gameSystem.m_saveGame.m_gameStates[1].m_abilitiesCast[0];
+			creepX = CreepXAtLoop(game, cast.m_castStartGameLoop + 20); // hit and slowed by then
 			RunNight(game);
 
 			// each day/night transition wrote the debug save: its night keeps the cast
 			string saveDir = game.m_dataDir + "/" + GameConstants.C_SAVE_DIR;
-			string saveName = Path.GetFileName(Directory.GetFiles(saveDir)[0]);
+			saveName = Path.GetFileName(Directory.GetFiles(saveDir)[0]);
+			saved = File.ReadAllBytes(Path.Combine(saveDir, saveName));
 			SaveGameProto save = ProtoIO.LoadObjectFromFile<SaveGameProto>(saveDir, saveName);
 			Assert.Equal(cast.m_castStartGameLoop, save.m_gameStates[1].m_abilitiesCast[0].m_castStartGameLoop);
 
@@ -215,6 +231,19 @@ public class SaveResumeTests
 			}
 			Assert.Equal(cast.m_castStartGameLoop, gameSystem.m_gameLoop);
 			Assert.Equal(cast.m_targetPointX, (float)abil.m_targetPoint.x);
+			RunNight(game);
+			Assert.Equal(1, abil.m_useCount);
+			Assert.Null(PlayerLoop.LastException);
+		}
+
+		// played back as the first act of a run: cast, not recorded again, and the night goes as it went
+		using (GameRun game = new GameRun())
+		{
+			Directory.CreateDirectory(game.m_dataDir + "/" + GameConstants.C_SAVE_DIR);
+			File.WriteAllBytes(game.m_dataDir + "/" + GameConstants.C_SAVE_DIR + saveName, saved);
+			game.Run("frames 90", "click m_playButton", "frames 120", "key DebugMenu", "click " + saveName, "set m_saveSelectList.m_playbackAbilsCheckbox true", "click SavePlaybackAllButton", "frames 20");
+			Assert.Equal(creepX, CreepXAtLoop(game, cast.m_castStartGameLoop + 20));
+			AbilCommand abil = UnitSystem.Get().StructureUnitWithTag(cast.m_casterUnitTag).m_abil;
 			RunNight(game);
 			Assert.Equal(1, abil.m_useCount);
 			Assert.Null(PlayerLoop.LastException);

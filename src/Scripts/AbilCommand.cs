@@ -199,7 +199,7 @@ public class AbilCommand : Command
 			return false;
 		}
 
-		if (Player.Get().NextFreeWorkerIndex() == Player.C_INVALID_WORKER_INDEX)
+		if (!Player.Get().HasWorkers(1) || Player.Get().NextFreeWorkerIndex() == Player.C_INVALID_WORKER_INDEX)
 		{
 			m_caster.FlashNoWorkerIcon();
 			AudioEngine.Play(Player.Get().m_errorSoundTowerActivation);
@@ -241,10 +241,11 @@ public class AbilCommand : Command
 				break;
 		}
 
-		StartCast();
+		StartCast(true);
 	}
 
-	private void StartCast()
+	// a played-back cast is cast and thought as the player's is, but not recorded again
+	private void StartCast(bool playback = false)
 	{
 		GameSystem gameSystem = GameSystem.Get();
 
@@ -254,19 +255,27 @@ public class AbilCommand : Command
 		m_castEndLoop = gameSystem.m_gameLoop + Mathf.Max(1, m_activationDuration.ToGameLoops());
 		m_caster.SetCastingAbility(true);
 
-		// a worker comes to activate the tower
+		// a worker of the player's comes to activate the tower; it rests once the activation ends
 		Player player = Player.Get();
 		int workerIndex = player.NextFreeWorkerIndex();
 		if (workerIndex != Player.C_INVALID_WORKER_INDEX)
 		{
 			m_worker = player.SpawnWorkerOnStructure(m_caster, WorkerJob.ability, workerIndex);
+			player.ModifyWorkers(-1);
 			if (m_worker)
 			{
 				AudioEngine.Play(m_worker.m_abilitySound);
 			}
 		}
 
-		gameSystem.AbilityCastStart(this);
+		if (playback)
+		{
+			gameSystem.m_abilitiesBeingCast.Add(this);
+		}
+		else
+		{
+			gameSystem.AbilityCastStart(this);
+		}
 		m_caster.UpdateStructureUIAbilityReadyState();
 	}
 
@@ -319,6 +328,7 @@ public class AbilCommand : Command
 		if (m_worker && m_worker.m_isAlive)
 		{
 			m_worker.Remove(false);
+			UISystem.Get().m_resourcesPanel.EggbirdBeginRest();
 		}
 		m_worker = null;
 
@@ -508,9 +518,10 @@ public class AbilCommand : Command
 	 * Cooldown
 	 */
 
+	// the debug setting Free Abils lifts the cooldown
 	public bool IsOnCooldown()
 	{
-		return GameSystem.Get().m_gameLoop < m_cooldownEndLoop;
+		return !GameSystem.Get().m_debugSettings.m_freeAbils && GameSystem.Get().m_gameLoop < m_cooldownEndLoop;
 	}
 
 	// seconds

@@ -14,7 +14,8 @@ namespace UnityPlayer
 			return NewLevel(C_ACTIONS_LEVEL, BuildActionsLevel);
 		}
 
-		// The HUD's speed toggle (shown at night) calls its Click, as its listener set in the scene does; the time rewinder shown, with its tooltips.
+		// The HUD's speed toggle (shown at night) calls its Click, as its listener set in the scene does; the time rewinder shown, with its tooltips;
+		// the resources panel's egg birds.
 		static void WireActionsHud(UISystem ui)
 		{
 			SpeedToggleButton speed = ui.m_speedToggleButton;
@@ -25,6 +26,16 @@ namespace UnityPlayer
 			ui.m_timeRewinderButton.m_visible = true;
 			ui.m_timeRewinderDayTooltip = "UI/TimeRewinderButton/Day";
 			ui.m_timeRewinderNightTooltip = "UI/TimeRewinderButton/Night";
+			// the resources panel is part of the HUD, shown: its carton holds six egg birds; an egg bird that activated an ability rests 2 seconds
+			ResourcesPanel resources = ui.m_resourcesPanel;
+			resources.m_visible = true;
+			resources.m_eggbirdRestTime = (FixedPoint)2f;
+			resources.m_cartonEggbirdPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<UIImage>("CartonEggbird", null)).gameObject);
+			resources.m_floatingEggbirdPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<UIImage>("FloatingEggbird", null)).gameObject);
+			for (int i = 0; i < 6; i++)
+			{
+				resources.m_eggAttachPoints.Add(Wiring.Create<Transform>("EggAttachPoint" + i, resources.m_eggCartonBackRow));
+			}
 		}
 
 		// Level02's 12x8 field with ants from the west; wheat at (6, 6) and (7, 6), breakable rocks at (6, 1) and (7, 1).
