@@ -241,7 +241,7 @@ public class SaveResumeTests
 		{
 			Directory.CreateDirectory(game.m_dataDir + "/" + GameConstants.C_SAVE_DIR);
 			File.WriteAllBytes(game.m_dataDir + "/" + GameConstants.C_SAVE_DIR + saveName, saved);
-			game.Run("frames 90", "click m_playButton", "frames 120", "key DebugMenu", "click " + saveName, "set m_saveSelectList.m_playbackAbilsCheckbox true", "click SavePlaybackAllButton", "frames 20");
+			game.Run("frames 90", "key DebugMenu", "click " + saveName, "set m_saveSelectList.m_playbackAbilsCheckbox true", "click SavePlaybackAllButton", "frames 20");
 			Assert.Equal(creepX, CreepXAtLoop(game, cast.m_castStartGameLoop + 20));
 			AbilCommand abil = UnitSystem.Get().StructureUnitWithTag(cast.m_casterUnitTag).m_abil;
 			RunNight(game);
