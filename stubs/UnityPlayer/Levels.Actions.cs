@@ -36,6 +36,11 @@ namespace UnityPlayer
 			{
 				resources.m_eggAttachPoints.Add(Wiring.Create<Transform>("EggAttachPoint" + i, resources.m_eggCartonBackRow));
 			}
+			// the carton's art by whether it is open and how many egg birds the level has
+			resources.m_cartonOpenSprite = Units.Blank("CartonOpen");
+			resources.m_cartonOpen4EggSprite = Units.Blank("CartonOpen4Eggs");
+			resources.m_cartonOpen1EggSprite = Units.Blank("CartonOpen1Egg");
+			resources.m_cartonClosedSprite = Units.Blank("CartonClosed");
 		}
 
 		// Level02's 12x8 field with ants from the west; wheat at (6, 6) and (7, 6), breakable rocks at (6, 1) and (7, 1).
