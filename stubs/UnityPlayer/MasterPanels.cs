@@ -61,9 +61,9 @@ namespace UnityPlayer
 			};
 			s_creepPages = new List<CreepAlmanacData>
 			{
-				CreepPage("Ant", 10, EnemySpeedTiers.tier3Medium),
-				CreepPage("Worm", 30, EnemySpeedTiers.tier1Slowest),
-				CreepPage("Spider", 20, EnemySpeedTiers.tier4Fast),
+				CreepPage("Ant"),
+				CreepPage("Worm"),
+				CreepPage("Spider"),
 			};
 			panel.m_towerPageOrder = new List<TowerAlmanacData>(s_towerPages);
 			panel.m_creepPageOrder = new List<CreepAlmanacData>(s_creepPages);
@@ -94,25 +94,12 @@ namespace UnityPlayer
 			return page;
 		}
 
-		// A creep's page, which shows the creep's description; the creep is the game's unit prefab of that id when the start has one.
-		static CreepAlmanacData CreepPage(string id, int hp, EnemySpeedTiers speed)
+		// A creep's page, of the game's unit prefab of that id, which shows the creep's description.
+		static CreepAlmanacData CreepPage(string id)
 		{
 			CreepAlmanacData page = ScriptableObject.CreateInstance<CreepAlmanacData>();
 			page.name = id;
-			GameObject prefab = UnityEngine.Resources.Load("Prefabs/Units/" + id) as GameObject;
-			EnemyUnit creep = prefab != null ? prefab.GetComponent<EnemyUnit>() : null;
-			if (creep == null)
-			{
-				creep = PlayerLoop.BuildAsset(() =>
-				{
-					EnemyUnit unit = Wiring.Create<EnemyUnit>(id, null);
-					unit.m_id = id;
-					unit.m_displayName = "Almanac/" + id + "/Name";
-					unit.m_maxHP = hp;
-					unit.m_speedTier = speed;
-					return Wiring.Fill(unit);
-				});
-			}
+			EnemyUnit creep = Units.Prefab<EnemyUnit>(id);
 			creep.m_almanacPage = page;
 			creep.m_description = "Almanac/" + id + "/Description";
 			page.m_creep = creep;
