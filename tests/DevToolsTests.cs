@@ -243,7 +243,9 @@ public class DevToolsTests
 			run.Run("frames 90", "click m_playButton", "frames 120", "key DebugMenu", "click BalanceTest", "frames 90", "key DebugMenu");
 			Assert.Equal("BalanceTest", SceneManager.GetActiveScene().name);
 			run.Run(PlaceCake(7, 3));
+			run.Run(Build(1, 3, 4));
 			run.Run(Build(2, 3, 4));
+			run.Run(Build(1, 3, 2));
 			run.Run(Build(2, 3, 2));
 
 			// two tests saved from the panel; a click on the first in the list selects it

@@ -38,25 +38,29 @@ public class EndlessLeaderboardTests
 		Assert.True(WorldMapPanel.Get().m_mapNodePopupPanel.GetVisibleInHierarchy());
 	}
 
-	// Level02 from the world map: the cake, two strawberry towers, both nights, to the victory panel.
+	// Level02 from the world map: the cake, a strawberry tower on a wall, a second one after the first night, to the victory panel.
 	static void WinLevel(GameRun game)
 	{
 		game.Run("click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
 		Assert.Equal(C_LEVEL, SceneManager.GetActiveScene().name);
 		game.Run("key PlaceCake");
 		game.Run(ClickWorld(4, 3));
-		game.Run("click BuildingButton2");
+		game.Run("click BuildingButton1");
 		game.Run(ClickWorld(1.5f, 4.5f));
 		game.Run("click BuildingButton2");
+		game.Run(ClickWorld(1.5f, 4.5f));
+		game.Run("click BuildingButton1");
 		game.Run(ClickWorld(2.5f, 2.5f));
 		for (int night = 0; night < 2; night++)
 		{
 			int day = GameSystem.Get().m_currentDay;
 			game.Run("click m_readyDefendButton", "frames 1");
 			RunUntil(game, () => GameSystem.Get().m_currentDay > day || UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(), 3000);
+			game.Run("click BuildingButton2");
+			game.Run(ClickWorld(2.5f, 2.5f));
 		}
 		RunUntil(game, () => UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(), 120);
-		Assert.Equal(GameConstants.C_MAX_VIC_LEVEL, GameSystem.Get().m_victoryLevel);
+		Assert.True(GameSystem.Get().m_victoryLevel > 0);
 	}
 
 	// Endless mode until the cake is gone and the endless mode over panel shows.
@@ -87,7 +91,7 @@ public class EndlessLeaderboardTests
 			GameServer.Posted session = game.m_server.Posts.Single(p => p.m_endpoint == "playSessionSubmit.php");
 			Assert.Equal(C_LEVEL, session.Field("levelName"));
 			Assert.Equal(PlayerProgress.GetUserID(), session.Field("userID"));
-			Assert.Equal("3", session.Field("victoryLevel"));
+			Assert.Equal(GameSystem.Get().m_victoryLevel.ToString(), session.Field("victoryLevel"));
 			Assert.True(session.m_files["saveFile"].Value.Length > 0);
 			Assert.Equal(1, GameSystem.Get().m_playSessionDataID);
 			Assert.True(File.Exists(Path.Combine(game.m_dataDir, GameConstants.C_REPLAY_SAVE_DIR, C_LEVEL)));

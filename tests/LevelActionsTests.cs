@@ -71,16 +71,18 @@ public class LevelActionsTests
 		RunUntil(game, () => GameSystem.Get().m_currentDay > day && Level.Get().m_cakeRetrievalComplete, 3000);
 	}
 
+	// The structure on the square (x, y), the topmost (a tower on its wall).
 	static StructureUnit StructureAt(int x, int y)
 	{
+		StructureUnit found = null;
 		foreach (StructureUnit unit in UnitSystem.Get().m_activeStructureUnits)
 		{
 			if (unit.m_isAlive && unit.m_gridPosition == new GridCoords(x, y))
 			{
-				return unit;
+				found = unit;
 			}
 		}
-		return null;
+		return found;
 	}
 
 	static Command CenterCommand()
@@ -169,6 +171,34 @@ public class LevelActionsTests
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
+	// A tower stands on a tower mount: neither a bare square nor a rock takes it until the rock is chopped; the next day it does.
+	[Fact]
+	public void AChoppedRockTakesATowerThatABareSquareRefuses()
+	{
+		using (GameRun game = StartLevel())
+		{
+			Player player = Player.Get();
+			game.Run(PlaceCake(9, 3));
+			StructureUnit rock = StructureAt(6, 1);
+			game.Run(Build(2, 5, 1));
+			game.Run(Build(2, 6, 1));
+			game.Run("key Cancel");
+			Assert.Null(StructureAt(5, 1));
+			Assert.Same(rock, StructureAt(6, 1));
+			Assert.Equal(20, player.m_resources.gold);
+
+			game.Run(Hover(6, 1));
+			game.Run("click m_commandButtonCenter", "frames 1");
+			NextNightAndDay(game);
+			game.Run(Build(2, 6, 1));
+			StructureUnit tower = StructureAt(6, 1);
+			Assert.Equal("Strawberry", tower.m_id);
+			Assert.Same(rock, tower.m_structureThisUnitIsAttachedTo);
+			Assert.Same(tower, rock.m_unitMountedOnThisStructure);
+			Assert.Equal(20 + 10 - 5, player.m_resources.gold);
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
 	[Fact]
 	public void TowerUpgradeIsBoughtFromTheRadialMenuAndCancelRefundsItOrTheTowerItself()
 	{
@@ -176,23 +206,26 @@ public class LevelActionsTests
 		{
 			Player player = Player.Get();
 			game.Run(PlaceCake(9, 3));
+			game.Run(Build(1, 4, 5));
 			game.Run(Build(3, 4, 5));
 			StructureUnit tower = StructureAt(4, 5);
 			Assert.Equal("UpgradeTower", tower.m_id);
-			Assert.Equal(16, player.m_resources.gold);
+			Assert.Equal(15, player.m_resources.gold);
 
-			// while it is being built, the radial menu calls its worker back: the tower goes, its cost comes back
+			// while it is being built, the radial menu (of the wall pointed at) calls its worker back: the tower goes, its cost
+			// comes back, its wall is free for the next tower
 			game.Run(Hover(4, 5));
 			Assert.Same(RadialMenu.Get().m_commandCancel, CenterCommand());
-			game.Run("click m_commandButtonCenter", "frames 1");
+			game.Run("click m_commandButtonCenter", "frames 4");
 			Assert.False(tower.m_isAlive);
-			Assert.Equal(20, player.m_resources.gold);
-			Assert.Equal(3, player.m_resources.workers);
+			Assert.Equal(19, player.m_resources.gold);
+			Assert.Equal(2, player.m_resources.workers);
 
 			game.Run(Build(3, 4, 5));
 			tower = StructureAt(4, 5);
+			Assert.Equal("UpgradeTower", tower.m_id);
 			NextNightAndDay(game);
-			Assert.Equal(16 + 10, player.m_resources.gold);
+			Assert.Equal(15 + 10, player.m_resources.gold);
 			SyncColliderCircle scan = (SyncColliderCircle)tower.m_towerComponent.m_scanCollider;
 			FixedPoint range = scan.m_radius;
 
@@ -203,7 +236,7 @@ public class LevelActionsTests
 			Assert.Equal("UpgradeTowerRange", upgrade.m_upgrade.m_id);
 			game.Run("click m_commandButtonCenter", "frames 1");
 			Assert.Equal(StructureStates.upgrading, tower.m_state);
-			Assert.Equal(23, player.m_resources.gold);
+			Assert.Equal(22, player.m_resources.gold);
 			Assert.Equal(2, player.m_resources.workers);
 			Assert.Equal(WorkerJob.upgrade, tower.m_workerAssigned.m_job);
 			Assert.NotNull(tower.GetStructureBuff("UpgradeTowerRange"));
@@ -219,7 +252,7 @@ public class LevelActionsTests
 			Assert.Same(RadialMenu.Get().m_commandCancel, CenterCommand());
 			game.Run("click m_commandButtonCenter", "frames 1");
 			Assert.Equal(StructureStates.active, tower.m_state);
-			Assert.Equal(26, player.m_resources.gold);
+			Assert.Equal(25, player.m_resources.gold);
 			Assert.Equal(3, player.m_resources.workers);
 			Assert.Null(tower.GetStructureBuff("UpgradeTowerRange"));
 			Assert.Equal(range, scan.m_radius);
@@ -248,6 +281,7 @@ public class LevelActionsTests
 			GameSystem gameSystem = GameSystem.Get();
 			game.Run(PlaceCake(9, 3));
 			// out of its own tower's reach of the creeps' row (y 3), in its ability's
+			game.Run(Build(1, 2, 6));
 			game.Run(Build(4, 2, 6));
 			StructureUnit tower = StructureAt(2, 6);
 			AbilCommand abil = tower.m_abil;
@@ -330,6 +364,7 @@ public class LevelActionsTests
 			GameSystem gameSystem = GameSystem.Get();
 			UISystem ui = UISystem.Get();
 			game.Run(PlaceCake(9, 3));
+			game.Run(Build(1, 4, 5));
 			game.Run(Build(2, 4, 5));
 			Assert.False(ui.m_timeRewinderButton.IsEnabled());
 			Assert.False(ui.m_speedToggleButton.GetVisibleInHierarchy());
@@ -371,13 +406,17 @@ public class LevelActionsTests
 			RunUntil(game, () => gameSystem.m_currentDay == 2 && Level.Get().m_cakeRetrievalComplete, 3000);
 			Assert.Equal(1f, Time.timeScale);
 			Assert.True(ui.m_timeRewinderButton.IsEnabled());
-			game.Run(Build(2, 4, 1));
+			game.Run(Build(1, 4, 1));
 			Assert.NotNull(StructureAt(4, 1));
 			game.Run("click m_timeRewinderButton", "frames 30");
 			Assert.Equal(1, gameSystem.m_currentDay);
 			Assert.True(gameSystem.m_isDay);
-			Assert.Equal(15, Player.Get().m_resources.gold);
-			Assert.NotNull(StructureAt(4, 5));
+			Assert.Equal(14, Player.Get().m_resources.gold);
+			// the tower back on its wall
+			StructureUnit tower = StructureAt(4, 5);
+			Assert.Equal("Strawberry", tower.m_id);
+			Assert.Equal("Wall", tower.m_structureThisUnitIsAttachedTo.m_id);
+			Assert.Same(tower, tower.m_structureThisUnitIsAttachedTo.m_unitMountedOnThisStructure);
 			Assert.Null(StructureAt(4, 1));
 			Assert.Null(PlayerLoop.LastException);
 		}

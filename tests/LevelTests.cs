@@ -46,6 +46,15 @@ public class LevelTests
 		return new[] { "key PlaceCake", "mouse " + at, "clickworld " + at, "frames 1" };
 	}
 
+	// A tower on the grid square (x, y), on the wall built there first.
+	static void WallAndTower(GameRun game, int x, int y)
+	{
+		game.Run("click BuildingButton1");
+		game.Run(ClickSquare(x, y));
+		game.Run("click BuildingButton2");
+		game.Run(ClickSquare(x, y));
+	}
+
 	static void NextNightAndDay(GameRun game)
 	{
 		int day = GameSystem.Get().m_currentDay;
@@ -60,21 +69,23 @@ public class LevelTests
 		using (GameRun game = StartLevel())
 		{
 			game.Run(PlaceCake(3, 2));
-			game.Run("click BuildingButton2");
-			game.Run(ClickSquare(1, 4));
-			game.Run("click BuildingButton2");
+			WallAndTower(game, 1, 4);
+			game.Run("click BuildingButton1");
 			game.Run(ClickSquare(2, 2));
-			Assert.Equal(3, UnitSystem.Get().m_activeStructureUnits.Count - 1); // cake and two towers, beside the map's wall
+			Assert.Equal(4, UnitSystem.Get().m_activeStructureUnits.Count - 1); // cake, two walls and a tower, beside the map's wall
 			NextNightAndDay(game);
 			Assert.Equal(2, GameSystem.Get().m_currentDay);
+			game.Run("click BuildingButton2");
+			game.Run(ClickSquare(2, 2));
 			NextNightAndDay(game);
 
-			// victory after the last day: the panel, and the level's progress in the progress file
+			// victory after the last day, no slice lost (the first night's ants touched the cake): the panel, and the level's
+			// progress in the progress file
 			RunUntil(game, () => UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(), 60);
 			VictoryDefeatPanel panel = UISystem.Get().m_victoryDefeatPanel;
 			Assert.True(panel.m_worldMapButton.GetVisibleInHierarchy());
 			Assert.False(panel.m_restartLevelButton.GetVisibleInHierarchy());
-			Assert.Equal(GameConstants.C_MAX_VIC_LEVEL, PlayerProgress.GetVictoryLevelForLevel(C_LEVEL));
+			Assert.Equal(2, PlayerProgress.GetVictoryLevelForLevel(C_LEVEL));
 			Assert.True(File.Exists(Path.Combine(game.m_dataDir, GameConstants.C_PROGRESS_FILE)));
 			Assert.Null(PlayerLoop.LastException);
 
@@ -166,23 +177,27 @@ public class LevelTests
 			Assert.Equal(3, player.m_resources.workers);
 			game.Run(PlaceCake(8, 2));
 
+			// a tower stands on a wall: refused on bare ground, then paid with its wall
 			game.Run("click BuildingButton2");
 			game.Run(ClickSquare(4, 5));
-			Assert.Equal(15, player.m_resources.gold);
-			Assert.Equal(2, player.m_resources.workers);
+			Assert.Equal(20, player.m_resources.gold);
+			game.Run("key Cancel");
+			WallAndTower(game, 4, 5);
+			Assert.Equal(14, player.m_resources.gold);
+			Assert.Equal(1, player.m_resources.workers);
 
-			// the square is taken: nothing built, nothing paid
+			// the wall carries its tower, the square is taken: nothing built, nothing paid
 			game.Run("click BuildingButton2");
 			game.Run(ClickSquare(4, 5));
-			Assert.Equal(15, player.m_resources.gold);
+			game.Run("click BuildingButton1");
+			game.Run(ClickSquare(4, 5));
+			Assert.Equal(14, player.m_resources.gold);
 			game.Run("key Cancel");
 			Assert.Equal(PlacementMode.none, player.m_placementMode);
 
-			game.Run("click BuildingButton2");
-			game.Run(ClickSquare(6, 5));
 			game.Run("click BuildingButton1");
 			game.Run(ClickSquare(6, 6));
-			Assert.Equal(9, player.m_resources.gold);
+			Assert.Equal(13, player.m_resources.gold);
 			Assert.Equal(0, player.m_resources.workers);
 
 			// no worker left: the buttons are disabled and a click starts no placement
@@ -190,7 +205,7 @@ public class LevelTests
 			Assert.False(tower.IsEnabled());
 			game.Run("click BuildingButton2");
 			Assert.Equal(PlacementMode.none, player.m_placementMode);
-			Assert.Equal(5, UnitSystem.Get().m_activeStructureUnits.Count); // the map's wall, cake, two towers, a wall
+			Assert.Equal(5, UnitSystem.Get().m_activeStructureUnits.Count); // the map's wall, cake, a tower on its wall, a wall
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
@@ -207,11 +222,13 @@ public class LevelTests
 			Assert.NotEmpty(tooltip.m_textComponent.text);
 			Assert.Equal(tower.m_tooltipText, tooltip.m_textComponent.text);
 
-			// the pointer leaves the button for the map, the tooltip hides; the tower stands where the drag ends, paid
+			// the pointer leaves the button for the map, the tooltip hides; the tower stands on the wall where the drag ends, paid
+			game.Run("click BuildingButton1");
+			game.Run(ClickSquare(1, 4));
 			game.Run("drag BuildingButton2 1.5 4.5", "frames 1");
 			Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(UITooltip)));
 			Assert.Contains(UnitSystem.Get().m_activeStructureUnits, u => u.m_id == "Strawberry" && new GridCoords(1, 4).Equals(u.m_gridPosition));
-			Assert.Equal(15, Player.Get().m_resources.gold);
+			Assert.Equal(14, Player.Get().m_resources.gold);
 			Assert.Equal(PlacementMode.none, Player.Get().m_placementMode);
 			Assert.Null(PlayerLoop.LastException);
 		}
@@ -223,8 +240,7 @@ public class LevelTests
 		using (GameRun game = StartLevel())
 		{
 			game.Run(PlaceCake(8, 2));
-			game.Run("click BuildingButton2");
-			game.Run(ClickSquare(4, 5));
+			WallAndTower(game, 4, 5);
 			game.Run("click m_readyDefendButton", "frames 1");
 			GameSystem gameSystem = GameSystem.Get();
 			UnitSystem units = UnitSystem.Get();
@@ -239,7 +255,7 @@ public class LevelTests
 			RunUntil(game, () => gameSystem.m_isDay, 3000);
 			Assert.Empty(units.m_activeEnemyUnits);
 			Assert.Equal(2, gameSystem.m_currentDay);
-			Assert.Equal(15 + 10, Player.Get().m_resources.gold); // what was left, and the second day's gold
+			Assert.Equal(14 + 10, Player.Get().m_resources.gold); // what was left, and the second day's gold
 			Assert.Equal(3, Player.Get().m_resources.workers);
 			Assert.Null(PlayerLoop.LastException);
 		}

@@ -78,12 +78,13 @@ public class RunModeTests
 		}
 	}
 
-	// The stage demo's level won as LevelTests wins it: the cake, two strawberry towers, two nights.
+	// The stage demo's level won as LevelTests wins it: the cake, a strawberry tower on a wall, a second one after the first night.
 	static void WinLevel(GameRun game)
 	{
 		game.Run("key PlaceCake", "mouse 4 3", "clickworld 4 3", "frames 1");
+		game.Run("click BuildingButton1", "mouse 1.5 4.5", "clickworld 1.5 4.5", "frames 1");
 		game.Run("click BuildingButton2", "mouse 1.5 4.5", "clickworld 1.5 4.5", "frames 1");
-		game.Run("click BuildingButton2", "mouse 2.5 2.5", "clickworld 2.5 2.5", "frames 1");
+		game.Run("click BuildingButton1", "mouse 2.5 2.5", "clickworld 2.5 2.5", "frames 1");
 		for (int night = 0; night < 2; night++)
 		{
 			int day = GameSystem.Get().m_currentDay;
@@ -92,6 +93,7 @@ public class RunModeTests
 			{
 				game.Run("frames 10");
 			}
+			game.Run("click BuildingButton2", "mouse 2.5 2.5", "clickworld 2.5 2.5", "frames 1");
 		}
 		for (int i = 0; i < 60 && !UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy(); i += 10)
 		{

@@ -65,7 +65,7 @@ public class SaveResumeTests
 		RunUntil(game, () => GameSystem.Get().m_currentDay > day, 3000);
 	}
 
-	// What a player sees of the level: the day, the resources and each unit with its square and HP.
+	// What a player sees of the level: the day, the resources and each unit with its square, HP and what it stands on.
 	static string Snapshot()
 	{
 		GameSystem gameSystem = GameSystem.Get();
@@ -73,7 +73,7 @@ public class SaveResumeTests
 		List<string> units = new List<string>();
 		foreach (StructureUnit unit in UnitSystem.Get().m_activeStructureUnits)
 		{
-			units.Add(unit.m_id + "@" + unit.m_gridPosition.x + "," + unit.m_gridPosition.y + ":" + unit.m_currentHP);
+			units.Add(unit.m_id + "@" + unit.m_gridPosition.x + "," + unit.m_gridPosition.y + ":" + unit.m_currentHP + (unit.m_structureThisUnitIsAttachedTo ? "/" + unit.m_structureThisUnitIsAttachedTo.m_id : ""));
 		}
 		units.Sort(StringComparer.Ordinal);
 		return (gameSystem.m_isDay ? "day " : "night ") + gameSystem.m_currentDay + " gold " + resources.gold + " workers " + resources.workers + " " + string.Join(" ", units);
@@ -96,13 +96,14 @@ public class SaveResumeTests
 		using (GameRun game = StartLevel(Levels.C_LEVEL02))
 		{
 			game.Run(PlaceCake(3, 2));
+			game.Run(Build(1, 1, 4));
 			game.Run(Build(2, 1, 4));
 			game.Run("click m_readyDefendButton", "frames 1");
 			RunNight(game);
 
 			// the second day's start wrote the resume save, signed; on the map the level's popup offers to resume it
 			string atDay2 = Snapshot();
-			Assert.Equal("day 2 gold 25 workers 3 CakeStrawberry@3,2:4 Strawberry@1,4:0 Wall@2,6:0", atDay2);
+			Assert.Equal("day 2 gold 24 workers 3 CakeStrawberry@3,2:4 Strawberry@1,4:0/Wall Wall@1,4:0 Wall@2,6:0", atDay2);
 			SaveGameProto resume = ProtoIO.LoadObjectFromFile<SaveGameProto>(ResumeDir(game), Levels.C_LEVEL02);
 			Assert.Equal(GameSystem.Get().GetSignedSaveChecksum(resume), resume.m_signedChecksum);
 			ReturnToMap(game);
@@ -141,6 +142,7 @@ public class SaveResumeTests
 		{
 			GameSystem gameSystem = GameSystem.Get();
 			game.Run(PlaceCake(3, 2));
+			game.Run(Build(1, 1, 4));
 			game.Run(Build(2, 1, 4));
 			string day1 = Snapshot();
 			game.Run("click m_readyDefendButton", "frames 1");
@@ -199,6 +201,7 @@ public class SaveResumeTests
 		{
 			GameSystem gameSystem = GameSystem.Get();
 			game.Run(PlaceCake(9, 3));
+			game.Run(Build(1, 2, 6));
 			game.Run(Build(4, 2, 6));
 			game.Run("mouse 11.5 0.5", "click m_readyDefendButton", "frames 1");
 			RunUntil(game, () => UnitSystem.Get().m_activeEnemyUnits.Count > 0 && (float)UnitSystem.Get().m_activeEnemyUnits[0].GetPosition().x > 1f, 600);

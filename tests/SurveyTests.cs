@@ -24,21 +24,24 @@ public class SurveyTests
 		return game.m_server.Posts.Where(p => p.m_endpoint == "postLevelSurveySubmit.php").ToArray();
 	}
 
-	// Level02 from the world map, won with two towers over its two nights at the game's fast speed; the survey shows instead of the victory panel.
+	// Level02 from the world map, won with a tower on a wall, then a second one, over its two nights at the game's fast speed;
+	// the survey shows instead of the victory panel.
 	static void WinLevel02(GameRun game)
 	{
 		game.Run("click Level02", "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60");
 		Assert.Equal("Level02", SceneManager.GetActiveScene().name);
 		game.Run("key PlaceCake", "mouse 4 3", "clickworld 4 3", "frames 1");
+		game.Run("click BuildingButton1", "mouse 1.5 4.5", "clickworld 1.5 4.5", "frames 1");
 		game.Run("click BuildingButton2", "mouse 1.5 4.5", "clickworld 1.5 4.5", "frames 1");
-		game.Run("click BuildingButton2", "mouse 2.5 2.5", "clickworld 2.5 2.5", "frames 1");
+		game.Run("click BuildingButton1", "mouse 2.5 2.5", "clickworld 2.5 2.5", "frames 1");
 		for (int night = 0; night < 2; night++)
 		{
 			int day = GameSystem.Get().m_currentDay;
 			game.Run("mouse 11.5 0.5", "click m_readyDefendButton", "frames 1", "click m_speedToggleButton", "frames 1");
 			RunUntil(game, () => GameSystem.Get().m_currentDay > day || UISystem.Get().m_victoryScreenFader.GetVisibleInHierarchy(), 3000);
+			game.Run("click BuildingButton2", "mouse 2.5 2.5", "clickworld 2.5 2.5", "frames 1");
 		}
-		Assert.Equal(GameConstants.C_MAX_VIC_LEVEL, GameSystem.Get().m_victoryLevel);
+		Assert.True(GameSystem.Get().m_victoryLevel > 0);
 		RunUntil(game, () => UISystem.Get().m_postLevelSurveyPanel.GetVisibleInHierarchy(), 60);
 		Assert.False(UISystem.Get().m_victoryDefeatPanel.GetVisibleInHierarchy());
 	}

@@ -135,10 +135,10 @@ public class TutorialTests
 			Assert.Equal(Step(9), Continue(game));
 			Assert.Equal(Step(10), Continue(game));
 
-			// four walls, one at a time from the flashing wall button
+			// three walls beside the tower's own, one at a time from the flashing wall button
 			BuildingButton wallButton = ui.m_buildingPanel.m_buildingButtons[0];
 			Assert.True(Flashing(wallButton));
-			foreach (int y in new[] { 1, 2, 4, 5 })
+			foreach (int y in new[] { 1, 2, 5 })
 			{
 				game.Run("click BuildingButton1", "frames 2");
 				Assert.Equal(Step(11), Shown());
@@ -193,7 +193,7 @@ public class TutorialTests
 			BuildingButton towerButton = ui.m_buildingPanel.m_buildingButtons[1];
 			Assert.True(Flashing(towerButton));
 			game.Run("click BuildingButton2", "frames 1");
-			game.Run(At(6.5f, 5.5f));
+			game.Run(At(3.5f, 5.5f));
 			Assert.Equal(2, UnitSystem.Get().StructureCount(tower));
 			Assert.Equal(Step(29), Shown());
 			Assert.False(Flashing(towerButton));

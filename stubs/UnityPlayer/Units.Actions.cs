@@ -8,10 +8,15 @@ namespace UnityPlayer
 {
 	public static partial class Units
 	{
+		// the layers as the project's tag manager names them (Layers)
 		const int C_STRUCTURE_LAYER = 8;
+		const int C_WALL_LAYER = 9;
 
 		public static void RegisterActions()
 		{
+			PlayerLoop.SetLayerName(C_STRUCTURE_LAYER, "Structure");
+			PlayerLoop.SetLayerName(C_WALL_LAYER, "Wall");
+			PlayerLoop.SetLayerName(10, "PlayerClickable");
 			PlayerLoop.RegisterPrefab(C_UNITS + "Wheat", Wheat);
 			PlayerLoop.RegisterPrefab(C_UNITS + "BreakableRock", BreakableRock);
 			PlayerLoop.RegisterPrefab(C_UNITS + "AbilityProjectile", () => NewUnit<ProjectileUnit>("AbilityProjectile", 0.125f, 0).gameObject);

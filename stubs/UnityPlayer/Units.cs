@@ -316,6 +316,7 @@ namespace UnityPlayer
 		static GameObject Wall()
 		{
 			Wall wall = Clickable(Structure<Wall>("Wall", 1, 1));
+			wall.gameObject.layer = C_WALL_LAYER;
 			wall.m_buildCost = new Resources(1, 1);
 			wall.m_hotkey = "1";
 			wall.m_animator = wall.gameObject.AddComponent<Animator>();
@@ -465,9 +466,11 @@ namespace UnityPlayer
 			return AddTower(unit, range, attacksPerSecond, projectile, props);
 		}
 
-		// The tower part of a structure: it scans its range and shoots the projectile as the props say.
+		// The tower part of a structure, placed on a tower mount (a wall, a chopped rock): it scans its range and shoots the
+		// projectile as the props say.
 		static Tower AddTower(StructureUnit unit, float range, float attacksPerSecond, string projectile, ProjectileProps props)
 		{
+			unit.m_placementMode = PlacementMode.onTowerMount;
 			Tower tower = unit.gameObject.AddComponent<Tower>();
 			tower.m_structureUnit = unit;
 			tower.m_range = (FixedPoint)range;

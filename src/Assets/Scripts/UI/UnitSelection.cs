@@ -32,6 +32,13 @@ public class UnitSelection : MonoBehaviour
 			return;
 		}
 
+		//a structure carrying another (a tower on its wall) selects that one, as a click on it does
+		StructureUnit mount = unit as StructureUnit;
+		if (mount && mount.m_unitMountedOnThisStructure && mount.m_unitMountedOnThisStructure != mount)
+		{
+			unit = mount.m_unitMountedOnThisStructure;
+		}
+
 		if (unit && !unit.m_selectable)
 		{
 			unit = null;
