@@ -346,14 +346,7 @@ namespace UnityPlayer
 		// A ground creep that carries one slice home and drops spice when it dies.
 		static GameObject Ant()
 		{
-			EnemyUnit ant = NewUnit<EnemyUnit>("Ant", 0.25f, 2);
-			ant.m_poolUnit = true;
-			ant.m_deathTime = 0.5f;
-			ant.m_pathingType = PathingType.ground;
-			ant.m_speedTier = EnemySpeedTiers.tier3Medium;
-			ant.m_spiceTransforms = new List<Transform> { Child(ant, "SpiceAttachPoint", 0f, 0.25f) };
-			CreepAnimator(ant);
-			return Values(ant).gameObject;
+			return Values(Creep<EnemyUnit>("Ant", 0.25f, 2, EnemySpeedTiers.tier3Medium, PathingType.ground)).gameObject;
 		}
 
 		static GameObject Worker()
@@ -599,6 +592,8 @@ namespace UnityPlayer
 			creep.m_speedTier = tier;
 			creep.m_spiceTransforms = new List<Transform> { Child(creep, "SpiceAttachPoint", 0f, 0.25f) };
 			CreepAnimator(creep, triggers);
+			// its HP bar shows once it is hit; its overlay shows a second HP on top (the rocket snail's rocket)
+			HPBar(creep, 1, false).m_hideUntilDamaged = true;
 			return creep;
 		}
 
