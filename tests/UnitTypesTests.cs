@@ -199,4 +199,28 @@ public class UnitTypesTests
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
+
+	// The score attack sends a worm wave, then the spawn point's stronger one (two worms) once a block is strong enough; a creep's
+	// HP bar shows once it is hit, the rocket snail's overlay its rocket's HP.
+	[Fact]
+	public void TheScoreAttackSendsWormWavesAndACreepsHPBarShowsOnceHit()
+	{
+		using (GameRun game = StartLevel())
+		{
+			game.Run("key DebugMenu", "click DebugVictoryButton", "key DebugMenu", "frames 240", "click m_victoryDefeatPanel.m_playEndlessButton", "frames 60");
+			Assert.True(GameSystem.Get().m_endlessMode);
+			SpawnNight night = (SpawnNight)typeof(SpawnPoint).GetField("m_endlessNight", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Level.Get().m_spawnPoints[0]);
+			List<string> worms = night.m_waves.Where(w => w.m_count == 1 && w.m_swarmPattern.StartsWith("Worm")).Select(w => w.m_swarmPattern).ToList();
+			Assert.Equal(new[] { "Worm", "Worm2" }, worms.Take(2));
+
+			EnemyUnit snail = Spawn("RocketSnail");
+			Frames(game, 1);
+			Assert.False(snail.m_HPBar.gameObject.activeSelf);
+			Assert.Equal(2, snail.m_HPBar.m_overlaySlider.value);
+			snail.TakeDamage(1);
+			Assert.True(snail.m_HPBar.gameObject.activeSelf);
+			Assert.Equal(1, snail.m_HPBar.m_overlaySlider.value);
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
 }

@@ -154,6 +154,8 @@ namespace UnityPlayer
 			{
 				line.m_grasshopperLinePrefab = PlayerLoop.BuildAsset(() => Units.Line("GrasshopperLine"));
 			}
+			// the worm waves of endless mode (where the level's endless data has them): a worm, then two once the block is strong enough
+			spawn.m_wormPatterns = new List<SwarmPattern> { UnityEngine.Resources.Load<SwarmPattern>(Units.C_SWARM_PATTERNS + "Worm"), UnityEngine.Resources.Load<SwarmPattern>(Units.C_SWARM_PATTERNS + "Worm2") };
 			return spawn;
 		}
 

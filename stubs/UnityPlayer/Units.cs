@@ -29,8 +29,8 @@ namespace UnityPlayer
 			PlayerLoop.RegisterPrefab(C_UNITS + "Spice", Spice);
 			PlayerLoop.RegisterPrefab(C_SWARM_PATTERNS + "Ant1", () => Swarm("Ant1", 0.5f, "Ant").gameObject);
 			PlayerLoop.RegisterPrefab(C_SWARM_PATTERNS + "Ant2", () => Swarm("Ant2", 1f, "Ant", "Ant").gameObject);
-			RegisterEndless();
 			RegisterAllTypes();
+			RegisterEndless();
 			RegisterActions();
 		}
 
