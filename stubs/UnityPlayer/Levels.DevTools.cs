@@ -116,13 +116,13 @@ namespace UnityPlayer
 		}
 	}
 
-	// Stands for the list item prefab's persistent click listener, which Unity keeps in each clone.
+	// Stands for a list item prefab's persistent click listener (its OnListItemClick), which Unity keeps in each clone.
 	public class ListItemListener : MonoBehaviour
 	{
 		void Awake()
 		{
-			UIListItemButton item = GetComponent<UIListItemButton>();
-			item.m_buttonComponent.onClick.AddListener(item.OnListItemClick);
+			UIButton item = GetComponent<UIButton>();
+			item.m_buttonComponent.onClick.AddListener((UnityAction)System.Delegate.CreateDelegate(typeof(UnityAction), item, "OnListItemClick"));
 		}
 	}
 

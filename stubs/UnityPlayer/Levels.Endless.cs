@@ -42,9 +42,14 @@ namespace UnityPlayer
 			ChallengeLevelPanel challenge = panel.m_challengeLevelPanel;
 			challenge.m_nodePopupPanel = panel.m_mapNodePopupPanel;
 			challenge.m_levelList.m_challengeLevelPanel = challenge;
-			// its rows are clones of a row prefab (the one the panel's fill left in the scene goes)
+			// its rows are clones of a row prefab whose click calls its OnListItemClick (the one the panel's fill left in the scene goes)
 			Object.Destroy(challenge.m_levelList.m_listButtonTemplate.gameObject);
-			challenge.m_levelList.m_listButtonTemplate = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<ChallengeLevelListButton>("ChallengeLevelListButton", null)));
+			challenge.m_levelList.m_listButtonTemplate = PlayerLoop.BuildAsset(() =>
+			{
+				ChallengeLevelListButton row = Wiring.Fill(Wiring.Create<ChallengeLevelListButton>("ChallengeLevelListButton", null));
+				row.gameObject.AddComponent<ListItemListener>();
+				return row;
+			});
 			challenge.m_challengeLevels = new List<LevelData>();
 			foreach (MapNode node in panel.m_strawberryLevels)
 			{
