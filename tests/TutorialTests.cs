@@ -393,14 +393,14 @@ public class TutorialTests
 			UISystem ui = UISystem.Get();
 			Assert.True(ui.m_newCreepPanel.GetVisibleInHierarchy());
 			Assert.True(ui.m_newThingUnlockedPanel.GetVisibleInHierarchy());
-			Assert.Equal(GameStrings.String("Almanac/Strawberry/Name"), ui.m_newThingUnlockedPanel.m_unlockNameLabel.GetText());
+			Assert.Equal(GameStrings.String("Almanac/Cleaver/Name"), ui.m_newThingUnlockedPanel.m_unlockNameLabel.GetText());
 			Assert.StartsWith(GameStrings.String("UI/NewThingUnlockedPanel/Ability"), ui.m_newThingUnlockedPanel.m_unlockAbilityDescriptionLabel.GetText());
 
 			// the unlocked tower's page, then Continue
 			game.Run("click m_newThingUnlockedPanel.m_unlockButton", "frames 1");
 			Assert.True(ui.m_almanacPanel.GetVisibleInHierarchy());
 			Assert.True(ui.m_almanacPanel.m_towerPanel.GetVisibleInHierarchy());
-			Assert.Equal(GameStrings.String("Almanac/Strawberry/Name"), ui.m_almanacPanel.m_towerNameLabel.GetText());
+			Assert.Equal(GameStrings.String("Almanac/Cleaver/Name"), ui.m_almanacPanel.m_towerNameLabel.GetText());
 			game.Run("click AlmanacCloseButton", "click UnlockContinueButton", "frames 1");
 			Assert.False(ui.m_newThingUnlockedPanel.GetVisibleInHierarchy());
 			Assert.False(ui.m_almanacPanel.GetVisibleInHierarchy());

@@ -24,15 +24,17 @@ namespace UnityPlayer
 			levels.Add(NewLevel("Level04", () => HintLevel<Level04>("Level04")));
 			levels.Add(NewLevel("Level05Demo", () => HintLevel<Level05Demo>("Level05Demo").m_wheatArrow = Hidden("WheatArrow")));
 			levels.Add(NewLevel("Level06", () => HintLevel<Level06>("Level06")));
-			// Level07 brings the ant (its new creep page) and unlocks the strawberry tower (its unlock data)
+			// Level07 brings the ant (its new creep page) and unlocks the cleaver tower (its unlock data), which its building panel offers
 			LevelData level07 = null;
 			level07 = NewLevel("Level07", () =>
 			{
 				Level07 script = HintLevel<Level07>("Level07");
 				level07.m_newCreep = MasterPanels.s_creepPages[0];
 				Level level = script.GetComponent<Level>();
-				level.m_unlock = Unlock(MasterPanels.s_towerPages[0]);
-				level.m_towerPagesUnlocked = new List<TowerAlmanacData> { MasterPanels.s_towerPages[0] };
+				TowerAlmanacData cleaver = MasterPanels.s_towerPages.Find(page => page.name == "Cleaver");
+				level.m_unlock = Unlock(cleaver);
+				level.m_towerPagesUnlocked = new List<TowerAlmanacData> { cleaver };
+				level.m_structuresAvailable.Add(Units.Prefab<StructureUnit>("Cleaver"));
 			});
 			levels.Add(level07);
 			levels.Add(NewLevel("Level08", () => HintLevel<Level08>("Level08")));

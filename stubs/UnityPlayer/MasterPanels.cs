@@ -58,6 +58,7 @@ namespace UnityPlayer
 			{
 				TowerPage("Strawberry", false),
 				TowerPage("Frosting", true),
+				TowerPage("Cleaver", false),
 			};
 			s_creepPages = new List<CreepAlmanacData>
 			{
