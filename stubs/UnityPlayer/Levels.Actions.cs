@@ -30,6 +30,9 @@ namespace UnityPlayer
 			ResourcesPanel resources = ui.m_resourcesPanel;
 			resources.m_visible = true;
 			resources.m_eggbirdRestTime = (FixedPoint)2f;
+			// the flour's tooltip, with the flour the next day brings
+			resources.m_flourTooltip = "UI/ResourcesPanel/Flour";
+			resources.m_flourTomorrowString = "UI/ResourcesPanel/FlourTomorrow";
 			resources.m_cartonEggbirdPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<UIImage>("CartonEggbird", null)).gameObject);
 			resources.m_floatingEggbirdPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<UIImage>("FloatingEggbird", null)).gameObject);
 			for (int i = 0; i < 6; i++)

@@ -62,13 +62,21 @@ namespace UnityPlayer
 			Leaderboard(challenge.m_leaderboard);
 		}
 
-		// a leaderboard's strings: the name of a player without one, its loading and error labels and its Retry button's label
+		// a leaderboard's strings: the name of a player without one, its loading and error labels and its Retry button's label;
+		// on the world map, where the game's strings are loaded, the labels read right at once (a board shows them before their Start)
 		static void Leaderboard(UILeaderboard leaderboard)
 		{
 			leaderboard.m_leaderboardDefaultName = "UI/Leaderboard/DefaultName";
 			leaderboard.m_loadingLabel.m_textComponent.text = "UI/Leaderboard/Loading";
 			leaderboard.m_errorLabel.m_textComponent.text = "UI/Leaderboard/Error";
 			leaderboard.m_retryButton.m_buttonLabel.m_textComponent.text = "UI/Leaderboard/Retry";
+			if (GameStrings.Get() != null)
+			{
+				foreach (UILabel label in new[] { leaderboard.m_loadingLabel, leaderboard.m_errorLabel, leaderboard.m_retryButton.m_buttonLabel })
+				{
+					label.SetTextFromGamestringPath(label.GetText());
+				}
+			}
 		}
 	}
 }

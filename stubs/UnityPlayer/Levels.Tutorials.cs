@@ -177,6 +177,10 @@ namespace UnityPlayer
 			{
 				StarRatingButton star = Wiring.Create<StarRatingButton>("SurveyStar" + (i + 1), panel.m_surveyControls.transform);
 				star.m_surveyPanel = panel;
+				// gold when given, lighter under the pointer, grey while not given
+				star.m_normalColor = new Color(1f, 0.8f, 0f);
+				star.m_hoverColor = new Color(1f, 0.95f, 0.5f);
+				star.m_emptyColor = new Color(0.5f, 0.5f, 0.5f);
 				Wiring.Fill(star);
 				star.m_buttonComponent.onClick.AddListener(star.OnClick);
 				panel.m_stars.Add(star);
