@@ -411,6 +411,7 @@ public class TutorialTests
 			Assert.False(ui.m_newCreepPanel.GetVisibleInHierarchy());
 			Assert.True(ui.m_almanacPanel.GetVisibleInHierarchy());
 			Assert.False(ui.m_almanacPanel.m_towerPanel.GetVisibleInHierarchy());
+			Assert.False(ui.m_almanacPanel.m_towerNameLabel.GetVisibleInHierarchy());
 			Assert.True(PlayerProgress.HasCreepPageBeenViewed("Ant"));
 			game.Run("click AlmanacCloseButton", "frames 1");
 

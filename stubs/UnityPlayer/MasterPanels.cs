@@ -68,6 +68,12 @@ namespace UnityPlayer
 			};
 			panel.m_towerPageOrder = new List<TowerAlmanacData>(s_towerPages);
 			panel.m_creepPageOrder = new List<CreepAlmanacData>(s_creepPages);
+			// a tower's page and the creeps' pages show and hide with their parts
+			Under(panel.m_towerPanel, panel.m_towerNameLabel, panel.m_towerImage, panel.m_towerDPSValueLabel, panel.m_towerRangeValueLabel, panel.m_towerPerTargetHitLabel,
+				panel.m_towerDescriptionLabel, panel.m_towerAbilityImage, panel.m_towerAbilityDescriptionLabel, panel.m_towerUpgrade1NameLabel, panel.m_towerUpgrade1Image,
+				panel.m_towerUpgrade1DescriptionLabel, panel.m_towerUpgrade2NameLabel, panel.m_towerUpgrade2Image, panel.m_towerUpgrade2DescriptionLabel,
+				panel.m_mostEffectiveAgainstLabel, panel.m_mostEffectiveAgainstBacking, panel.m_creepListStartPosition);
+			Under(panel.m_creepPanel, panel.m_creepPage1, panel.m_creepPage2);
 			Label(panel.m_towerPanel, "DPSLabel", "UI/AlmanacPanel/DPS");
 			Label(panel.m_towerPanel, "RangeLabel", "UI/AlmanacPanel/Range");
 			panel.m_mostEffectiveAgainstLabel.m_textComponent.text = "UI/AlmanacPanel/MostEffectiveAgainst";
@@ -119,6 +125,8 @@ namespace UnityPlayer
 				CreditsPersonData person = s_creditsPeople[i];
 				Button(panel.m_creditsExplorerPanel, "CreditsContributor" + (i + 1), person.personName, () => panel.ContributorButtonClick(person));
 			}
+			// a contributor's name, picture and bio are on the contributor's page
+			Under(panel.m_contributorPanel, panel.m_contributorNameLabel, panel.m_contributorImage, panel.m_contributorBioLabel);
 			Button(panel.m_creditsExplorerPanel, "AttributionsButton", "UI/CreditsPanel/Attributions", panel.AttributionsButtonClick);
 			Button(panel.m_contributorPanel, "ContributorBackButton", "UI/CreditsPanel/Back", panel.BackButtonClick);
 			Button(panel.m_attributionsPanel, "AttributionsBackButton", "UI/CreditsPanel/Back", panel.BackButtonClick);
@@ -161,6 +169,15 @@ namespace UnityPlayer
 			UILabel label = Wiring.Fill(Wiring.Create<UILabel>(name, parent.transform));
 			label.m_textComponent.text = path;
 			return label;
+		}
+
+		// Parts of a panel filled under it that the scene has under the part that shows and hides them.
+		static void Under(Component part, params Component[] children)
+		{
+			foreach (Component child in children)
+			{
+				child.transform.SetParent(part.transform, false);
+			}
 		}
 
 		static void ButtonLabel(UIButton button, string path)
