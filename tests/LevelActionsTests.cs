@@ -199,18 +199,29 @@ public class LevelActionsTests
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
+	// At night, the spice the creeps drop as they die, each clicked as it lies: one upgradium each.
+	static void PickUpSpice(GameRun game, int count)
+	{
+		for (int i = 0; i < count; i++)
+		{
+			RunUntil(game, () => UnitSystem.Get().m_activeSpiceUnits.Exists(spice => spice.m_isAlive), 1200);
+			Vector3 spiceAt = UnitSystem.Get().m_activeSpiceUnits.Find(spice => spice.m_isAlive).transform.position;
+			game.Run(ClickPoint(spiceAt.x, spiceAt.y));
+		}
+	}
+
 	[Fact]
-	public void TowerUpgradeIsBoughtFromTheRadialMenuAndCancelRefundsItOrTheTowerItself()
+	public void TowerUpgradeIsBoughtFromTheRadialMenuWithSpiceAndCancelRefundsItOrTheTowerItself()
 	{
 		using (GameRun game = StartLevel())
 		{
 			Player player = Player.Get();
 			game.Run(PlaceCake(9, 3));
 			game.Run(Build(1, 4, 5));
-			game.Run(Build(3, 4, 5));
+			game.Run(Build(2, 4, 5));
 			StructureUnit tower = StructureAt(4, 5);
-			Assert.Equal("UpgradeTower", tower.m_id);
-			Assert.Equal(15, player.m_resources.gold);
+			Assert.Equal("Strawberry", tower.m_id);
+			Assert.Equal(14, player.m_resources.gold);
 
 			// while it is being built, the radial menu (of the wall pointed at) calls its worker back: the tower goes, its cost
 			// comes back, its wall is free for the next tower
@@ -221,83 +232,90 @@ public class LevelActionsTests
 			Assert.Equal(19, player.m_resources.gold);
 			Assert.Equal(2, player.m_resources.workers);
 
-			game.Run(Build(3, 4, 5));
+			game.Run(Build(2, 4, 5));
 			tower = StructureAt(4, 5);
-			Assert.Equal("UpgradeTower", tower.m_id);
-			NextNightAndDay(game);
-			Assert.Equal(15 + 10, player.m_resources.gold);
-			SyncColliderCircle scan = (SyncColliderCircle)tower.m_towerComponent.m_scanCollider;
-			FixedPoint range = scan.m_radius;
+			Assert.Equal("Strawberry", tower.m_id);
+			// its first night's two ants drop spice, picked up
+			game.Run("mouse 11.5 0.5", "click m_readyDefendButton", "frames 1");
+			PickUpSpice(game, 2);
+			RunUntil(game, () => GameSystem.Get().m_currentDay == 2 && Level.Get().m_cakeRetrievalComplete, 3000);
+			Assert.Equal(2, player.m_resources.upgradium);
+			Assert.Equal(14 + 10, player.m_resources.gold);
 
-			// day 2: the menu offers the first upgrade; it costs its gold and a worker, puts its buff on and shows the next art
+			// day 2: the menu offers the first upgrade; it costs its worker, gold and spice, puts its buff on and shows the next art
 			game.Run(Hover(4, 5));
 			UpgradeCommand upgrade = RadialMenu.Get().m_upgradeCommand;
 			Assert.Same(upgrade, CenterCommand());
-			Assert.Equal("UpgradeTowerRange", upgrade.m_upgrade.m_id);
+			Assert.Equal("StrawberryBiggerBerries", upgrade.m_upgrade.m_id);
 			game.Run("click m_commandButtonCenter", "frames 1");
 			Assert.Equal(StructureStates.upgrading, tower.m_state);
-			Assert.Equal(22, player.m_resources.gold);
-			Assert.Equal(2, player.m_resources.workers);
+			Assert.Equal("(w: 2, g: 21, u: 1)", player.m_resources.ToString());
 			Assert.Equal(WorkerJob.upgrade, tower.m_workerAssigned.m_job);
-			Assert.NotNull(tower.GetStructureBuff("UpgradeTowerRange"));
-			Assert.True(scan.m_radius > range);
+			Assert.Equal(2, tower.m_towerComponent.m_currentProjectileProps.m_damage);
 			Assert.True(tower.m_upgradeStateObjects[1].activeSelf);
 			Assert.False(tower.m_upgradeStateObjects[0].activeSelf);
 
 			// the menu hid as the tower went into its upgrading state; pointed at again, it calls the worker back:
-			// gold and worker back, buff and art undone
+			// worker, gold and spice back, buff and art undone
 			Assert.Null(CenterCommand());
 			game.Run(Hover(0, 0));
 			game.Run(Hover(4, 5));
 			Assert.Same(RadialMenu.Get().m_commandCancel, CenterCommand());
 			game.Run("click m_commandButtonCenter", "frames 1");
 			Assert.Equal(StructureStates.active, tower.m_state);
-			Assert.Equal(25, player.m_resources.gold);
-			Assert.Equal(3, player.m_resources.workers);
-			Assert.Null(tower.GetStructureBuff("UpgradeTowerRange"));
-			Assert.Equal(range, scan.m_radius);
+			Assert.Equal("(w: 3, g: 24, u: 2)", player.m_resources.ToString());
+			Assert.Equal(1, tower.m_towerComponent.m_currentProjectileProps.m_damage);
 			Assert.True(tower.m_upgradeStateObjects[0].activeSelf);
 			Assert.Empty(tower.m_upgrades);
 
-			// bought again (the menu pointed at anew) and kept over the night; the next day offers the second upgrade
+			// bought again (the menu pointed at anew) and kept over the night; the next day offers the second upgrade, which
+			// costs two spice: with the one left it is refused, nothing taken
 			game.Run(Hover(0, 0));
 			game.Run(Hover(4, 5));
 			Assert.Same(upgrade, CenterCommand());
 			game.Run("click m_commandButtonCenter", "frames 1");
 			NextNightAndDay(game);
 			Assert.Equal(StructureStates.active, tower.m_state);
-			Assert.NotNull(tower.GetStructureBuff("UpgradeTowerRange"));
+			Assert.NotNull(tower.GetStructureBuff("StrawberryBiggerBerries"));
 			game.Run(Hover(4, 5));
 			Assert.Same(upgrade, CenterCommand());
-			Assert.Equal("UpgradeTowerSpeed", upgrade.m_upgrade.m_id);
+			Assert.Equal("StrawberryStickyBomb", upgrade.m_upgrade.m_id);
+			Assert.Equal(1, player.m_resources.upgradium);
+			string before = player.m_resources.ToString();
+			game.Run("click m_commandButtonCenter", "frames 1");
+			Assert.Equal(StructureStates.active, tower.m_state);
+			Assert.Single(tower.m_upgrades);
+			Assert.Equal(before, player.m_resources.ToString());
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
 	[Fact]
-	public void AbilityIsTargetedAndCastAtNightThenCoolsDownItsProjectileHurtsItsBuffWearsOffAndItsWorkerRests()
+	public void AbilityIsTargetedAndCastAtNightThenCoolsDownItsProjectileHurtsItsBuffWearsOffItsPuddleSlowsAndItsWorkerRests()
 	{
 		using (GameRun game = StartLevel())
 		{
 			GameSystem gameSystem = GameSystem.Get();
 			game.Run(PlaceCake(9, 3));
-			// out of its own tower's reach of the creeps' row (y 3), in its ability's
-			game.Run(Build(1, 2, 6));
-			game.Run(Build(4, 2, 6));
-			StructureUnit tower = StructureAt(2, 6);
+			// out of its own tower's reach of the creeps' row (y 3), in its ability's: the strawberry bomb
+			game.Run(Build(1, 2, 7));
+			game.Run(Build(2, 2, 7));
+			StructureUnit tower = StructureAt(2, 7);
 			AbilCommand abil = tower.m_abil;
-			Assert.Equal("AbilityTower", tower.m_id);
+			Assert.Equal("Strawberry", tower.m_id);
 
 			// by day a click only selects it
-			game.Run(ClickSquare(2, 6));
+			game.Run(ClickSquare(2, 7));
 			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
 
 			game.Run("mouse 11.5 0.5", "click m_readyDefendButton", "frames 1");
 			RunUntil(game, () => UnitSystem.Get().m_activeEnemyUnits.Count > 0 && (float)UnitSystem.Get().m_activeEnemyUnits[0].GetPosition().x > 1f, 600);
 			EnemyUnit ant = UnitSystem.Get().m_activeEnemyUnits[0];
 
-			// click the tower, then a point ahead of the ant: a worker comes to activate it and the cast is recorded for replays
-			game.Run(ClickSquare(2, 6));
+			// click the tower (its targeting sprite follows the pointer), then a point ahead of the ant: a worker comes to activate
+			// it and the cast is recorded for replays
+			game.Run(ClickSquare(2, 7));
 			Assert.Equal(TargetTypes.point, Player.Get().m_abilTargetingMode);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType(typeof(SpriteRenderer)), r => ((SpriteRenderer)r).sprite == abil.m_targetingSprite);
 			FVector2 antAt = ant.GetPosition();
 			game.Run(ClickPoint((float)antAt.x + 2f, (float)antAt.y));
 			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
@@ -308,51 +326,89 @@ public class LevelActionsTests
 			Assert.Equal(tower.m_tag, night.m_abilitiesCast[0].m_casterUnitTag);
 			Assert.Equal((float)abil.m_targetPoint.x, night.m_abilitiesCast[0].m_targetPointX);
 
-			// after the activation time (a quarter second) it fires: the bomb hurts the ants round the point and slows them for 2 seconds
+			// after the activation time (a quarter second) it fires: the bomb hurts the ants round the point and slows them for 2 seconds;
+			// it leaves a syrup puddle there
 			int castLoop = night.m_abilitiesCast[0].m_castStartGameLoop;
 			RunUntil(game, () => abil.m_useCount == 1, 120);
 			int fireLoop = castLoop + 4;
 			Assert.Equal(fireLoop + 64 - gameSystem.m_gameLoop, abil.CooldownRemaining().ToGameLoops());
 			Assert.Null(tower.m_workerAssigned);
 			Assert.True(abil.IsOnCooldown());
-			RunUntil(game, () => Buff.GetUnitBuffByID("AbilitySlow", ant) != null, 120);
-			Buff slow = Buff.GetUnitBuffByID("AbilitySlow", ant);
+			RunUntil(game, () => Buff.GetUnitBuffByID("BombSlow", ant) != null, 120);
+			Buff slow = Buff.GetUnitBuffByID("BombSlow", ant);
+			PersistentEffect puddle = (PersistentEffect)Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(PersistentEffect)));
+			Assert.Equal(abil.m_targetPoint, puddle.GetPosition());
 			Assert.Equal(ant.m_maxHP - 1, ant.m_currentHP);
 			Assert.Contains(slow as EnemyBuff, ant.m_enemyBuffs);
 			int applied = slow.m_applyGameLoop;
-			RunUntil(game, () => Buff.GetUnitBuffByID("AbilitySlow", ant) == null, 300);
+			RunUntil(game, () => Buff.GetUnitBuffByID("BombSlow", ant) == null, 300);
 			Assert.InRange(gameSystem.m_gameLoop, applied + 32, applied + 34);
 			Assert.True(ant.m_isAlive);
+			RunUntil(game, () => Buff.GetUnitBuffByID("Syrup", ant) != null, 120);
 
 			// cooling down (4 seconds from the shot): a click on the tower starts no targeting; then it can be used again
-			game.Run(ClickSquare(2, 6));
+			game.Run(ClickSquare(2, 7));
 			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
 			RunUntil(game, () => !abil.IsOnCooldown(), 600);
 			Assert.True(gameSystem.m_gameLoop >= fireLoop + 64);
-			game.Run(ClickSquare(2, 6));
+			game.Run(ClickSquare(2, 7));
 			Assert.Equal(TargetTypes.point, Player.Get().m_abilTargetingMode);
 			game.Run("key Cancel");
 			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
 			Assert.Equal(1, abil.m_useCount);
 
 			// each cast takes one of the 3 workers, which rests 2 seconds once the tower has fired: with Free Abils (no cooldown)
-			// three casts leave none, and the tower is held back until the first is back
+			// three casts leave none, and the tower is held back (its no-worker icon shows) until the first is back
 			Assert.Equal(3, Player.Get().m_resources.workers);
 			game.Run("key DebugMenu", "set DebugFreeAbilsCheckbox true", "key DebugMenu");
 			for (int i = 0; i < 3; i++)
 			{
-				game.Run(ClickSquare(2, 6));
+				game.Run(ClickSquare(2, 7));
 				game.Run(ClickPoint(10.5f, 7.5f));
 				Assert.Equal(2 - i, Player.Get().m_resources.workers);
 				RunUntil(game, () => abil.m_useCount == 2 + i, 60);
 				fireLoop = i == 0 ? gameSystem.m_gameLoop : fireLoop;
 			}
-			game.Run(ClickSquare(2, 6));
+			game.Run(ClickSquare(2, 7));
 			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
+			Assert.True(tower.GetComponentInChildren<StructureUI>().m_noWorkerIcon.GetVisibleInHierarchy());
 			RunUntil(game, () => Player.Get().m_resources.workers == 1, 200);
 			Assert.InRange(gameSystem.m_gameLoop, fireLoop + 32, fireLoop + 33);
-			game.Run(ClickSquare(2, 6));
+			game.Run(ClickSquare(2, 7));
 			Assert.Equal(TargetTypes.point, Player.Get().m_abilTargetingMode);
+
+			// the puddles last until the day
+			game.Run("key Cancel");
+			RunUntil(game, () => gameSystem.m_isDay, 3000);
+			Assert.Empty(UnityEngine.Object.FindObjectsOfType(typeof(PersistentEffect)));
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+	// The cleaver's ability targets a structure: clicked at night, then the tower it sharpens, which attacks twice as fast a while.
+	[Fact]
+	public void AStructureTargetedAbilityIsCastOnTheTowerPicked()
+	{
+		using (GameRun game = StartLevel())
+		{
+			game.Run(PlaceCake(9, 3));
+			game.Run(Build(1, 4, 5));
+			game.Run(Build(4, 4, 5));
+			game.Run(Build(1, 5, 5));
+			NextNightAndDay(game);
+			game.Run(Build(2, 5, 5));
+			StructureUnit cleaver = StructureAt(4, 5);
+			StructureUnit strawberry = StructureAt(5, 5);
+			Assert.Equal("Cleaver", cleaver.m_id);
+			game.Run("mouse 11.5 0.5", "click m_readyDefendButton", "frames 1");
+
+			game.Run(ClickSquare(4, 5));
+			Assert.Equal(TargetTypes.structure, Player.Get().m_abilTargetingMode);
+			game.Run(ClickSquare(5, 5));
+			Assert.Equal(TargetTypes.none, Player.Get().m_abilTargetingMode);
+			Assert.Same(strawberry, cleaver.m_abil.m_targetStructure);
+			RunUntil(game, () => cleaver.m_abil.m_useCount == 1, 60);
+			Assert.NotNull(strawberry.GetStructureBuff("Sharpened"));
+			Assert.Equal(strawberry.m_towerComponent.m_attacksPerSecond * 2, strawberry.m_towerComponent.m_currentAttacksPerSecond);
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}

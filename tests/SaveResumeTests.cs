@@ -201,12 +201,12 @@ public class SaveResumeTests
 		{
 			GameSystem gameSystem = GameSystem.Get();
 			game.Run(PlaceCake(9, 3));
-			game.Run(Build(1, 2, 6));
-			game.Run(Build(4, 2, 6));
+			game.Run(Build(1, 2, 7));
+			game.Run(Build(2, 2, 7));
 			game.Run("mouse 11.5 0.5", "click m_readyDefendButton", "frames 1");
 			RunUntil(game, () => UnitSystem.Get().m_activeEnemyUnits.Count > 0 && (float)UnitSystem.Get().m_activeEnemyUnits[0].GetPosition().x > 1f, 600);
 			FVector2 antAt = UnitSystem.Get().m_activeEnemyUnits[0].GetPosition();
-			game.Run(ClickPoint(2.5f, 6.5f));
+			game.Run(ClickPoint(2.5f, 7.5f));
 			game.Run(ClickPoint((float)antAt.x + 0.5f, (float)antAt.y));
 			cast = gameSystem.m_saveGame.m_gameStates[1].m_abilitiesCast[0];
 			creepX = CreepXAtLoop(game, cast.m_castStartGameLoop + 20); // hit and slowed by then
@@ -223,7 +223,7 @@ public class SaveResumeTests
 			game.Run("key DebugMenu", "click " + saveName, "set m_saveSelectList.m_slider 1", "click SaveLoadDayButton", "frames 60");
 			Assert.True(gameSystem.m_isDay);
 			Assert.Equal(1, gameSystem.m_currentDay);
-			Assert.Equal("AbilityTower", UnitSystem.Get().StructureUnitWithTag(cast.m_casterUnitTag).m_id);
+			Assert.Equal("Strawberry", UnitSystem.Get().StructureUnitWithTag(cast.m_casterUnitTag).m_id);
 
 			// all its nights played back: the recorded cast is cast again at its game loop, at its point
 			game.Run("key DebugMenu", "click " + saveName, "set m_saveSelectList.m_playbackAbilsCheckbox true", "click SavePlaybackAllButton", "frames 20");

@@ -152,7 +152,8 @@ public class TutorialTests
 			Assert.Equal(Step(15), Continue(game));
 			Assert.True(ui.m_readyDefendButton.GetVisibleInHierarchy());
 
-			// the night: the panel hides; 7.75 s on the game stops in the tutorial pause until the tower's ability is used
+			// the night: the panel hides; 7.75 s on the game stops in the tutorial pause until the tower's ability is used (the tower,
+			// then the point its bomb lands on)
 			game.Run("click m_readyDefendButton", "frames 5");
 			Assert.False(gs.m_isDay);
 			Assert.Null(Shown());
@@ -165,10 +166,10 @@ public class TutorialTests
 			Assert.Equal(pausedLoop, gs.m_gameLoop);
 			Assert.Equal(Step(19), Shown());
 			game.Run(At(5.5f, 3.5f));
+			game.Run(At(3.5f, 3.5f));
 			Assert.False(gs.m_specialTutorialPause);
 			Assert.Null(Shown());
 			RunUntil(game, () => tower.m_abil.m_useCount == 1, 30);
-			Assert.NotNull(Buff.GetUnitBuffByID("StrawberryRapidFire", tower));
 			Assert.Equal(1, DataCollection.Get().abilityUsageData.Single(night => night.night == 1).strawberryFired);
 
 			// 3.2 s on, the spice explanation; the game stops again a second before the next creep comes, until the last click
@@ -205,6 +206,7 @@ public class TutorialTests
 			RunUntil(game, () => Shown() != null, 600);
 			Assert.Equal(Step(32), Shown());
 			game.Run(At(5.5f, 3.5f));
+			game.Run(At(3.5f, 3.5f));
 			Assert.Null(Shown());
 			RunUntil(game, () => tower.m_abil.m_useCount == 2, 30);
 			RunUntil(game, () => ui.m_victoryDefeatPanel.GetVisibleInHierarchy(), 900);

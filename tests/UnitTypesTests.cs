@@ -200,6 +200,33 @@ public class UnitTypesTests
 		}
 	}
 
+	// The rolling pin's first upgrade rolls the upgraded doughball, which picks up the creeps it meets head-on.
+	[Fact]
+	public void TheRollingPinsUpgradedDoughballPicksUpTheCreepsItMeetsHeadOn()
+	{
+		using (GameRun game = StartLevel())
+		{
+			// beside a wall to its east it faces west, down the row the creeps take over the ridge
+			game.Run("click BuildingButton1", "mouse 8.5 6.5", "clickworld 8.5 6.5", "frames 1");
+			game.Run("click BuildingButton3", "mouse 7.5 6.5", "clickworld 7.5 6.5", "frames 1");
+			StructureUnit pin = UnitSystem.Get().m_activeStructureUnits.Find(u => u.m_id == "RollingPin");
+			Assert.Equal(FVector2.left, pin.m_facing);
+			Night(game, new Seen());
+			game.Run("key DebugMenu", "set m_debugPanel.m_unlimitedResourcesCheckbox true", "key DebugMenu");
+			game.Run("mouse 7.5 6.5", "frames 1", "click m_commandButtonCenter", "frames 1");
+			Assert.NotNull(pin.GetStructureBuff("RollingPinHeavyDough"));
+
+			game.Run("click m_readyDefendButton", "frames 1");
+			for (int i = 0; i < 300 && !UnitSystem.Get().m_activeEnemyUnits.Exists(e => Buff.GetUnitBuffByID("DoughballPickup", e) != null); i++)
+			{
+				Frames(game, 5);
+			}
+			Assert.Contains(UnitSystem.Get().m_activeEnemyUnits, e => Buff.GetUnitBuffByID("DoughballPickup", e) != null);
+			Assert.Contains(UnitSystem.Get().m_activeProjectileUnits, p => p is RollingPinDoughballUpgraded);
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
 	// The score attack sends a worm wave, then the spawn point's stronger one (two worms) once a block is strong enough; a creep's
 	// HP bar shows once it is hit, the rocket snail's overlay its rocket's HP.
 	[Fact]

@@ -1,5 +1,5 @@
 // The start: Level03, a level with the other things a player does (Units.Actions.cs): wheat to harvest, rocks to chop,
-// and the upgradable and ability towers in the building panel beside the wall and the strawberry tower.
+// and the watermelon, cleaver and rolling pin in the building panel beside the wall and the strawberry tower.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -64,9 +64,10 @@ namespace UnityPlayer
 			level.m_nightSpawnDelay = (FixedPoint)1f;
 			level.m_structuresAvailable = new List<StructureUnit>
 			{
-				Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry"),
-				Units.Prefab<StructureUnit>("UpgradeTower"), Units.Prefab<StructureUnit>("AbilityTower"),
+				Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry"), Units.Prefab<StructureUnit>("Watermelon"),
+				Units.Prefab<StructureUnit>("Cleaver"), Units.Prefab<StructureUnit>("RollingPin"),
 			};
+			OffersPages(level);
 		}
 	}
 }

@@ -193,22 +193,6 @@ namespace UnityPlayer
 	}
 	public static partial class Units
 	{
-		// The strawberry tower's ability (Almanac/Strawberry/Ability), cast at night by a click on the tower (no target):
-		// a worker activates it, then it shoots twice as fast for a few seconds.
-		static AbilCommand RapidFire(StructureUnit unit)
-		{
-			AbilCommand abil = Abil(unit, TargetTypes.none, 10f, 0f);
-			abil.m_buff = PlayerLoop.BuildAsset(() =>
-			{
-				StructureBuff buff = new GameObject("StrawberryRapidFire").AddComponent<StructureBuff>();
-				buff.m_id = "StrawberryRapidFire";
-				buff.m_duration = (FixedPoint)3f;
-				buff.m_attacksPerSecondMultiplier = (FixedPoint)2f;
-				return buff;
-			});
-			return abil;
-		}
-
 		// A tower's ability (its StructureUnit.m_abil), cast at night: a worker activates it for a quarter second, then it fires
 		// (range 0: no limit); then it cools down.
 		static AbilCommand Abil(StructureUnit unit, TargetTypes target, float cooldown, float range)

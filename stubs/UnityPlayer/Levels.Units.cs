@@ -30,6 +30,12 @@ namespace UnityPlayer
 			}
 		}
 
+		// A level unlocks the almanac pages of the towers its building panel offers.
+		static void OffersPages(Level level)
+		{
+			level.m_towerPagesUnlocked = MasterPanels.s_towerPages.FindAll(page => level.m_structuresAvailable.Contains(page.m_tower.m_structureUnit));
+		}
+
 		// ---- Level09: a 16x9 field, creeps from the west; a ridge of rocks in the middle that the ground path goes round ----
 
 		static void BuildLevel09()
@@ -56,6 +62,7 @@ namespace UnityPlayer
 				Units.Prefab<StructureUnit>("Wall"), Units.Prefab<StructureUnit>("Strawberry"), Units.Prefab<StructureUnit>("RollingPin"),
 				Units.Prefab<StructureUnit>("Frosting"), Units.Prefab<StructureUnit>("Carrot"),
 			};
+			OffersPages(level);
 		}
 	}
 }

@@ -54,11 +54,15 @@ namespace UnityPlayer
 		static void WireAlmanac(AlmanacPanel panel)
 		{
 			panel.m_variableRangeString = "UI/AlmanacPanel/VariableRange";
+			// each tower's page with the creeps (their swarm patterns) it is most effective against
 			s_towerPages = new List<TowerAlmanacData>
 			{
-				TowerPage("Strawberry", false),
-				TowerPage("Frosting", true),
-				TowerPage("Cleaver", false),
+				TowerPage("Strawberry", false, "Ant1"),
+				TowerPage("Frosting", true, "Spider", "Ant2"),
+				TowerPage("Watermelon", true, "Ant2"),
+				TowerPage("Cleaver", false, "Worm"),
+				TowerPage("Carrot", false, "Spider"),
+				TowerPage("RollingPin", false, "Ant1", "Worm"),
 			};
 			s_creepPages = new List<CreepAlmanacData>
 			{
@@ -77,13 +81,25 @@ namespace UnityPlayer
 			Label(panel.m_towerPanel, "DPSLabel", "UI/AlmanacPanel/DPS");
 			Label(panel.m_towerPanel, "RangeLabel", "UI/AlmanacPanel/Range");
 			panel.m_mostEffectiveAgainstLabel.m_textComponent.text = "UI/AlmanacPanel/MostEffectiveAgainst";
+			// a creep of that list: its button opens the creep's page, as a spawn preview's does
+			panel.m_creepListPrefab = PlayerLoop.BuildAsset(() =>
+			{
+				UIButton button = Wiring.Create<UIButton>("CreepListItem", null);
+				SpawnPreviewWave wave = button.gameObject.AddComponent<SpawnPreviewWave>();
+				wave.m_spawnButton = button;
+				wave.m_almanacTooltipHint = "UI/SpawnPreviewWave/AlmanacHint";
+				wave.m_newCreepTooltipHint = "UI/SpawnPreviewWave/NewCreepHint";
+				Wiring.Fill(wave);
+				Wiring.Fill(button).gameObject.AddComponent<SpawnPreviewWaveListener>();
+				return button;
+			});
 			Button(panel, "AlmanacTowersButton", "UI/AlmanacPanel/Towers", panel.TowersButtonClicked);
 			Button(panel, "AlmanacCreepsButton", "UI/AlmanacPanel/Creeps", panel.CreepsButtonClicked);
 			Button(panel, "AlmanacCloseButton", "UI/Close", panel.CloseButtonClicked);
 		}
 
 		// A tower's page, of the game's unit prefab of that id.
-		static TowerAlmanacData TowerPage(string id, bool splash)
+		static TowerAlmanacData TowerPage(string id, bool splash, params string[] mostEffectiveAgainst)
 		{
 			TowerAlmanacData page = ScriptableObject.CreateInstance<TowerAlmanacData>();
 			page.name = id;
@@ -98,6 +114,10 @@ namespace UnityPlayer
 			page.m_upgrade1Description = "Almanac/" + id + "/Upgrade1Description";
 			page.m_upgrade2Name = "Almanac/" + id + "/Upgrade2";
 			page.m_upgrade2Description = "Almanac/" + id + "/Upgrade2Description";
+			foreach (string swarm in mostEffectiveAgainst)
+			{
+				page.m_mostEffectiveAgainstList.Add(UnityEngine.Resources.Load<SwarmPattern>(Units.C_SWARM_PATTERNS + swarm));
+			}
 			return page;
 		}
 

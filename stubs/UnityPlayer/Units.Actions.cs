@@ -1,6 +1,5 @@
 // The start: what a player does in a level beside building and fighting (Levels.Actions.cs): wheat to harvest, a rock to chop,
-// a tower with upgrades (UpgradeData and their StructureBuffs) and a tower with a point-targeted ability (AbilCommand);
-// the units are clickable (a 2D collider on their layer), as in the prefabs.
+// a tower's upgrades (UpgradeData and their StructureBuffs); the units are clickable (a 2D collider on their layer), as in the prefabs.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -19,9 +18,6 @@ namespace UnityPlayer
 			PlayerLoop.SetLayerName(10, "PlayerClickable");
 			PlayerLoop.RegisterPrefab(C_UNITS + "Wheat", Wheat);
 			PlayerLoop.RegisterPrefab(C_UNITS + "BreakableRock", BreakableRock);
-			PlayerLoop.RegisterPrefab(C_UNITS + "AbilityProjectile", () => NewUnit<ProjectileUnit>("AbilityProjectile", 0.125f, 0).gameObject);
-			PlayerLoop.RegisterPrefab(C_UNITS + "UpgradeTower", UpgradeTower);
-			PlayerLoop.RegisterPrefab(C_UNITS + "AbilityTower", AbilityTower);
 			ListenRadialMenu();
 		}
 
@@ -75,25 +71,10 @@ namespace UnityPlayer
 			return unit.gameObject;
 		}
 
-		// A tower shooting strawberries like the strawberry tower, with an art object, animator and launch point per upgrade level.
-		static StructureUnit UpgradableTower(string id, int upgradeLevels)
+		// A tower's two upgrades, bought in turn from the radial menu: each costs a worker, gold and spice.
+		static void Upgrades(StructureUnit unit, StructureBuff first, StructureBuff second)
 		{
-			StructureUnit unit = Clickable(Structure<StructureUnit>(id, 1, 1));
-			unit.m_buildCost = new Resources(1, 4);
-			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
-			unit.m_structureUIPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<StructureUI>("StructureUI", null)).gameObject);
-			Tower tower = AddTower(unit, 2f, 1f, "StrawberryProjectile", StrawberryProps());
-			for (int level = 0; level <= upgradeLevels; level++)
-			{
-				Transform art = Child(unit.m_artTransform, "Level" + level);
-				art.gameObject.SetActive(level == 0);
-				unit.m_upgradeStateObjects.Add(art.gameObject);
-				unit.m_upgradeStateAnimators.Add(art.gameObject.AddComponent<Animator>());
-				unit.m_upgradeStateLaunchPoints.Add(Child(art, "LaunchPoint", 0f, 0.25f));
-			}
-			unit.m_animator = unit.m_upgradeStateAnimators[0];
-			tower.m_launchPointTransform = unit.m_upgradeStateLaunchPoints[0];
-			return unit;
+			unit.m_possibleUpgrades = new List<UpgradeData> { Upgrade(first.m_id, new Resources(1, 3, 1), first), Upgrade(second.m_id, new Resources(1, 5, 2), second) };
 		}
 
 		static UpgradeData Upgrade(string id, Resources cost, StructureBuff buff)
@@ -115,49 +96,6 @@ namespace UnityPlayer
 				buff.m_id = id;
 				return buff;
 			});
-		}
-
-		// Two upgrades bought in turn from the radial menu, each for a worker and gold: a longer range, then faster attacks.
-		static GameObject UpgradeTower()
-		{
-			StructureUnit unit = UpgradableTower("UpgradeTower", 2);
-			StructureBuff range = UpgradeBuff("UpgradeTowerRange");
-			range.m_rangeMultiplier = (FixedPoint)1.5f;
-			StructureBuff speed = UpgradeBuff("UpgradeTowerSpeed");
-			speed.m_attacksPerSecondMultiplier = (FixedPoint)2f;
-			unit.m_possibleUpgrades = new List<UpgradeData>
-			{
-				Upgrade("UpgradeTowerRange", new Resources(1, 3), range),
-				Upgrade("UpgradeTowerSpeed", new Resources(1, 5), speed),
-			};
-			return unit.gameObject;
-		}
-
-		// At night the player clicks it, then a point within its range: a worker activates it and it lobs a bomb there that
-		// damages the creeps round the point and slows them for a while; then it cools down. Its upgrade halves the cooldown.
-		static GameObject AbilityTower()
-		{
-			StructureUnit unit = UpgradableTower("AbilityTower", 1);
-			AbilCommand abil = Abil(unit, TargetTypes.point, 4f, 4f);
-			abil.m_projectile = Prefab<ProjectileUnit>("AbilityProjectile");
-			abil.m_projectileProps = new ProjectileProps();
-			abil.m_projectileProps.m_projectileType = ProjectileType.parabolic;
-			abil.m_projectileProps.m_speed = (FixedPoint)12f;
-			abil.m_projectileProps.m_damage = 1;
-			abil.m_projectileProps.m_damageRadius = (FixedPoint)1f;
-			abil.m_projectileProps.m_hitsFlying = false;
-			abil.m_projectileProps.m_impactBuff = PlayerLoop.BuildAsset(() =>
-			{
-				EnemyBuff slow = new GameObject("AbilitySlow").AddComponent<EnemyBuff>();
-				slow.m_id = "AbilitySlow";
-				slow.m_duration = (FixedPoint)2f;
-				slow.m_speedFactor = (FixedPoint)0.5f;
-				return slow;
-			});
-			StructureBuff cooldown = UpgradeBuff("AbilityTowerCooldown");
-			cooldown.m_abilityCooldownReduction = (FixedPoint)0.5f;
-			unit.m_possibleUpgrades = new List<UpgradeData> { Upgrade("AbilityTowerCooldown", new Resources(1, 3), cooldown) };
-			return unit.gameObject;
 		}
 	}
 }

@@ -16,12 +16,14 @@ namespace UnityPlayer
 		// the master scene's references to the towers (UnitSystem) by their ids
 		static readonly string[] s_towerIDs = { "Strawberry", "Frosting", "Watermelon", "Cleaver", "Carrot", "RollingPin" };
 
+		// A prefab is built as it is registered: what it refers to is registered before it.
 		public static void Register()
 		{
 			PlayerLoop.RegisterPrefab(C_UNITS + "CakeStrawberry", Cake);
 			PlayerLoop.RegisterPrefab(C_UNITS + "CakeChunk", CakeChunk);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Wall", Wall);
 			PlayerLoop.RegisterPrefab(C_UNITS + "StrawberryProjectile", StrawberryProjectile);
+			PlayerLoop.RegisterPrefab(C_UNITS + "SyrupPuddle", SyrupPuddle);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Strawberry", Strawberry);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Ant", Ant);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Worker", Worker);
@@ -326,16 +328,29 @@ namespace UnityPlayer
 			return wall.gameObject;
 		}
 
-		// The strawberry tower shoots homing strawberries at the farthest advanced creep in range.
+		// The strawberry tower shoots homing strawberries at the farthest advanced creep in range. Its ability powers a strawberry
+		// up into a bomb lobbed at a point in range (the point shown by its targeting sprite): it hurts and slows the creeps round
+		// the point and leaves a syrup puddle there. Upgrades: bigger berries (more damage), then a stickier, wider bomb.
 		static GameObject Strawberry()
 		{
 			StructureUnit unit = Clickable(Structure<StructureUnit>("Strawberry", 1, 1));
 			unit.m_buildCost = new Resources(1, 5);
 			unit.m_hotkey = "2";
-			unit.m_abil = RapidFire(unit);
-			unit.m_animator = unit.gameObject.AddComponent<Animator>();
 			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
 			AddTower(unit, 2.5f, 2f, "StrawberryProjectile", StrawberryProps());
+			AbilCommand bomb = Abil(unit, TargetTypes.point, 4f, 4f);
+			bomb.m_targetingSprite = Blank("StrawberryBombTarget");
+			bomb.m_projectile = Prefab<ProjectileUnit>("StrawberryProjectile");
+			bomb.m_projectileProps = Props(ProjectileType.parabolic, 12f, 1, Slow("BombSlow", 2f, 0.5f));
+			bomb.m_projectileProps.m_damageRadius = (FixedPoint)1f;
+			bomb.m_projectileProps.m_hitsFlying = false;
+			bomb.m_persistentEffect = Prefab<PersistentEffect>("SyrupPuddle");
+			StructureBuff berries = UpgradeBuff("StrawberryBiggerBerries");
+			berries.m_damageMultiplier = (FixedPoint)2f;
+			StructureBuff sticky = UpgradeBuff("StrawberryStickyBomb");
+			sticky.m_abilityBuffOverride = Slow("StickySlow", 4f, 0.25f);
+			sticky.m_abilitySplashRadiusBonus = (FixedPoint)0.5f;
+			Upgrades(unit, berries, sticky);
 			return unit.gameObject;
 		}
 
@@ -386,8 +401,6 @@ namespace UnityPlayer
 			PlayerLoop.RegisterPrefab(C_UNITS + "CleaverProjectile", () => Projectile<ProjectileUnit>("CleaverProjectile").gameObject);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Cleaver", Cleaver);
 			PlayerLoop.RegisterPrefab(C_UNITS + "Doughball", Doughball);
-			PlayerLoop.RegisterPrefab(C_UNITS + "RollingPin", RollingPin);
-			PlayerLoop.RegisterPrefab(C_UNITS + "SyrupPuddle", SyrupPuddle);
 			PlayerLoop.RegisterPrefab(C_UNITS + "BroAntThrowable", BroAntThrowable);
 			PlayerLoop.RegisterPrefab(C_UNITS + "BroAntRock", () => Projectile<ProjectileUnit>("BroAntRock").gameObject);
 			PlayerLoop.RegisterPrefab(C_UNITS + "WebProjectile", () => Projectile<ProjectileUnit>("WebProjectile").gameObject);
@@ -403,6 +416,7 @@ namespace UnityPlayer
 			PlayerLoop.RegisterPrefab(C_UNITS + "QueenAnt", QueenAnt);
 			PlayerLoop.RegisterPrefab(C_UNITS + "BroAnt", BroAnt);
 			PlayerLoop.RegisterPrefab(C_UNITS + "DoughballUpgraded", DoughballUpgraded);
+			PlayerLoop.RegisterPrefab(C_UNITS + "RollingPin", RollingPin);
 			foreach (string id in new[] { "Spider", "Grasshopper", "Worm", "CrabApple", "RocketSnail", "CaterpillarButterfly", "TrojanHorse", "Centipede", "QueenAnt", "BroAnt" })
 			{
 				string creep = id;
@@ -460,10 +474,21 @@ namespace UnityPlayer
 		}
 
 		// The tower part of a structure, placed on a tower mount (a wall, a chopped rock): it scans its range and shoots the
-		// projectile as the props say.
+		// projectile as the props say. Its StructureUI shows its ability's cooldown and why a cast is held back; it has an art
+		// object, animator and launch point for each of its two upgrades.
 		static Tower AddTower(StructureUnit unit, float range, float attacksPerSecond, string projectile, ProjectileProps props)
 		{
 			unit.m_placementMode = PlacementMode.onTowerMount;
+			unit.m_structureUIPrefab = PlayerLoop.BuildAsset(() => Wiring.Fill(Wiring.Create<StructureUI>("StructureUI", null)).gameObject);
+			for (int level = 0; level <= 2; level++)
+			{
+				Transform art = Child(unit.m_artTransform, "Level" + level);
+				art.gameObject.SetActive(level == 0);
+				unit.m_upgradeStateObjects.Add(art.gameObject);
+				unit.m_upgradeStateAnimators.Add(art.gameObject.AddComponent<Animator>());
+				unit.m_upgradeStateLaunchPoints.Add(Child(art, "LaunchPoint", 0f, 0.25f));
+			}
+			unit.m_animator = unit.m_upgradeStateAnimators[0];
 			Tower tower = unit.gameObject.AddComponent<Tower>();
 			tower.m_structureUnit = unit;
 			tower.m_range = (FixedPoint)range;
@@ -471,7 +496,7 @@ namespace UnityPlayer
 			tower.m_targetPriority = TowerTargetPriority.farthestAdvanced;
 			tower.m_scanCollider = Child(unit, "Scan").gameObject.AddComponent<SyncColliderCircle>();
 			tower.m_rotationTransform = Child(unit, "Rotation");
-			tower.m_launchPointTransform = Child(tower.m_rotationTransform, "LaunchPoint");
+			tower.m_launchPointTransform = unit.m_upgradeStateLaunchPoints[0];
 			tower.m_rangeIndicatorPrefab = PlayerLoop.BuildAsset(() => new GameObject("RangeIndicator").AddComponent<RangeIndicator>().gameObject);
 			tower.m_projectile = Prefab<ProjectileUnit>(projectile);
 			tower.m_projectileProps = props;
@@ -480,33 +505,62 @@ namespace UnityPlayer
 			return tower;
 		}
 
-		// Lobs melons that splash where the creep will be.
+		// Lobs melons that splash where the creep will be. Its ability, a melon barrage, lands a row of melons from the tower towards
+		// the point picked. Upgrades: split melons (two more to either side of each shot), then a barrage that hurts more.
 		static GameObject Watermelon()
 		{
 			ProjectileProps props = Props(ProjectileType.parabolic, 6f, 3);
 			props.m_damageRadius = (FixedPoint)1f;
-			return NewTower("Watermelon", 3f, 1f, "WatermelonProjectile", props).gameObject;
+			Tower tower = NewTower("Watermelon", 3f, 1f, "WatermelonProjectile", props);
+			tower.m_splitProjectile = tower.m_projectile;
+			tower.m_splitProjectileProps = Props(ProjectileType.parabolic, 6f, 1);
+			tower.m_splitProjectileProps.m_damageRadius = (FixedPoint)0.5f;
+			AbilCommand barrage = Abil(tower.m_structureUnit, TargetTypes.seriesOfExplosions, 10f, 0f);
+			barrage.m_targetingSprite = Blank("MelonBarrageTarget");
+			barrage.m_projectile = tower.m_projectile;
+			barrage.m_projectileProps = Props(ProjectileType.parabolic, 8f, 2);
+			barrage.m_projectileProps.m_damageRadius = (FixedPoint)0.75f;
+			barrage.m_seriesOfExplosionsCount = 4;
+			barrage.m_delayBetweenMissiles = (FixedPoint)0.1f;
+			StructureBuff split = UpgradeBuff("WatermelonSplitMelons");
+			split.m_enableSplitShot = true;
+			split.m_splitShotFrequency = 1;
+			StructureBuff heavy = UpgradeBuff("WatermelonHeavyBarrage");
+			heavy.m_abilityDamageBonus = 2;
+			Upgrades(tower.m_structureUnit, split, heavy);
+			return tower.gameObject;
 		}
 
-		// Splashes frosting that slows every creep it hits. Its ability, a frost blast, freezes the creeps nearby a while.
+		// Splashes frosting that slows every creep it hits, aimed where most creeps are not slowed yet. Its ability, a frost blast,
+		// freezes the creeps nearby a while. Upgrades: thick frosting (slows longer, with its own splat), then a wider splash.
 		static GameObject Frosting()
 		{
 			ProjectileProps props = Props(ProjectileType.parabolic, 6f, 1, Slow("Frosted", 2f, 0.5f));
 			props.m_damageRadius = (FixedPoint)1f;
 			Tower tower = NewTower("Frosting", 2.5f, 1f, "FrostingProjectile", props);
+			tower.m_targetPriority = TowerTargetPriority.maximizeBuffs;
 			tower.m_structureUnit.m_hotkey = "4";
 			AbilCommand blast = Abil(tower.m_structureUnit, TargetTypes.radialArea, 10f, 2.5f);
 			blast.m_projectile = Prefab<ProjectileUnit>("FrostingProjectile");
 			blast.m_projectileProps = Props(ProjectileType.homing, 10f, 1, NewBuff<EnemyBuff>("Frozen", 2f, true));
 			blast.m_numberOfMissiles = 4;
+			StructureBuff thick = UpgradeBuff("FrostingThickFrosting");
+			thick.m_impactBuffReplacement = Slow("ThickFrosted", 4f, 0.5f);
+			thick.m_impactFXReplacement = PlayerLoop.BuildAsset(() => Values(new GameObject("ThickFrostingSplat").AddComponent<VisualFX>()));
+			StructureBuff wide = UpgradeBuff("FrostingWideSplash");
+			wide.m_splashRadiusBonus = (FixedPoint)0.5f;
+			Upgrades(tower.m_structureUnit, thick, wide);
 			return tower.gameObject;
 		}
 
 		// Shoots carrots at creeps on the ground and in the air. Its ability sends a volley of carrot missiles that spread out
-		// round the tower, then home in on the creeps in range.
+		// round the tower, then home in on the creeps in range. Upgrades: carrots that bounce on to a second creep, then a bigger
+		// volley whose missiles take a quarter of a creep's HP.
 		static GameObject Carrot()
 		{
-			Tower tower = NewTower("Carrot", 3f, 1f, "CarrotProjectile", Props(ProjectileType.homing, 10f, 2));
+			ProjectileProps props = Props(ProjectileType.homing, 10f, 2);
+			props.m_bounceRange = (FixedPoint)2f;
+			Tower tower = NewTower("Carrot", 3f, 1f, "CarrotProjectile", props);
 			tower.m_structureUnit.m_hotkey = "5";
 			AbilCommand volley = Abil(tower.m_structureUnit, TargetTypes.radialArea, 10f, 4f);
 			volley.m_projectile = Prefab<ProjectileUnit>("CarrotProjectile");
@@ -514,16 +568,36 @@ namespace UnityPlayer
 			volley.m_projectileProps.m_macrossFlightTimeBeforeRedirect = (FixedPoint)0.25f;
 			volley.m_numberOfMissiles = 6;
 			volley.m_delayBetweenMissiles = (FixedPoint)0.1f;
+			StructureBuff bounce = UpgradeBuff("CarrotBouncingCarrots");
+			bounce.m_bounceCountBonus = 1;
+			StructureBuff bigVolley = UpgradeBuff("CarrotBigVolley");
+			bigVolley.m_abilityMissileCountBonus = 4;
+			bigVolley.m_abilityProjectilePercentCurrentHPDamage = 25;
+			Upgrades(tower.m_structureUnit, bounce, bigVolley);
 			return tower.gameObject;
 		}
 
-		// Chops what stands beside it.
+		// Chops the toughest creep beside it. Its ability sharpens another tower picked in range, which attacks twice as fast a
+		// while. Upgrades: two blades (two chops an attack), then chops that count as the ability's damage.
 		static GameObject Cleaver()
 		{
-			return NewTower("Cleaver", 1.5f, 2f, "CleaverProjectile", Props(ProjectileType.melee, 1f, 4)).gameObject;
+			Tower tower = NewTower("Cleaver", 1.5f, 2f, "CleaverProjectile", Props(ProjectileType.melee, 1f, 4));
+			tower.m_targetPriority = TowerTargetPriority.highestHP;
+			AbilCommand sharpen = Abil(tower.m_structureUnit, TargetTypes.structure, 10f, 4f);
+			StructureBuff sharpened = NewBuff<StructureBuff>("Sharpened", 5f);
+			sharpened.m_attacksPerSecondMultiplier = (FixedPoint)2f;
+			sharpen.m_buff = sharpened;
+			StructureBuff blades = UpgradeBuff("CleaverTwinBlades");
+			blades.m_numberProjectilesLaunchedBonus = 1;
+			StructureBuff edge = UpgradeBuff("CleaverKeenEdge");
+			edge.m_abilDamageOverride = true;
+			Upgrades(tower.m_structureUnit, blades, edge);
+			return tower.gameObject;
 		}
 
-		// Rolls a doughball down the line it faces, flattening every creep on the way; placed by its facing.
+		// Rolls a doughball down the line it faces, flattening every creep on the way; placed by its facing, its range a box. Its
+		// ability rolls a doughball down a line picked from the tower. Upgrades: heavy dough (both roll the upgraded doughball,
+		// which picks creeps up), then a wider roll whose doughball takes a quarter of a creep's maximum HP.
 		static GameObject RollingPin()
 		{
 			ProjectileProps props = Props(ProjectileType.straightLine, 6f, 2);
@@ -532,9 +606,21 @@ namespace UnityPlayer
 			Tower tower = NewTower("RollingPin", 0f, 0.5f, "Doughball", props);
 			tower.m_rangeAffectedByPathing = true;
 			tower.m_scanCollider = Child(tower, "ScanLine").gameObject.AddComponent<SyncColliderBox>();
+			tower.m_rangeIndicatorPrefab.GetComponent<RangeIndicator>().m_type = RangeIndicatorType.box;
 			tower.m_structureUnit.m_placementMode = PlacementMode.rollingPin;
 			tower.m_structureUnit.m_blocksPathing = false;
 			tower.m_structureUnit.m_hotkey = "3";
+			AbilCommand roll = Abil(tower.m_structureUnit, TargetTypes.line, 10f, 6f);
+			roll.m_targetingSprite = Blank("RollTarget");
+			roll.m_projectile = tower.m_projectile;
+			roll.m_projectileProps = props.Copy();
+			StructureBuff heavy = UpgradeBuff("RollingPinHeavyDough");
+			heavy.m_projectileOverride = Prefab<ProjectileUnit>("DoughballUpgraded");
+			heavy.m_abilityProjectileOverride = heavy.m_projectileOverride;
+			StructureBuff wide = UpgradeBuff("RollingPinWideRoll");
+			wide.m_abilityLineTargetingWidthBonus = (FixedPoint)1f;
+			wide.m_abilityProjectilePercentMaxHPDamage = 25;
+			Upgrades(tower.m_structureUnit, heavy, wide);
 			return tower.gameObject;
 		}
 
@@ -563,12 +649,11 @@ namespace UnityPlayer
 			return ball.gameObject;
 		}
 
-		// A puddle left by an ability: slows the creeps in it while it lasts.
+		// A puddle left by an ability: slows the creeps in it until the day.
 		static GameObject SyrupPuddle()
 		{
 			PersistentEffect puddle = new GameObject("SyrupPuddle").AddComponent<PersistentEffect>();
-			puddle.m_duration = (FixedPoint)3f;
-			puddle.m_damage = 1;
+			puddle.m_duration = (FixedPoint)300f;
 			puddle.m_buffApplied = Slow("Syrup", 1f, 0.5f);
 			return puddle.gameObject;
 		}
