@@ -160,14 +160,17 @@ public class LevelActionsTests
 			game.Run(Hover(6, 1));
 			Assert.Null(UnitSelection.Get().m_selectedUnit);
 
-			// a wall being built: its radial menu calls the worker back, the wall goes and its cost comes back
+			// a wall being built: its radial menu calls the worker back, the wall goes and its cost comes back; the square takes
+			// the next one built there straight after
 			game.Run(Build(1, 2, 6));
 			Assert.Equal(32, player.m_resources.gold);
 			game.Run(Hover(2, 6));
 			Assert.Same(RadialMenu.Get().m_commandCancel, CenterCommand());
-			game.Run("click m_commandButtonCenter", "frames 1");
+			game.Run("click m_commandButtonCenter");
 			Assert.Null(StructureAt(2, 6));
 			Assert.Equal(33, player.m_resources.gold);
+			game.Run(Build(1, 2, 6));
+			Assert.NotNull(StructureAt(2, 6));
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}
@@ -227,7 +230,7 @@ public class LevelActionsTests
 			// comes back, its wall is free for the next tower
 			game.Run(Hover(4, 5));
 			Assert.Same(RadialMenu.Get().m_commandCancel, CenterCommand());
-			game.Run("click m_commandButtonCenter", "frames 4");
+			game.Run("click m_commandButtonCenter", "frames 1");
 			Assert.False(tower.m_isAlive);
 			Assert.Equal(19, player.m_resources.gold);
 			Assert.Equal(2, player.m_resources.workers);

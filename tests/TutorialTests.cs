@@ -129,7 +129,7 @@ public class TutorialTests
 			game.Run("frames 110");
 			Assert.Equal(Step(6), Shown());
 			Assert.False(tower.m_towerComponent.RangeIndicatorVisible());
-			game.Run("mouse 5.5 3.5", "frames 1");
+			game.Run("mouse 5.5 3.5", "frames 4");
 			Assert.True(tower.m_towerComponent.RangeIndicatorVisible());
 			Assert.Equal(Step(8), Shown());
 			Assert.Equal(Step(9), Continue(game));
