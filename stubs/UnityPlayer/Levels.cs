@@ -217,7 +217,7 @@ namespace UnityPlayer
 		}
 
 		// A creep shown in a spawn preview: its tooltip names it and points to the almanac.
-		static SpawnPreviewWave SpawnPreviewWave(SpawnPreviewWave wave)
+		public static SpawnPreviewWave SpawnPreviewWave(SpawnPreviewWave wave)
 		{
 			wave.m_almanacTooltipHint = "UI/SpawnPreviewWave/AlmanacHint";
 			wave.m_newCreepTooltipHint = "UI/SpawnPreviewWave/NewCreepHint";

@@ -87,9 +87,7 @@ namespace UnityPlayer
 				UIButton button = Wiring.Create<UIButton>("CreepListItem", null);
 				SpawnPreviewWave wave = button.gameObject.AddComponent<SpawnPreviewWave>();
 				wave.m_spawnButton = button;
-				wave.m_almanacTooltipHint = "UI/SpawnPreviewWave/AlmanacHint";
-				wave.m_newCreepTooltipHint = "UI/SpawnPreviewWave/NewCreepHint";
-				Wiring.Fill(wave);
+				Levels.SpawnPreviewWave(wave);
 				Wiring.Fill(button).gameObject.AddComponent<SpawnPreviewWaveListener>();
 				return button;
 			});

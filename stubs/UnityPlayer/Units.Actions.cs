@@ -74,14 +74,15 @@ namespace UnityPlayer
 		// A tower's two upgrades, bought in turn from the radial menu: each costs a worker, gold and spice.
 		static void Upgrades(StructureUnit unit, StructureBuff first, StructureBuff second)
 		{
-			unit.m_possibleUpgrades = new List<UpgradeData> { Upgrade(first.m_id, new Resources(1, 3, 1), first), Upgrade(second.m_id, new Resources(1, 5, 2), second) };
+			unit.m_possibleUpgrades = new List<UpgradeData> { Upgrade(new Resources(1, 3, 1), first), Upgrade(new Resources(1, 5, 2), second) };
 		}
 
-		static UpgradeData Upgrade(string id, Resources cost, StructureBuff buff)
+		// An upgrade named after the buff it puts on its tower.
+		static UpgradeData Upgrade(Resources cost, StructureBuff buff)
 		{
 			UpgradeData upgrade = ScriptableObject.CreateInstance<UpgradeData>();
-			upgrade.name = id;
-			upgrade.m_id = id;
+			upgrade.name = buff.m_id;
+			upgrade.m_id = buff.m_id;
 			upgrade.m_cost = cost;
 			upgrade.m_buff = buff;
 			return upgrade;

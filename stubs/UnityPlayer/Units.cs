@@ -333,11 +333,8 @@ namespace UnityPlayer
 		// the point and leaves a syrup puddle there. Upgrades: bigger berries (more damage), then a stickier, wider bomb.
 		static GameObject Strawberry()
 		{
-			StructureUnit unit = Clickable(Structure<StructureUnit>("Strawberry", 1, 1));
-			unit.m_buildCost = new Resources(1, 5);
+			StructureUnit unit = NewTower("Strawberry", 2.5f, 2f, "StrawberryProjectile", StrawberryProps()).m_structureUnit;
 			unit.m_hotkey = "2";
-			unit.m_workerAttachPoint = Child(unit, "WorkerAttachPoint");
-			AddTower(unit, 2.5f, 2f, "StrawberryProjectile", StrawberryProps());
 			AbilCommand bomb = Abil(unit, TargetTypes.point, 4f, 4f);
 			bomb.m_targetingSprite = Blank("StrawberryBombTarget");
 			bomb.m_projectile = Prefab<ProjectileUnit>("StrawberryProjectile");
