@@ -232,6 +232,14 @@ public class DevToolsTests
 			Assert.Equal(new[] { "Ant1", "Ant2", "" }, night2.m_waves.Select(w => w.m_swarmPattern).ToArray());
 			Assert.Equal(new[] { 2, 1, 0 }, night2.m_waves.Select(w => w.m_count).ToArray());
 			Assert.Equal(8, night2.m_waves[1].m_spawnDelayLoops);
+
+			// a first night left with no wave: it starts, nothing comes, and the second day follows
+			run.Run("key ToggleEditorMode", "frames 1", "click West", "set m_waveEditorPanel.m_nightSlider 1", "set m_waveEditorPanel.m_waveCountEdit 0", "key ToggleEditorMode", "frames 1");
+			Assert.Empty(Level.Get().m_spawnPoints[0].m_spawnNights[0].m_waves);
+			run.Run(PlaceCake(8, 2));
+			run.Run("click m_readyDefendButton", "frames 120");
+			Assert.Null(PlayerLoop.LastException);
+			Assert.Equal(2, GameSystem.Get().m_currentDay);
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using Xunit;
 
 public class FixedPointTests
@@ -36,6 +37,17 @@ public class FixedPointTests
 		Assert.Equal(16, ((FixedPoint)1).ToGameLoops());
 		Assert.Equal((FixedPoint)2, FixedPoint.GameLoopsToTime(32));
 		Assert.Equal((FixedPoint)1.25f, FixedPoint.Parse("1.25"));
+		// the spawn data's numbers are read the same on a machine whose language writes a decimal comma
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			Assert.Equal((FixedPoint)1.25f, FixedPoint.Parse("1.25"));
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.Equal("1.25", ((FixedPoint)1.25f).ToString());
 	}
 

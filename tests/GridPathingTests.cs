@@ -162,6 +162,9 @@ public class GridPathingTests
 		Assert.False(m_grid.FlyerPathingAllowed(new GridCoords(4, 4)));
 		Assert.False(m_grid.WallConstructionAllowed(new GridCoords(4, 4)));
 		Assert.True(m_grid.WallConstructionAllowed(new GridCoords(2, 4)));
+		// a piece hanging over the grid's edge takes the squares inside it
+		AddTerrain(4, 0, 2, 1, false, false);
+		Assert.False(m_grid.GroundPathingAllowed(new GridCoords(4, 0)));
 
 		Assert.False(m_grid.GroundPathingAllowed(new GridCoords(5, 0)));
 		Assert.False(m_grid.GroundPathingAllowed(new GridCoords(0, -1)));

@@ -241,9 +241,11 @@ public class LevelTests
 		{
 			game.Run(PlaceCake(8, 2));
 			WallAndTower(game, 4, 5);
+			// a slice lying off the spawn point's path, where no egg bird walks
+			UnitSystem units = UnitSystem.Get();
+			units.SpawnUnit(units.m_cakeChunkPrefab, new FVector2(0.5f, 0.5f));
 			game.Run("click m_readyDefendButton", "frames 1");
 			GameSystem gameSystem = GameSystem.Get();
-			UnitSystem units = UnitSystem.Get();
 			Assert.False(gameSystem.m_isDay);
 
 			// the spawn point's waves: two ants, then nothing more; the night goes on while they walk
@@ -257,6 +259,8 @@ public class LevelTests
 			Assert.Equal(2, gameSystem.m_currentDay);
 			Assert.Equal(14 + 10, Player.Get().m_resources.gold); // what was left, and the second day's gold
 			Assert.Equal(3, Player.Get().m_resources.workers);
+			// the cake's retrieval ends all the same and the next night may come
+			RunUntil(game, () => Level.Get().m_cakeRetrievalComplete, 300);
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}

@@ -498,7 +498,7 @@ public class ProjectileUnit : Unit
 	public void PushRotationToTransformWithInterpolation()
 	{
 		float alpha = (Time.time - Time.fixedTime) / Time.fixedDeltaTime;
-		float z = Mathf.Lerp((float)GetLastRotation(), (float)GetRotation(), alpha);
+		float z = Mathf.LerpAngle((float)GetLastRotation(), (float)GetRotation(), alpha);
 		transform.rotation = Quaternion.Euler(0f, 0f, z);
 	}
 }

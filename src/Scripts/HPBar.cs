@@ -110,7 +110,7 @@ public class HPBar : MonoBehaviour
 
         if (m_hideUntilDamaged)
         {
-            if (value < m_totalHP || m_untouchedSlices < m_totalHP)
+            if (value < m_totalHP || (m_cakeHPBar && m_untouchedSlices < m_totalHP))
             {
                 SetVisible(true);
             }

@@ -122,5 +122,10 @@ public class PathingLine : MonoBehaviour
         m_errorFlashing = false;
         m_lineRenderer.startColor = m_color;
         m_lineRenderer.endColor = m_color;
+        for (int i = 0; i < m_grasshopperLineRenderers.Count; i++)
+        {
+            m_grasshopperLineRenderers[i].startColor = m_color;
+            m_grasshopperLineRenderers[i].endColor = m_color;
+        }
     }
 }

@@ -534,7 +534,7 @@ public class UnitSystem : MonoBehaviour
 	public bool PositionIsInSameGridSquareAsRearmostCakeSlice(FVector2 position)
 	{
 		if (m_activeCakeChunks.Count == 0) { return false; }
-		int highestIndex = 0;
+		int highestIndex = -1;
 		GridCoords spawnCoords = null;
 		for (int i = 0; i < m_activeCakeChunks.Count; ++i)
 		{

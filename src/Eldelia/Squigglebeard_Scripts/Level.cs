@@ -320,6 +320,11 @@ public class Level : MonoBehaviour
 							}
 						}
 					}
+					else
+					{
+						//no unclaimed piece lies on a spawn's path, where the egg birds walk: they are left
+						m_spawningCakeRetrievalEggbrids = false;
+					}
 				}
 				else
 				{

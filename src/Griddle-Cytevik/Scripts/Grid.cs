@@ -98,7 +98,7 @@ public class Grid : MonoBehaviour
         } else {
             // for even footprint: round position x towards center revealing x - footprint.x / 2
             if (pos.x < 0) {
-                if ((pos.x % 1) < 0.5f) {
+                if (FixedPoint.Abs(pos.x % 1) < 0.5f) {
                     x = FixedPoint.CeilToInt(pos.x);
                 } else {
                     x = FixedPoint.FloorToInt(pos.x);
@@ -122,7 +122,7 @@ public class Grid : MonoBehaviour
         else
         {
             if (pos.y < 0) {
-                if ((pos.y % 1) < 0.5f) {
+                if (FixedPoint.Abs(pos.y % 1) < 0.5f) {
                     y = FixedPoint.CeilToInt(pos.y);
                 } else {
                     y = FixedPoint.FloorToInt(pos.y);
@@ -296,8 +296,11 @@ public class Grid : MonoBehaviour
         
         for (int s = 1; s <= footprint.x; s++) { // s acts as 1-based x
             for (int v = 1; v <= footprint.y; v++) { // v acts as 1-based y
-                // find our current space w.r.t. origin
+                // find our current space w.r.t. origin and make sure it is valid
                 GridCoords curr = origin + new GridCoords(s - 1, v - 1);
+                if (!GridCoordsValid(curr)) {
+                    continue;
+                }
 
                 m_gridTerrainObjects[curr.x, curr.y] = terrainObj;
                 UpdateGridFlags(curr);

@@ -189,7 +189,7 @@ public class FixedPoint
 	public static FixedPoint Parse(string floatString)
 	{
 		// We use parse since it is deterministic while toString is not
-		return float.Parse(floatString);
+		return float.Parse(floatString, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static explicit operator float(FixedPoint value)

@@ -393,11 +393,11 @@ public class WaveEditorPanel : UIControl
 					waveNode.Attributes.Append(countAttr);
 
 					XmlAttribute spawnDelayAttr = doc.CreateAttribute("spawnDelay");
-					spawnDelayAttr.Value = FixedPoint.GameLoopsToTime(waveSpawn.m_spawnDelayLoops).ToString();
+					spawnDelayAttr.Value = FixedPoint.GameLoopsToTime(waveSpawn.m_spawnDelayLoops).ToString(System.Globalization.CultureInfo.InvariantCulture);
 					waveNode.Attributes.Append(spawnDelayAttr);
 					
 					XmlAttribute waveDelayAttr = doc.CreateAttribute("waveDelay");
-					waveDelayAttr.Value = FixedPoint.GameLoopsToTime(waveSpawn.m_waveDelayLoops).ToString();
+					waveDelayAttr.Value = FixedPoint.GameLoopsToTime(waveSpawn.m_waveDelayLoops).ToString(System.Globalization.CultureInfo.InvariantCulture);
 					waveNode.Attributes.Append(waveDelayAttr);
 					
 					XmlAttribute swarmPatternAttr = doc.CreateAttribute("swarmPattern");

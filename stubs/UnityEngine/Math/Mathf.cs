@@ -123,5 +123,12 @@ namespace UnityEngine
 		}
 
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
+
+		// the angles in degrees, the shorter way round
+		public static float LerpAngle(float a, float b, float t)
+		{
+			float delta = ((b - a) % 360f + 540f) % 360f - 180f;
+			return a + delta * Clamp01(t);
+		}
 	}
 }

@@ -210,7 +210,10 @@ public class SpawnPoint : MonoBehaviour
                 GenerateEndlessWaves();
             }
 
-            SetNextCreepOnUI(0);
+            if (CurrentNight().m_waves.Count > 0)
+            {
+                SetNextCreepOnUI(0);
+            }
         }
         else
         {

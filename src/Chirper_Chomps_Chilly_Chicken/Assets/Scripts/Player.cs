@@ -1090,7 +1090,7 @@ public class Player : MonoBehaviour
             for( int workerIndex = 0; workerIndex < level.m_workerCount; workerIndex++ )
             {
                 WorkerUnit activeWorker = m_activeWorkers[workerIndex];
-                if( activeWorker )
+                if( activeWorker && activeWorker.m_structureAssignment != sUnit )
                 {
                     CancelWork( activeWorker.m_structureAssignment );
                 }

@@ -572,6 +572,7 @@ public class StructureUnit : Unit
         m_damageDealtThisNight = 0;
         m_nightsActive = 0;
         m_totalTargetsHit = 0;
+        m_abilTargetsHit = 0;
         m_timesFired = 0;
         m_coverage = (FixedPoint)0;
     }

@@ -127,7 +127,7 @@ public class Centipede : EnemyUnit
 
 		//Does the head have enough health to support a new segment?
 		int healthPerSegment = m_maxHP / (this.m_maxSegmentCount + 1);
-		if ( m_currentHP <= this.m_currentSegmentCount * healthPerSegment )
+		while ( this.m_currentSegmentCount > 0 && m_currentHP <= this.m_currentSegmentCount * healthPerSegment )
 		{
 			this.m_currentSegmentCount--;
 			if ( m_segments.Count > m_currentSegmentCount && m_segments.Count > 0 )
