@@ -255,6 +255,19 @@ public class SaveResumeTests
 	}
 
 	[Fact]
+	public void ASettingsFileOfNeitherFormatGivesTheDefaultSettings()
+	{
+		using (GameRun game = new GameRun())
+		{
+			File.WriteAllText(game.m_dataDir + GameConstants.C_SETTINGS_FILE, "not a settings file");
+			game.Run("frames 90", "click m_playButton", "frames 120");
+			Assert.Equal(new GameSettingsProto().m_musicVolume, GameSystem.Get().m_gameSettings.m_musicVolume);
+			Assert.NotNull(WorldMapPanel.Get());
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	[Fact]
 	public void OlderFormatSettingsProgressAndSaveFilesAreReadAndConverted()
 	{
 		using (GameRun game = new GameRun())

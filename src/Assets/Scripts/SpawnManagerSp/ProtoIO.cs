@@ -58,7 +58,7 @@ public static class ProtoIO
 			if(typeof(T) == typeof(ProtoClasses.GameSettingsProto))
 			{
 				GameSettings gameSettings = EasySerializer.DeserializeObjectFromFile(dirPath, fileName) as GameSettings;
-				loadedObject = (T)(object)gameSettings.ConvertToProto();
+				loadedObject = (T)(object)gameSettings?.ConvertToProto();
 			}
 			else if(typeof(T) == typeof(ProtoClasses.LeaderboardCacheProto))
 			{
@@ -68,12 +68,12 @@ public static class ProtoIO
 			else if(typeof(T) == typeof(ProtoClasses.SaveGameProto))
 			{
 				SaveGame saveGame = EasySerializer.DeserializeObjectFromFile(dirPath, fileName) as SaveGame;
-				loadedObject = (T)(object)saveGame.ConvertToProto();
+				loadedObject = (T)(object)saveGame?.ConvertToProto();
 			}
 			else if(typeof(T) == typeof(ProtoClasses.PlayerProgressProto))
 			{
 				PlayerProgress playerData = EasySerializer.DeserializeObjectFromFile(dirPath, fileName) as PlayerProgress;
-				loadedObject = (T)(object)playerData.ConvertToProto();
+				loadedObject = (T)(object)playerData?.ConvertToProto();
 			}
 			else
 			{
