@@ -165,6 +165,18 @@ public class SettingsAlmanacTests
 	}
 
 	[Fact]
+	public void AParameterShorterThanItsLengthLimitIsShownWhole()
+	{
+		using (GameRun game = new GameRun())
+		{
+			game.Run("frames 90");
+			PlayerLoop.RegisterResource("GameStrings_vi", new TextAsset("Test/Day=Day <d=m_currentDay,2/> of 12"));
+			GameStrings.Get().LoadLanguage(SupportedLanguages.vietnamese);
+			Assert.Equal("Day 3 of 12", GameStrings.String("Test/Day", new ProtoClasses.GameStateProto { m_currentDay = 3 }));
+		}
+	}
+
+	[Fact]
 	public void TheAlmanacShowsOnlyUnlockedPagesAndRecordsTheViewedOnes()
 	{
 		using (GameRun game = new GameRun())

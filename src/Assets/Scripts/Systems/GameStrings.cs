@@ -162,7 +162,7 @@ public class GameStrings : MonoBehaviour
 
 #if UNITY_STANDALONE_WIN
         string[] split = gameStringsFile.text.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-#elif UNITY_STANDALONE_OSX
+#else
         string[] split = gameStringsFile.text.Split('\n');
 #endif
 
@@ -203,7 +203,7 @@ public class GameStrings : MonoBehaviour
                     }
                 }
 
-                if (startIdx > 0 && endIdx > 0)
+                if (startIdx > m_platformTag.Length && endIdx > 0)
                     fullTagReplace = platformTagString.Substring(startIdx, endIdx - startIdx);
 
                 mod = mod.Replace(platformTagString, fullTagReplace);
@@ -282,7 +282,7 @@ public class GameStrings : MonoBehaviour
 
                 string value = ValueFromVariablePath(varName, obj, path);
 
-                if (paramSubstrLength > 0)
+                if (paramSubstrLength > 0 && paramSubstrLength < value.Length)
                 {
                     value = value.Substring(0, paramSubstrLength);
                 }
@@ -320,7 +320,7 @@ public class GameStrings : MonoBehaviour
             }
 
             object newObj = firstField.GetValue(obj);
-            return ValueFromVariablePath(restOfString, newObj, gamestringPath);
+            return newObj == null ? string.Empty : ValueFromVariablePath(restOfString, newObj, gamestringPath);
         }
         else
         {
@@ -331,7 +331,7 @@ public class GameStrings : MonoBehaviour
                 return string.Empty;
             }
 
-            return field.GetValue(obj).ToString();
+            return Convert.ToString(field.GetValue(obj));
         }
     }
 }
