@@ -34,12 +34,12 @@ public class EasySerializer
 			}
 		}
 
-		stream = File.Open(path, FileMode.Create);
-		
-		BinaryFormatter serializer = new BinaryFormatter();
-		serializer.Binder = new VersionDeserializationBinder();
-		serializer.Serialize(stream, serializableObject);
-		stream.Close();
+		using (stream = File.Open(path, FileMode.Create))
+		{
+			BinaryFormatter serializer = new BinaryFormatter();
+			serializer.Binder = new VersionDeserializationBinder();
+			serializer.Serialize(stream, serializableObject);
+		}
 	}
 	
 	public static object DeserializeObjectFromFile (string dirPath, string fileName)

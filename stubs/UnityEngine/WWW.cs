@@ -101,5 +101,10 @@ namespace UnityEngine
 		{
 			get { return m_task.IsCompleted ? Encoding.UTF8.GetString(m_bytes) : ""; }
 		}
+
+		// The answer is read whole as it comes: nothing is held to release.
+		public void Dispose()
+		{
+		}
 	}
 }

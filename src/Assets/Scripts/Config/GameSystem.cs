@@ -2200,6 +2200,8 @@ public class GameSystem : MonoBehaviour
         byte[] screenShotBytes = tex.EncodeToJPG(80);
         cam.targetTexture = null;
         RenderTexture.active = null;
+        Destroy(renderTex);
+        Destroy(tex);
 
         //build the data to send
         WWWForm form = new WWWForm();

@@ -446,6 +446,7 @@ public class PlayerProgress
 	public static void CompletePostLevelSurvey(string level)
 	{
 		m_instance.m_surveyTakenForLevel[level] = true;
+		Save();
 	}
 	
 	public static bool PostLevelSurveyEnabledForLevel(string level)

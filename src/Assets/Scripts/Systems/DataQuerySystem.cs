@@ -52,11 +52,13 @@ public class DataQuerySystem : MonoBehaviour
 
     IEnumerator RequestLeaderboardData(List<string> levels)
     {
-        while (m_requestCount >= m_maxRequestsPerSecond)
-            yield return new WaitForSecondsRealtime(m_requestWaitTime);
-
         for (int i = 0; i < levels.Count; ++i)
+        {
+            while (m_requestCount >= m_maxRequestsPerSecond)
+                yield return new WaitForSecondsRealtime(m_requestWaitTime);
+
             PostLeaderboardGet(C_GET_LEADERBOARD, levels[i], LeaderboardCache.ParseAndStoreData);
+        }
     }
 
 

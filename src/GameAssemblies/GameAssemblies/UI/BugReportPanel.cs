@@ -58,6 +58,7 @@ public class BugReportPanel : UIControl
 		tex.ReadPixels(new Rect(0,0,width,height),0,0);
 		tex.Apply();
 		byte[] screenShotBytes = tex.EncodeToPNG();
+		Destroy(tex);
 
 		SetAnchoredPositionRaw(m_anchoredPosition);
 		uiSystem.m_settingsPanel.SetAnchoredPositionRaw(settingsAnchoredPosition);

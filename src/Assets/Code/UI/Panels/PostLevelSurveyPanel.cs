@@ -188,6 +188,7 @@ public class PostLevelSurveyPanel : UIControl
             m_errorTextLabel.SetText(w.error);
             m_errorControls.SetVisible(true);
         }
+        w.Dispose();
 
         while (Time.unscaledTime < m_submitTime + m_minDisplayTimeAfterSubmit)
         {
