@@ -202,13 +202,15 @@ public class DevToolsTests
 		using (DevRun run = StartLevel())
 		{
 			UISystem ui = UISystem.Get();
-			run.Run("key ToggleEditorMode", "frames 1", "click West", "frames 1");
+			// a wave count confirmed before a spawn point is chosen is ignored
+			run.Run("key ToggleEditorMode", "frames 1", "set m_waveEditorPanel.m_waveCountEdit 3", "click West", "frames 1");
+			Assert.Null(PlayerLoop.LastException);
 			Assert.True(ui.m_waveEditorPanel.GetVisibleInHierarchy());
 			Assert.Equal("West", ui.m_waveEditorPanel.m_spawnPointsList.m_selectedPointLabel.GetText());
 			Assert.Equal("1", ui.m_waveEditorPanel.m_waveCountEdit.GetText());
 
-			// the first night's wave: count, delays, swarm pattern (its spawn delay comes with it, then edited)
-			run.Run("set m_swarmPatternDropdown 1", "set m_countEditBox 5", "set m_spawnDelayEditBox 0.25", "set m_waveDelayEditBox 2.5", "frames 1");
+			// the first night's wave: no swarm pattern, then one; count, delays (the pattern's spawn delay comes with it, then edited)
+			run.Run("set m_swarmPatternDropdown 0", "set m_swarmPatternDropdown 1", "set m_countEditBox 5", "set m_spawnDelayEditBox 0.25", "set m_waveDelayEditBox 2.5", "frames 1");
 			// a second night shown by the slider: two waves, then three (a new empty wave)
 			run.Run("set m_waveEditorPanel.m_nightSlider 2", "frames 1");
 			Assert.Equal("2", ui.m_waveEditorPanel.m_nightEdit.GetText());
@@ -232,6 +234,7 @@ public class DevToolsTests
 			Assert.Equal(new[] { "Ant1", "Ant2", "" }, night2.m_waves.Select(w => w.m_swarmPattern).ToArray());
 			Assert.Equal(new[] { 2, 1, 0 }, night2.m_waves.Select(w => w.m_count).ToArray());
 			Assert.Equal(8, night2.m_waves[1].m_spawnDelayLoops);
+			Assert.Null(PlayerLoop.LastException);
 		}
 	}
 
@@ -248,9 +251,11 @@ public class DevToolsTests
 			run.Run(Build(1, 3, 2));
 			run.Run(Build(2, 3, 2));
 
-			// two tests saved from the panel; a click on the first in the list selects it
+			// Run Selected with no test chosen does nothing; two tests saved from the panel; a click on the first in the list selects it
 			BalanceTestEditorPanel panel = UISystem.Get().m_balanceTestEditorPanel;
-			run.Run("key ToggleBalanceTestPanel", "set m_balanceTestEditorPanel.m_newTestNameEditBox towers", "click BalanceSaveTestAsNewButton");
+			run.Run("key ToggleBalanceTestPanel", "click BalanceRunSelectedButton", "frames 60");
+			Assert.False(GameSystem.Get().m_runningBalanceTest);
+			run.Run("set m_balanceTestEditorPanel.m_newTestNameEditBox towers", "click BalanceSaveTestAsNewButton");
 			run.Run("set m_balanceTestEditorPanel.m_newTestNameEditBox other", "click BalanceSaveTestAsNewButton");
 			Assert.Equal("other", panel.m_testNameLabel.GetText());
 			run.Run("click towers");
@@ -261,6 +266,9 @@ public class DevToolsTests
 			run.Run("click towers");
 
 			// the selected test: its state loaded in the BalanceTest level, the night run at the test speed until day
+			// (its walls and towers as if they cost no worker, as a structure's data may say)
+			UnitSystem.Get().m_wallUnit.m_buildCost = new Resources(0, 1);
+			UnityPlayer.Units.Prefab<StructureUnit>("Strawberry").m_buildCost = new Resources(0, 5);
 			run.Run("click BalanceRunSelectedButton", "frames 90");
 			Assert.True(GameSystem.Get().m_runningBalanceTest);
 			for (int i = 0; i < 200 && GameSystem.Get().m_runningBalanceTest; i++)
@@ -275,7 +283,7 @@ public class DevToolsTests
 			Assert.Equal(1f, Time.timeScale);
 			string[] results = System.IO.File.ReadAllLines(run.File(GameConstants.C_BALANCE_TEST_OUTPUT_FILE + "1" + GameConstants.C_BALANCE_TEST_OUTPUT_EXT));
 			Assert.Equal("Normal Damage", results[0]);
-			Assert.Equal("Test Name,Ant1,Ant2", results[1]);
+			Assert.Equal("Test Name,Ant1", results[1]);
 			Assert.StartsWith("towers,", results[2]);
 			Assert.True(int.Parse(results[2].Split(',')[1]) > 0);
 

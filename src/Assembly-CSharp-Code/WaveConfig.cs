@@ -70,7 +70,7 @@ public class WaveConfig : UIControl
     private void RedrawPanel()
     {
         this.m_controlsEnabled = false;
-        this.m_enemyTypeImage.SetImage(this.m_swarmPattern.GetPreviewImage());
+        this.m_enemyTypeImage.SetImage(this.m_swarmPattern != null ? this.m_swarmPattern.GetPreviewImage() : null);
         this.m_countEditBox.SetText(this.m_count);
         this.m_spawnDelayEditBox.SetText((string)this.m_spawnDelay);
         this.m_waveDelayEditBox.SetText((string)this.m_waveDelay);
@@ -82,7 +82,7 @@ public class WaveConfig : UIControl
         {
             this.m_swarmPatternDropdown.SelectItem(0);
         }
-        int a = this.m_swarmPattern.StrengthRating();
+        int a = this.m_swarmPattern != null ? this.m_swarmPattern.StrengthRating() : 0;
         this.m_strValueLabel.SetText(a);
         this.m_totalStrValueLabel.SetText("T:" + (a * this.m_count).ToString());
         FixedPoint d = (!(this.m_spawnDelay > (FixedPoint)0)) ? (FixedPoint)1 : this.m_spawnDelay;
@@ -110,7 +110,7 @@ public class WaveConfig : UIControl
         {
             return;
         }
-        float a = float.Parse(this.m_waveDelayEditBox.GetText());
+        float.TryParse(this.m_waveDelayEditBox.GetText(), out float a);
         FixedPoint waveDelay = FixedPoint.Max((FixedPoint)0, (FixedPoint)a);
         waveDelay -= waveDelay % GameConstants.C_FIXED_TIME_STEP;
         this.m_waveDelay = waveDelay;
@@ -124,7 +124,7 @@ public class WaveConfig : UIControl
         {
             return;
         }
-        float a = float.Parse(this.m_spawnDelayEditBox.GetText());
+        float.TryParse(this.m_spawnDelayEditBox.GetText(), out float a);
         FixedPoint spawnDelay = FixedPoint.Max((FixedPoint)0, (FixedPoint)a);
         spawnDelay -= spawnDelay % GameConstants.C_FIXED_TIME_STEP;
         this.m_spawnDelay = spawnDelay;
@@ -140,7 +140,10 @@ public class WaveConfig : UIControl
         }
         this.m_controlsEnabled = false;
         this.m_swarmPattern = UnitSystem.Get().SwarmPatternFromId(this.m_swarmPatternDropdown.CurrentSelectionText());
-        this.m_spawnDelay = this.m_swarmPattern.m_spawnDelay;
+        if (this.m_swarmPattern != null)
+        {
+            this.m_spawnDelay = this.m_swarmPattern.m_spawnDelay;
+        }
         this.m_spawnDelayEditBox.SetText((string)this.m_spawnDelay);
         this.m_controlsEnabled = true;
         this.m_waveEditorPanel.UpdateWaveData(this);

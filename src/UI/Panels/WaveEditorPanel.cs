@@ -203,7 +203,7 @@ public class WaveEditorPanel : UIControl
 	
 	public void WaveCountEditConfirm()
 	{
-		if (!m_controlsEnabled) {
+		if (!m_controlsEnabled || m_selectedSpawnPoint == -1) {
 			return;
 		}
 		int editValue = Util.IntParseFast(m_waveCountEdit.GetText ());

@@ -153,6 +153,11 @@ public class BalanceTestEditorPanel : UIControl
 
 	public void RunSelectedButtonClicked()
 	{
+		if(m_selectedTest == string.Empty)
+		{
+			return;
+		}
+
 		StartCoroutine(RunSpecificTest(m_selectedTest,m_selectedNightIndex));
 	}
 
@@ -246,7 +251,7 @@ public class BalanceTestEditorPanel : UIControl
 		yield return new WaitForSecondsRealtime(C_LOAD_DELAY);
 
 		m_creepNames.Clear();
-		for(int n=0;n<Level.Get().m_dayCount;n++)
+		for(int n=night-1;n<night;n++)
 		{
 			m_creepNames.Add(Level.Get().m_spawnPoints[0].m_spawnNights[n].m_waves[0].m_swarmPattern);
 		}
@@ -317,7 +322,7 @@ public class BalanceTestEditorPanel : UIControl
 				totalDamage += s.m_damageDealt;
 				normalDamagePerGold += (s.m_damageDealt-s.m_abilDamageDealt)/gold;
 				totalDamagePerGold += (s.m_damageDealt)/gold;
-				totalDamagePerWorkerSpent += (s.m_damageDealt)/workers;
+				totalDamagePerWorkerSpent += workers > 0 ? (s.m_damageDealt)/workers : 0;
 
 				normalHits += s.m_totalTargetsHit - s.m_abilTargetsHit;
 				totalTargetsHit += s.m_totalTargetsHit;
@@ -468,7 +473,7 @@ public class BalanceTestEditorPanel : UIControl
 							totalDamage += s.m_damageDealt;
 							normalDamagePerGold += (s.m_damageDealt-s.m_abilDamageDealt)/gold;
 							totalDamagePerGold += (s.m_damageDealt)/gold;
-							totalDamagePerWorkerSpent += (s.m_damageDealt)/workers;
+							totalDamagePerWorkerSpent += workers > 0 ? (s.m_damageDealt)/workers : 0;
 
 							normalHits += s.m_totalTargetsHit - s.m_abilTargetsHit;
 							totalTargetsHit += s.m_totalTargetsHit;
