@@ -199,6 +199,7 @@ public class SettingsAlmanacTests
 			Assert.False(almanac.m_previousPageButton.GetVisibleInHierarchy());
 			game.Run("click AlmanacCreepsButton");
 			Assert.True(almanac.m_creepPanel.GetVisibleInHierarchy());
+			Assert.False(almanac.m_nextPageButton.GetVisibleInHierarchy());
 			game.Run("click AlmanacTowersButton");
 			Assert.True(almanac.m_towerPanel.GetVisibleInHierarchy());
 			game.Run("click AlmanacCloseButton", "frames 1");
@@ -224,6 +225,30 @@ public class SettingsAlmanacTests
 			Assert.True(PlayerProgress.TowerPageUnlocked("Strawberry"));
 			Assert.False(PlayerProgress.TowerPageUnlocked("Frosting"));
 			Assert.Equal(2, PlayerProgress.GetAlamanacUsage());
+			Assert.Null(PlayerLoop.LastException);
+		}
+	}
+
+	// left at the last creep page (Spider, no Next), the almanac opened by Level07's new creep panel shows Ant's page with Next
+	[Fact]
+	public void TheNewCreepPanelOpensTheAlmanacAtTheCreepsPageWithTheNextPageButton()
+	{
+		using (GameRun game = new GameRun())
+		{
+			ToWorldMap(game);
+			PlayerProgress.UnlockCreepPage("Worm");
+			PlayerProgress.UnlockCreepPage("Spider");
+			game.Unlock("Level07");
+			game.Run("click Level07", "frames 2", "click m_mapNodePopupPanel.m_playResumeButton", "frames 60", "click UnlockContinueButton", "frames 1");
+			AlmanacPanel almanac = UISystem.Get().m_almanacPanel;
+			game.Run("key Almanac", "frames 1", "click AlmanacCreepsButton", "click m_almanacPanel.m_nextPageButton");
+			Assert.Equal(CreepName("Spider"), almanac.m_creepPage1.m_creepNameLabel.GetText());
+			Assert.False(almanac.m_nextPageButton.GetVisibleInHierarchy());
+
+			game.Run("key Cancel", "frames 1", "click m_newCreepPanel", "frames 1");
+			Assert.True(almanac.GetVisibleInHierarchy());
+			Assert.Equal(CreepName("Ant"), almanac.m_creepPage1.m_creepNameLabel.GetText());
+			Assert.True(almanac.m_nextPageButton.GetVisibleInHierarchy());
 			Assert.Null(PlayerLoop.LastException);
 		}
 	}

@@ -197,6 +197,7 @@ public class AlmanacPanel : UIControl
         PopulateCreepPanel();
 
         m_previousPageButton.SetVisible(true);
+        m_nextPageButton.SetVisible(m_creepPageIndex < m_creepPages.Count - 2);
     }
 
     public void JumpToTower(StructureUnit tower)
@@ -234,6 +235,7 @@ public class AlmanacPanel : UIControl
 
                 PopulateCreepPanel();
 
+                m_nextPageButton.SetVisible(true);
                 if (m_creepPageIndex >= m_creepPages.Count - 2)
                 {
                     m_nextPageButton.SetVisible(false);
