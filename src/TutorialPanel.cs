@@ -60,7 +60,7 @@ public class TutorialPanel : UIControl
 
         m_clickToContinueReady = true;
 
-        float alphaMod = timeDisplayed / m_clickToContinueFadeInTime;
+        float alphaMod = (timeDisplayed - m_clickToContinueDelayTime) / m_clickToContinueFadeInTime;
         if (alphaMod >= 1.0f)
         {
             m_clickToContinueLabel.SetColor(m_baseColor);

@@ -51,7 +51,7 @@ public class ChallengeLevelList : UIControl
 
     public void ListButtonClicked(ChallengeLevelListButton button, LevelData level)
     {
-        if (this.m_selectedButton)
+        if (this.m_selectedButton && this.m_selectedButton != button)
         {
             this.m_selectedButton.m_selectedBacking.SetVisible(false);
         }

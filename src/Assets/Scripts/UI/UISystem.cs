@@ -146,6 +146,8 @@ public class UISystem : UIControl
 				m_fadingScreen = false;
 				m_screenFader.SetColor(m_clearColor);
 				m_screenFader.SetVisible(false);
+				Destroy(m_screenFader.m_imageComponent.sprite.texture);
+				Destroy(m_screenFader.m_imageComponent.sprite);
 			}
 			else
 			{
@@ -653,7 +655,7 @@ public class UISystem : UIControl
 				}
 
 				WorkerUnit worker = u.GetComponent<WorkerUnit>();
-				if (worker != null)
+				if (worker != null && worker.m_structureAssignment != null)
 				{
 					u = worker.m_structureAssignment;
 				}

@@ -65,10 +65,10 @@ public class SaveList : UIList {
 	public void UpdateStateUI() {
 		int day = m_slider.GetCurrentValue();
 		int dayIndex = Util.StateIndexForSpecificState(m_currentSave, day, true);
-		GameStateProto state = m_currentSave.m_gameStates[dayIndex];
+		GameStateProto state = dayIndex < 0 ? null : m_currentSave.m_gameStates[dayIndex];
 		
 		m_dayCountLabel.SetText(day + "/" + m_slider.GetMaxValue());
 		
-		m_timeLabel.SetText(Util.FormatTimestamp(state.m_timeElapsed));
+		m_timeLabel.SetText(state == null ? string.Empty : Util.FormatTimestamp(state.m_timeElapsed));
 	}
 }

@@ -45,7 +45,7 @@ public class DemoCompletePanel : UIControl
 
     public void EmailEntryEditEnd()
     {
-        if (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))
+        if ((Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)) && m_okButton.IsEnabled())
         {
             OKButtonClick();
         }

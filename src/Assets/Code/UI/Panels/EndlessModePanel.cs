@@ -72,9 +72,9 @@ public class EndlessModeOverPanel : UIControl
         else if (GameSystem.Get().m_runMode == RunMode.kartridge)
         {
             string kartridgeUsername = Kartridge.GetUsername();
-            if (kartridgeUsername != null)
+            if (kartridgeUsername != null || PlayerProgress.GetVanityName() != string.Empty)
             {
-                if (PlayerProgress.GetVanityName() != kartridgeUsername)
+                if (kartridgeUsername != null && PlayerProgress.GetVanityName() != kartridgeUsername)
                 {
                     m_nameToSubmit = kartridgeUsername;
                     StartCoroutine(VanityNameSubmit());
