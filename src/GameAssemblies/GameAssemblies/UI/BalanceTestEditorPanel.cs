@@ -251,10 +251,7 @@ public class BalanceTestEditorPanel : UIControl
 		yield return new WaitForSecondsRealtime(C_LOAD_DELAY);
 
 		m_creepNames.Clear();
-		for(int n=night-1;n<night;n++)
-		{
-			m_creepNames.Add(Level.Get().m_spawnPoints[0].m_spawnNights[n].m_waves[0].m_swarmPattern);
-		}
+		m_creepNames.Add(Level.Get().m_spawnPoints[0].m_spawnNights[night-1].m_waves[0].m_swarmPattern);
 		m_balanceTestData = new List<BalanceTestData>();
 
 		BalanceTestData testData = new BalanceTestData();
