@@ -304,11 +304,11 @@ public class DataCollection
     {
         int index = night - 1;
         PerfDataProto perfDataProto = m_instance.perfData[index];
-        double num = deltaTime * 1000f;
-        double num2 = perfDataProto.frameCount / (double)(perfDataProto.frameCount + 1) * perfDataProto.avgDeltaTimeMS;
+        double deltaTimeMS = deltaTime * 1000f;
+        double avgDeltaTimeMS = perfDataProto.frameCount / (double)(perfDataProto.frameCount + 1) * perfDataProto.avgDeltaTimeMS;
         ++perfDataProto.frameCount;
-        num2 += num / perfDataProto.frameCount;
-        perfDataProto.avgDeltaTimeMS = num2;
+        avgDeltaTimeMS += deltaTimeMS / perfDataProto.frameCount;
+        perfDataProto.avgDeltaTimeMS = avgDeltaTimeMS;
     }
 
     public static WormKillDataProto WormKillDataForNight(int night)
