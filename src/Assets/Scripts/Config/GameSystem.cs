@@ -637,7 +637,7 @@ public class GameSystem : MonoBehaviour
     void ResetGameState()
     {
         m_specialTutorialPause = false;
-        m_victoryLevel = 3;
+        m_victoryLevel = GameConstants.C_MAX_VIC_LEVEL;
         m_spiceCollected = 0;
         m_gameLoop = 0;
         m_isDay = true;
