@@ -187,9 +187,7 @@ public class DataQuerySystem : MonoBehaviour
         while (m_requestCount >= m_maxRequestsPerSecond)
             yield return new WaitForSecondsRealtime(m_requestWaitTime);
 
-        string url = C_GET_BUILD;
-
-        BuildGet(url, outputFileName, SaveBuildFile);
+        BuildGet(C_GET_BUILD, outputFileName, SaveBuildFile);
     }
 
 
