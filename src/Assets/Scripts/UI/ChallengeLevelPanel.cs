@@ -94,49 +94,49 @@ public class ChallengeLevelPanel : UIControl
             UnityEngine.Object.Destroy(this.m_spawnPreviews[i].gameObject);
         }
         this.m_spawnPreviews.Clear();
-        List<string> list = Level.CreepTypesForLevel(this.m_selectedLevel.m_id);
-        int num = 0;
-        int num2 = 0;
-        for (int j = 0; j < list.Count; j++)
+        List<string> creepTypes = Level.CreepTypesForLevel(this.m_selectedLevel.m_id);
+        int row = 0;
+        int column = 0;
+        for (int i = 0; i < creepTypes.Count; i++)
         {
-            num2 = j % this.c_horizontalCount;
-            if (j > 0 && j % this.c_horizontalCount == 0)
+            column = i % this.c_horizontalCount;
+            if (i > 0 && i % this.c_horizontalCount == 0)
             {
-                num++;
+                row++;
             }
-            EnemyUnit unit = UnitSystem.Get().UnitFromId(list[j]) as EnemyUnit;
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_nodePopupPanel.m_spawnPreviewPrefab.gameObject);
-            gameObject.transform.SetParent(this.m_creepList.transform, true);
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            RectTransform component = gameObject.GetComponent<RectTransform>();
-            component.anchoredPosition = new Vector2((float)(this.m_nodePopupPanel.c_xOffset + this.m_nodePopupPanel.c_rectWidthPerCreep * num2), (float)(this.m_nodePopupPanel.c_yOffset - this.m_nodePopupPanel.c_rectHeightPerCreep * num));
-            SpawnPreviewWave component2 = gameObject.GetComponent<SpawnPreviewWave>();
-            component2.SetCreep(unit);
-            component2.SetImage(unit.CreepIcon());
-            component2.SetCountVisible(false);
-            component2.SetTooltip(GameStrings.String(unit.m_displayName));
-            this.m_spawnPreviews.Add(component2);
+            EnemyUnit unit = UnitSystem.Get().UnitFromId(creepTypes[i]) as EnemyUnit;
+            GameObject previewObject = UnityEngine.Object.Instantiate<GameObject>(this.m_nodePopupPanel.m_spawnPreviewPrefab.gameObject);
+            previewObject.transform.SetParent(this.m_creepList.transform, true);
+            previewObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            RectTransform rectTransform = previewObject.GetComponent<RectTransform>();
+            rectTransform.anchoredPosition = new Vector2(this.m_nodePopupPanel.c_xOffset + this.m_nodePopupPanel.c_rectWidthPerCreep * column, this.m_nodePopupPanel.c_yOffset - this.m_nodePopupPanel.c_rectHeightPerCreep * row);
+            SpawnPreviewWave preview = previewObject.GetComponent<SpawnPreviewWave>();
+            preview.SetCreep(unit);
+            preview.SetImage(unit.CreepIcon());
+            preview.SetCountVisible(false);
+            preview.SetTooltip(GameStrings.String(unit.m_displayName));
+            this.m_spawnPreviews.Add(preview);
         }
     }
 
     public void PlayButtonClick()
     {
         GameSystem gameSystem = GameSystem.Get();
-        string text = this.m_selectedLevel.m_id;
-        if (PlayerProgress.GetResumeActiveForLevel(text))
+        string levelID = this.m_selectedLevel.m_id;
+        if (PlayerProgress.GetResumeActiveForLevel(levelID))
         {
-            ProtoClasses.SaveGameProto saveGameProto = ProtoIO.LoadObjectFromFile<ProtoClasses.SaveGameProto>(Application.persistentDataPath + "/" + GameConstants.C_RESUME_SAVE_DIR, text);
-            if (saveGameProto != null && gameSystem.m_levelData.ContainsKey(text) && gameSystem.m_levelData[text].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
+            ProtoClasses.SaveGameProto saveGameProto = ProtoIO.LoadObjectFromFile<ProtoClasses.SaveGameProto>(Application.persistentDataPath + "/" + GameConstants.C_RESUME_SAVE_DIR, levelID);
+            if (saveGameProto != null && gameSystem.m_levelData.ContainsKey(levelID) && gameSystem.m_levelData[levelID].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
             {
-                int num = saveGameProto.m_gameStates.Count - 1;
-                if (num >= 0 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
+                int lastStateIndex = saveGameProto.m_gameStates.Count - 1;
+                if (lastStateIndex >= 0 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
                 {
-                    gameSystem.LoadState(saveGameProto, num, false);
+                    gameSystem.LoadState(saveGameProto, lastStateIndex, false);
                     return;
                 }
             }
         }
-        gameSystem.LoadLevel(text, false, true, false, false);
+        gameSystem.LoadLevel(levelID, false, true, false, false);
     }
 
     public void ReplayButtonClick()
@@ -154,11 +154,11 @@ public class ChallengeLevelPanel : UIControl
             string levelName = saveGameProto.m_levelName;
             if (gameSystem.m_levelData.ContainsKey(levelName) && gameSystem.m_levelData[levelName].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
             {
-                int num = Level.NumberOfDaysForLevel(levelName) + 1;
-                int num2 = Util.StateIndexForSpecificState(saveGameProto, num, true);
-                if (num2 != -1 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
+                int lastDay = Level.NumberOfDaysForLevel(levelName) + 1;
+                int lastStateIndex = Util.StateIndexForSpecificState(saveGameProto, lastDay, true);
+                if (lastStateIndex != -1 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
                 {
-                    gameSystem.LoadStateAndSetDay(saveGameProto, false, num2, num, true, true, false, true);
+                    gameSystem.LoadStateAndSetDay(saveGameProto, false, lastStateIndex, lastDay, true, true, false, true);
                 }
             }
         }

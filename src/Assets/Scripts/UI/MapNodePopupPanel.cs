@@ -69,10 +69,10 @@ public class MapNodePopupPanel : UIControl
         this.m_levelNameLabel.SetTextFromGamestringPath(node.m_levelData.m_displayName);
         this.m_mapPreviewImage.SetImage(node.m_levelData.m_levelPreviewImage);
         this.m_victoryLevelImageNormal.SetImage(node.CakeImageForNode());
-        int num = Level.TotalSpiceInLevel(id);
-        if (num > 0)
+        int totalSpice = Level.TotalSpiceInLevel(id);
+        if (totalSpice > 0)
         {
-            this.m_spiceLabel.SetText(PlayerProgress.GetSpiceCollectedForLevel(id) + "/" + num);
+            this.m_spiceLabel.SetText(PlayerProgress.GetSpiceCollectedForLevel(id) + "/" + totalSpice);
             this.m_spiceLabel.SetVisible(true);
             this.m_spiceImage.SetVisible(true);
         }
@@ -128,28 +128,28 @@ public class MapNodePopupPanel : UIControl
             UnityEngine.Object.Destroy(this.m_spawnPreviews[i].gameObject);
         }
         this.m_spawnPreviews.Clear();
-        List<string> list = Level.CreepTypesForLevel(this.m_selectedNode.m_levelData.m_id);
-        int num = 0;
-        int num2 = 0;
-        for (int j = 0; j < list.Count; j++)
+        List<string> creepTypes = Level.CreepTypesForLevel(this.m_selectedNode.m_levelData.m_id);
+        int row = 0;
+        int column = 0;
+        for (int i = 0; i < creepTypes.Count; i++)
         {
-            num2 = j % this.c_horizontalCount;
-            if (j > 0 && j % this.c_horizontalCount == 0)
+            column = i % this.c_horizontalCount;
+            if (i > 0 && i % this.c_horizontalCount == 0)
             {
-                num++;
+                row++;
             }
-            EnemyUnit unit = UnitSystem.Get().UnitFromId(list[j]) as EnemyUnit;
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_spawnPreviewPrefab.gameObject);
-            gameObject.transform.SetParent(this.m_creepList.transform, true);
-            gameObject.transform.localScale = new Vector3(1f, 1f, 1f);
-            RectTransform component = gameObject.GetComponent<RectTransform>();
-            component.anchoredPosition = new Vector2((float)(this.c_xOffset + this.c_rectWidthPerCreep * num2), (float)(this.c_yOffset - this.c_rectHeightPerCreep * num));
-            SpawnPreviewWave component2 = gameObject.GetComponent<SpawnPreviewWave>();
-            component2.SetCreep(unit);
-            component2.SetImage(unit.CreepIcon());
-            component2.SetCountVisible(false);
-            component2.SetTooltip(GameStrings.String(unit.m_displayName));
-            this.m_spawnPreviews.Add(component2);
+            EnemyUnit unit = UnitSystem.Get().UnitFromId(creepTypes[i]) as EnemyUnit;
+            GameObject previewObject = UnityEngine.Object.Instantiate<GameObject>(this.m_spawnPreviewPrefab.gameObject);
+            previewObject.transform.SetParent(this.m_creepList.transform, true);
+            previewObject.transform.localScale = new Vector3(1f, 1f, 1f);
+            RectTransform rectTransform = previewObject.GetComponent<RectTransform>();
+            rectTransform.anchoredPosition = new Vector2(this.c_xOffset + this.c_rectWidthPerCreep * column, this.c_yOffset - this.c_rectHeightPerCreep * row);
+            SpawnPreviewWave preview = previewObject.GetComponent<SpawnPreviewWave>();
+            preview.SetCreep(unit);
+            preview.SetImage(unit.CreepIcon());
+            preview.SetCountVisible(false);
+            preview.SetTooltip(GameStrings.String(unit.m_displayName));
+            this.m_spawnPreviews.Add(preview);
         }
     }
 
@@ -157,21 +157,21 @@ public class MapNodePopupPanel : UIControl
     {
         GameSystem gameSystem = GameSystem.Get();
         WorldMapPanel worldMapPanel = WorldMapPanel.Get();
-        string text = worldMapPanel.m_selectedNode.m_levelData.m_id;
-        if (PlayerProgress.GetResumeActiveForLevel(text))
+        string levelID = worldMapPanel.m_selectedNode.m_levelData.m_id;
+        if (PlayerProgress.GetResumeActiveForLevel(levelID))
         {
-            ProtoClasses.SaveGameProto saveGameProto = ProtoIO.LoadObjectFromFile<ProtoClasses.SaveGameProto>(Application.persistentDataPath + "/" + GameConstants.C_RESUME_SAVE_DIR, text);
-            if (saveGameProto != null && gameSystem.m_levelData.ContainsKey(text) && gameSystem.m_levelData[text].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
+            ProtoClasses.SaveGameProto saveGameProto = ProtoIO.LoadObjectFromFile<ProtoClasses.SaveGameProto>(Application.persistentDataPath + "/" + GameConstants.C_RESUME_SAVE_DIR, levelID);
+            if (saveGameProto != null && gameSystem.m_levelData.ContainsKey(levelID) && gameSystem.m_levelData[levelID].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
             {
-                int num = saveGameProto.m_gameStates.Count - 1;
-                if (num >= 0 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
+                int lastStateIndex = saveGameProto.m_gameStates.Count - 1;
+                if (lastStateIndex >= 0 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
                 {
-                    gameSystem.LoadState(saveGameProto, num, false);
+                    gameSystem.LoadState(saveGameProto, lastStateIndex, false);
                     return;
                 }
             }
         }
-        gameSystem.LoadLevel(text, false, true, false, false);
+        gameSystem.LoadLevel(levelID, false, true, false, false);
     }
 
     public void ReplayButtonClick()
@@ -189,11 +189,11 @@ public class MapNodePopupPanel : UIControl
             string levelName = saveGameProto.m_levelName;
             if (gameSystem.m_levelData.ContainsKey(levelName) && gameSystem.m_levelData[levelName].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
             {
-                int num = Level.NumberOfDaysForLevel(levelName) + 1;
-                int num2 = Util.StateIndexForSpecificState(saveGameProto, num, true);
-                if (num2 != -1 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
+                int lastDay = Level.NumberOfDaysForLevel(levelName) + 1;
+                int lastStateIndex = Util.StateIndexForSpecificState(saveGameProto, lastDay, true);
+                if (lastStateIndex != -1 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
                 {
-                    gameSystem.LoadStateAndSetDay(saveGameProto, false, num2, num, true, true, false, true);
+                    gameSystem.LoadStateAndSetDay(saveGameProto, false, lastStateIndex, lastDay, true, true, false, true);
                 }
             }
         }
@@ -209,9 +209,9 @@ public class MapNodePopupPanel : UIControl
             string levelName = saveGameProto.m_levelName;
             if (gameSystem.m_levelData.ContainsKey(levelName) && gameSystem.m_levelData[levelName].m_layoutVersionNumber == saveGameProto.m_layoutVersionNumber)
             {
-                int num = Level.NumberOfDaysForLevel(levelName) + 1;
-                int num2 = Util.StateIndexForSpecificState(saveGameProto, num, true);
-                if (num2 != -1 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
+                int lastDay = Level.NumberOfDaysForLevel(levelName) + 1;
+                int lastStateIndex = Util.StateIndexForSpecificState(saveGameProto, lastDay, true);
+                if (lastStateIndex != -1 && gameSystem.GetSignedSaveChecksum(saveGameProto) == saveGameProto.m_signedChecksum)
                 {
                     return true;
                 }
