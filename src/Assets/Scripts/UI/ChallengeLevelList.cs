@@ -30,22 +30,22 @@ public class ChallengeLevelList : UIControl
         }
         for (int i = 0; i < levels.Count; i++)
         {
-            GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.m_listButtonTemplate.gameObject);
-            ChallengeLevelListButton component = gameObject.GetComponent<ChallengeLevelListButton>();
-            component.SetLevel(levels[i], i + 1, this);
-            component.transform.SetParent(this.m_contentPanel, false);
+            GameObject buttonObject = UnityEngine.Object.Instantiate<GameObject>(this.m_listButtonTemplate.gameObject);
+            ChallengeLevelListButton button = buttonObject.GetComponent<ChallengeLevelListButton>();
+            button.SetLevel(levels[i], i + 1, this);
+            button.transform.SetParent(this.m_contentPanel, false);
             if (i == 0)
             {
-                component.OnListItemClick();
+                button.OnListItemClick();
             }
         }
     }
 
     public void ClearList()
     {
-        foreach (UnityEngine.Transform transform in this.m_contentPanel.transform)
+        foreach (UnityEngine.Transform child in this.m_contentPanel.transform)
         {
-            UnityEngine.Object.Destroy(transform.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
     }
 
@@ -61,19 +61,19 @@ public class ChallengeLevelList : UIControl
 
     public UnityEngine.Sprite CakeImageForLevel(string levelID)
     {
-        int victoryLevelForLevel = PlayerProgress.GetVictoryLevelForLevel(levelID);
-        if (victoryLevelForLevel == 3)
+        int victoryLevel = PlayerProgress.GetVictoryLevelForLevel(levelID);
+        if (victoryLevel == GameConstants.C_MAX_VIC_LEVEL)
         {
             return this.m_nodeNormalHappyImage;
         }
-        if (victoryLevelForLevel == 2)
+        if (victoryLevel == 2)
         {
             return this.m_nodeNormalBandaidImage;
         }
-        if (victoryLevelForLevel == 1)
+        if (victoryLevel == 1)
         {
-            int cakeDamageStateIndexForLevel = PlayerProgress.GetCakeDamageStateIndexForLevel(levelID, this.m_nodeNormalDamagedImages.Count);
-            return this.m_nodeNormalDamagedImages[cakeDamageStateIndexForLevel];
+            int damageStateIndex = PlayerProgress.GetCakeDamageStateIndexForLevel(levelID, this.m_nodeNormalDamagedImages.Count);
+            return this.m_nodeNormalDamagedImages[damageStateIndex];
         }
         return this.m_nodeEmptyImage;
     }

@@ -19,27 +19,27 @@ public class MapNode : UIButton
 
     public void MapNodeClick()
     {
-        WorldMapPanel singleton = WorldMapPanel.Get();
-        singleton.m_mapNodePopupPanel.SetMapNodeForPanel(this);
-        singleton.m_challengeLevelPanel.SetVisible(false);
+        WorldMapPanel worldMapPanel = WorldMapPanel.Get();
+        worldMapPanel.m_mapNodePopupPanel.SetMapNodeForPanel(this);
+        worldMapPanel.m_challengeLevelPanel.SetVisible(false);
     }
 
     public UnityEngine.Sprite CakeImageForNode()
     {
         string id = this.m_levelData.m_id;
-        int victoryLevelForLevel = PlayerProgress.GetVictoryLevelForLevel(id);
-        if (victoryLevelForLevel == 3)
+        int victoryLevel = PlayerProgress.GetVictoryLevelForLevel(id);
+        if (victoryLevel == GameConstants.C_MAX_VIC_LEVEL)
         {
             return this.m_nodeNormalHappyImage;
         }
-        if (victoryLevelForLevel == 2)
+        if (victoryLevel == 2)
         {
             return this.m_nodeNormalBandaidImage;
         }
-        if (victoryLevelForLevel == 1)
+        if (victoryLevel == 1)
         {
-            int cakeDamageStateIndexForLevel = PlayerProgress.GetCakeDamageStateIndexForLevel(id, this.m_nodeNormalDamagedImages.Count);
-            return this.m_nodeNormalDamagedImages[cakeDamageStateIndexForLevel];
+            int damageStateIndex = PlayerProgress.GetCakeDamageStateIndexForLevel(id, this.m_nodeNormalDamagedImages.Count);
+            return this.m_nodeNormalDamagedImages[damageStateIndex];
         }
         return this.m_nodeEmptyImage;
     }

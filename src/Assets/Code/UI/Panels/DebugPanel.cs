@@ -126,7 +126,7 @@ public class DebugPanel : UIControl
             string levelID = mapNodes[i].m_levelData.m_id;
 
             int previousVictoryLevel = PlayerProgress.GetVictoryLevelForLevel(levelID);
-            PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, 3), 1, 1, 0);
+            PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, GameConstants.C_MAX_VIC_LEVEL), 1, 1, 0);
         }
 
         worldMapPanel.UpdateMap();
@@ -192,7 +192,7 @@ public class DebugPanel : UIControl
         }
 
         string levelID = worldMapPanel.m_selectedNode.m_levelData.m_id;
-        PlayerProgress.SaveLevelProgress(levelID, 3, 20, 20, Level.TotalSpiceInLevel(levelID));
+        PlayerProgress.SaveLevelProgress(levelID, GameConstants.C_MAX_VIC_LEVEL, 20, 20, Level.TotalSpiceInLevel(levelID));
 
         worldMapPanel.UpdateMap();
     }
