@@ -72,8 +72,8 @@ public class WaveConfig : UIControl
         this.m_controlsEnabled = false;
         this.m_enemyTypeImage.SetImage(this.m_swarmPattern != null ? this.m_swarmPattern.GetPreviewImage() : null);
         this.m_countEditBox.SetText(this.m_count);
-        this.m_spawnDelayEditBox.SetText((string)this.m_spawnDelay);
-        this.m_waveDelayEditBox.SetText((string)this.m_waveDelay);
+        this.m_spawnDelayEditBox.SetText(this.m_spawnDelay);
+        this.m_waveDelayEditBox.SetText(this.m_waveDelay);
         if (this.m_swarmPattern != null)
         {
             this.m_swarmPatternDropdown.SelectItem(this.m_swarmPattern.m_id);
@@ -82,11 +82,11 @@ public class WaveConfig : UIControl
         {
             this.m_swarmPatternDropdown.SelectItem(0);
         }
-        int a = this.m_swarmPattern != null ? this.m_swarmPattern.StrengthRating() : 0;
-        this.m_strValueLabel.SetText(a);
-        this.m_totalStrValueLabel.SetText("T:" + (a * this.m_count).ToString());
-        FixedPoint d = (!(this.m_spawnDelay > (FixedPoint)0)) ? (FixedPoint)1 : this.m_spawnDelay;
-        this.m_strPerSecondValueLabel.SetText((FixedPoint.FloorToInt((FixedPoint)a / d)).ToString() + "/s");
+        int strength = this.m_swarmPattern != null ? this.m_swarmPattern.StrengthRating() : 0;
+        this.m_strValueLabel.SetText(strength);
+        this.m_totalStrValueLabel.SetText("T:" + (strength * this.m_count).ToString());
+        FixedPoint delay = this.m_spawnDelay > FixedPoint.zero ? this.m_spawnDelay : 1;
+        this.m_strPerSecondValueLabel.SetText((FixedPoint.FloorToInt((FixedPoint)strength / delay)).ToString() + "/s");
         this.m_waveEditorPanel.RedrawStats();
         this.m_controlsEnabled = true;
     }
@@ -98,8 +98,7 @@ public class WaveConfig : UIControl
             return;
         }
         int value = Util.IntParseFast(this.m_countEditBox.GetText());
-        int count = Mathf.Max(0, value);
-        this.m_count = count;
+        this.m_count = Mathf.Max(0, value);
         this.m_waveEditorPanel.UpdateWaveData(this);
         this.RedrawPanel();
     }
@@ -110,8 +109,8 @@ public class WaveConfig : UIControl
         {
             return;
         }
-        float.TryParse(this.m_waveDelayEditBox.GetText(), out float a);
-        FixedPoint waveDelay = FixedPoint.Max((FixedPoint)0, (FixedPoint)a);
+        float.TryParse(this.m_waveDelayEditBox.GetText(), out float seconds);
+        FixedPoint waveDelay = FixedPoint.Max(FixedPoint.zero, seconds);
         waveDelay -= waveDelay % GameConstants.C_FIXED_TIME_STEP;
         this.m_waveDelay = waveDelay;
         this.m_waveEditorPanel.UpdateWaveData(this);
@@ -124,8 +123,8 @@ public class WaveConfig : UIControl
         {
             return;
         }
-        float.TryParse(this.m_spawnDelayEditBox.GetText(), out float a);
-        FixedPoint spawnDelay = FixedPoint.Max((FixedPoint)0, (FixedPoint)a);
+        float.TryParse(this.m_spawnDelayEditBox.GetText(), out float seconds);
+        FixedPoint spawnDelay = FixedPoint.Max(FixedPoint.zero, seconds);
         spawnDelay -= spawnDelay % GameConstants.C_FIXED_TIME_STEP;
         this.m_spawnDelay = spawnDelay;
         this.m_waveEditorPanel.UpdateWaveData(this);
@@ -144,7 +143,7 @@ public class WaveConfig : UIControl
         {
             this.m_spawnDelay = this.m_swarmPattern.m_spawnDelay;
         }
-        this.m_spawnDelayEditBox.SetText((string)this.m_spawnDelay);
+        this.m_spawnDelayEditBox.SetText(this.m_spawnDelay);
         this.m_controlsEnabled = true;
         this.m_waveEditorPanel.UpdateWaveData(this);
         this.RedrawPanel();
