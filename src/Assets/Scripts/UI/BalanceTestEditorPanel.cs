@@ -169,15 +169,15 @@ public class BalanceTestEditorPanel : UIControl
 		}
 
 		m_selectedNightIndex = m_nightIndexSlider.GetCurrentValue();
-		string str = "Night " + m_selectedNightIndex;
+		string nightText = "Night " + m_selectedNightIndex;
 
 		SaveGameProto save = ProtoIO.LoadObjectFromFile<SaveGameProto>(GameConstants.C_BALANCE_TEST_DIR,m_selectedTest);
 		int index = Util.StateIndexForSpecificState(save,m_selectedNightIndex,false);
 		if(index == -1 || save.m_gameStates[index].m_abilitiesCast.Count == 0)
 		{
-			str += " (no abil data)";
+			nightText += " (no abil data)";
 		}
-		m_nightIndicatorLabel.SetText(str);
+		m_nightIndicatorLabel.SetText(nightText);
 	}
 
 	public void ProgramAbilsButtonClicked()
@@ -323,7 +323,7 @@ public class BalanceTestEditorPanel : UIControl
 
 				normalHits += s.m_totalTargetsHit - s.m_abilTargetsHit;
 				totalTargetsHit += s.m_totalTargetsHit;
-				numVolleys += (float)s.m_timesFired;
+				numVolleys += s.m_timesFired;
 
 				if(s.m_abil != null)
 				{
@@ -345,7 +345,7 @@ public class BalanceTestEditorPanel : UIControl
 
 		if(numVolleys > 0)
 		{
-			averageTargetsPerVolley = ((float)totalTargetsHit)/numVolleys;
+			averageTargetsPerVolley = totalTargetsHit/numVolleys;
 		}
 
 		testData.m_normalDamage.Add(normalDamage);
@@ -474,7 +474,7 @@ public class BalanceTestEditorPanel : UIControl
 
 							normalHits += s.m_totalTargetsHit - s.m_abilTargetsHit;
 							totalTargetsHit += s.m_totalTargetsHit;
-							numVolleys += (float)s.m_timesFired;
+							numVolleys += s.m_timesFired;
 
 							if(s.m_abil != null)
 							{
@@ -497,7 +497,7 @@ public class BalanceTestEditorPanel : UIControl
 
 					if(numVolleys > 0)
 					{
-						averageTargetsPerVolley = ((float)totalTargetsHit)/numVolleys;
+						averageTargetsPerVolley = totalTargetsHit/numVolleys;
 					}
 
 					testData.m_normalDamage.Add(normalDamage);

@@ -65,7 +65,7 @@ public class UILeaderboard : UIControl {
 
             for (int i = 0; i < m_entryCount; i++)
             {
-                GameObject newEntry = Instantiate(m_entryPrefab.gameObject) as GameObject;
+                GameObject newEntry = Instantiate(m_entryPrefab.gameObject);
                 newEntry.transform.SetParent(transform, true);
                 newEntry.transform.localScale = new Vector3(1, 1, 1);
                 RectTransform rt = newEntry.GetComponent<RectTransform>();

@@ -16,7 +16,7 @@ public class UIList : UIControl
         }
         for (int i = 0; i < list.Count; i++)
         {
-            GameObject newObj = Instantiate(m_listButton.gameObject) as GameObject; //Instantiate Prefab
+            GameObject newObj = Instantiate(m_listButton.gameObject); //Instantiate Prefab
             UIListItemButton item = newObj.GetComponent<UIListItemButton>();
             item.SetText(list[i]);
             item.SetListControl(this);

@@ -109,7 +109,7 @@ public class UISystem : UIControl
 		m_buildingButtonClickDrag = false;
 		m_fadingScreen = false;
 
-		GameObject tooltipGO = (GameObject)Instantiate(m_tooltipPrefab);
+		GameObject tooltipGO = Instantiate(m_tooltipPrefab);
 		tooltipGO.transform.SetParent(m_tooltipCanvas.transform, false);
 		m_tooltip = tooltipGO.GetComponent<UITooltip>();
 
@@ -1130,16 +1130,16 @@ public class UISystem : UIControl
 
 		List<Canvas> canvases = new List<Canvas>(m_canvases);
 
-		WorldMapPanel worldmapPanel = WorldMapPanel.Get();
-		if (worldmapPanel != null)
+		WorldMapPanel worldMapPanel = WorldMapPanel.Get();
+		if (worldMapPanel != null)
 		{
-			canvases.Add(worldmapPanel.m_canvas);
+			canvases.Add(worldMapPanel.m_canvas);
 		}
 
-		SplashScreenPanel splahscreenPanel = SplashScreenPanel.Get();
-		if (splahscreenPanel != null)
+		SplashScreenPanel splashScreenPanel = SplashScreenPanel.Get();
+		if (splashScreenPanel != null)
 		{
-			canvases.Add(splahscreenPanel.m_canvas);
+			canvases.Add(splashScreenPanel.m_canvas);
 		}
 
 		for (int i = 0; i < canvases.Count; ++i)
