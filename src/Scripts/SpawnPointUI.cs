@@ -11,7 +11,7 @@ public class SpawnPointUI : UIControl
 
     public void SetRemainingTime(FixedPoint time)
     {
-        if (time > (FixedPoint)0)
+        if (time > FixedPoint.zero)
         {
             m_timerBar.SetCurrentValue((float)time);
             m_timerBar.SetVisible(visible: true);

@@ -57,36 +57,36 @@ public class StructureUI : MonoBehaviour
         UpdateAbilityReadyState();
     }
 
-    public void SetStructureUnit(StructureUnit sUnit)
+    public void SetStructureUnit(StructureUnit structureUnit)
     {
-        m_structureUnit = sUnit;
+        m_structureUnit = structureUnit;
         transform.rotation = Quaternion.identity;
     }
 
     public void UpdateUI()
     {
         GameSystem gameSystem = GameSystem.Get();
-        if (gameSystem.m_debugSettings.m_debugOverlaysEnabled && (m_structureUnit.m_coverage > (FixedPoint)0 || m_structureUnit.m_damageDealt > 0))
+        if (gameSystem.m_debugSettings.m_debugOverlaysEnabled && (m_structureUnit.m_coverage > FixedPoint.zero || m_structureUnit.m_damageDealt > 0))
         {
-            int num = m_structureUnit.m_buildCost.gold;
+            int goldSpent = m_structureUnit.m_buildCost.gold;
             if (m_structureUnit.m_placementMode == PlacementMode.onTowerMount)
             {
-                num += UnitSystem.Get().m_wallUnit.m_buildCost.gold;
+                goldSpent += UnitSystem.Get().m_wallUnit.m_buildCost.gold;
             }
 
             m_debugDamageLabel.SetText(m_structureUnit.m_damageDealt);
-            if (num > 0)
+            if (goldSpent > 0)
             {
                 if (m_structureUnit.m_nightsActive > 0)
                 {
-                    m_debugDamagePerGoldPerNightLabel.SetText((m_structureUnit.m_damageDealt / (num * m_structureUnit.m_nightsActive)).ToString() + "avg");
+                    m_debugDamagePerGoldPerNightLabel.SetText((m_structureUnit.m_damageDealt / (goldSpent * m_structureUnit.m_nightsActive)).ToString() + "avg");
                 }
                 else
                 {
                     m_debugDamagePerGoldPerNightLabel.SetText(0);
                 }
 
-                m_debugDamagePerGoldThisNightLabel.SetText(m_structureUnit.m_damageDealtThisNight / num);
+                m_debugDamagePerGoldThisNightLabel.SetText(m_structureUnit.m_damageDealtThisNight / goldSpent);
                 m_debugDamagePerGoldPerNightLabel.SetVisible(visible: true);
                 m_debugDamagePerGoldThisNightLabel.SetVisible(visible: true);
             }
@@ -101,7 +101,7 @@ public class StructureUI : MonoBehaviour
                 m_abilDamagePercentLabel.SetText(Mathf.FloorToInt(m_structureUnit.m_abilDamageDealt * 100 / m_structureUnit.m_damageDealt).ToString() + "%");
             }
 
-            m_coverageLabel.SetText((string)m_structureUnit.m_coverage);
+            m_coverageLabel.SetText(m_structureUnit.m_coverage);
             m_debugPanel.SetVisible(visible: true);
         }
         else
@@ -120,7 +120,7 @@ public class StructureUI : MonoBehaviour
         }
 
         AbilCommand abilCommand = m_structureUnit.m_abil;
-        if ((bool)abilCommand)
+        if (abilCommand)
         {
             GameSystem gameSystem = GameSystem.Get();
             if (!gameSystem.m_isDay && gameSystem.m_abilitiesEnabled && m_structureUnit.m_abilityEnabled && abilCommand.IsOnCooldown())
@@ -158,27 +158,27 @@ public class StructureUI : MonoBehaviour
 
     private void UpdateNoWorkerIconFlashingState()
     {
-        if (Time.time >= m_workerFlashStartTime + 0.5f)
+        if (Time.time >= m_workerFlashStartTime + C_FLASH_TOTAL_TIME)
         {
             StopFlashingNoWorkerIcon();
             return;
         }
 
         m_workerFlashCycleTimer += Time.deltaTime;
-        if (m_workerFlashCycleTimer > 0.125f)
+        if (m_workerFlashCycleTimer > C_FLASH_CYCLE_TIME)
         {
-            m_workerFlashCycleTimer -= 0.125f;
+            m_workerFlashCycleTimer -= C_FLASH_CYCLE_TIME;
             m_workerFlashForward = !m_workerFlashForward;
         }
 
         float t;
         if (m_workerFlashForward)
         {
-            t = m_workerFlashCycleTimer / 0.125f;
+            t = m_workerFlashCycleTimer / C_FLASH_CYCLE_TIME;
         }
         else
         {
-            t = (0.125f - m_workerFlashCycleTimer) / 0.125f;
+            t = (C_FLASH_CYCLE_TIME - m_workerFlashCycleTimer) / C_FLASH_CYCLE_TIME;
         }
 
         m_noWorkerIcon.SetColor(Color.Lerp(Color.white, C_FLASH_COLOR, t));
@@ -204,27 +204,27 @@ public class StructureUI : MonoBehaviour
 
     private void UpdateCooldownIconFlashingState()
     {
-        if (Time.time >= m_cooldownFlashStartTime + 0.5f)
+        if (Time.time >= m_cooldownFlashStartTime + C_FLASH_TOTAL_TIME)
         {
             StopFlashingCooldownIcon();
             return;
         }
 
         m_cooldownFlashCycleTimer += Time.deltaTime;
-        if (m_cooldownFlashCycleTimer > 0.125f)
+        if (m_cooldownFlashCycleTimer > C_FLASH_CYCLE_TIME)
         {
-            m_cooldownFlashCycleTimer -= 0.125f;
+            m_cooldownFlashCycleTimer -= C_FLASH_CYCLE_TIME;
             m_cooldownFlashForward = !m_cooldownFlashForward;
         }
 
         float t;
         if (m_cooldownFlashForward)
         {
-            t = m_cooldownFlashCycleTimer / 0.125f;
+            t = m_cooldownFlashCycleTimer / C_FLASH_CYCLE_TIME;
         }
         else
         {
-            t = (0.125f - m_cooldownFlashCycleTimer) / 0.125f;
+            t = (C_FLASH_CYCLE_TIME - m_cooldownFlashCycleTimer) / C_FLASH_CYCLE_TIME;
         }
 
         m_cooldownImage.SetColor(Color.Lerp(Color.white, C_FLASH_COLOR, t));
@@ -251,27 +251,27 @@ public class StructureUI : MonoBehaviour
 
     private void UpdateNoTargetIconFlashingState()
     {
-        if (Time.time >= m_noTargetFlashStartTime + 0.5f)
+        if (Time.time >= m_noTargetFlashStartTime + C_FLASH_TOTAL_TIME)
         {
             StopFlashingNoTargetIcon();
             return;
         }
 
         m_noTargetFlashCycleTimer += Time.deltaTime;
-        if (m_noTargetFlashCycleTimer > 0.125f)
+        if (m_noTargetFlashCycleTimer > C_FLASH_CYCLE_TIME)
         {
-            m_noTargetFlashCycleTimer -= 0.125f;
+            m_noTargetFlashCycleTimer -= C_FLASH_CYCLE_TIME;
             m_noTargetFlashForward = !m_noTargetFlashForward;
         }
 
         float t;
         if (m_noTargetFlashForward)
         {
-            t = m_noTargetFlashCycleTimer / 0.125f;
+            t = m_noTargetFlashCycleTimer / C_FLASH_CYCLE_TIME;
         }
         else
         {
-            t = (0.125f - m_noTargetFlashCycleTimer) / 0.125f;
+            t = (C_FLASH_CYCLE_TIME - m_noTargetFlashCycleTimer) / C_FLASH_CYCLE_TIME;
         }
 
         m_noTargetIcon.SetColor(Color.Lerp(Color.white, C_FLASH_COLOR, t));
