@@ -13,17 +13,17 @@ public class RadialMenu : MonoBehaviour
 
     public static RadialMenu Create()
     {
-        UISystem uISystem = UISystem.Get();
-        GameObject gameObject = Instantiate(uISystem.m_radialMenuPrefab);
-        RadialMenu component = gameObject.GetComponent<RadialMenu>();
-        m_instance = component;
+        UISystem uiSystem = UISystem.Get();
+        GameObject menuObject = Instantiate(uiSystem.m_radialMenuPrefab);
+        RadialMenu menu = menuObject.GetComponent<RadialMenu>();
+        m_instance = menu;
         if (GameSystem.GetPlatformType() == PlatformType.mobile)
         {
-            component.GetComponent<RectTransform>().localScale = new Vector3(component.m_mobileScale, component.m_mobileScale, component.m_mobileScale);
+            menu.GetComponent<RectTransform>().localScale = new Vector3(menu.m_mobileScale, menu.m_mobileScale, menu.m_mobileScale);
         }
 
-        component.SetVisible(visible: false);
-        return component;
+        menu.SetVisible(visible: false);
+        return menu;
     }
 
     public static RadialMenu Get()
@@ -39,24 +39,24 @@ public class RadialMenu : MonoBehaviour
         }
     }
 
-    public void SetStructure(StructureUnit sUnit)
+    public void SetStructure(StructureUnit structure)
     {
-        Vector2 vector;
-        Collider2D component = sUnit.GetComponent<Collider2D>();
-        if ((bool)component)
+        Vector2 offset;
+        Collider2D collider = structure.GetComponent<Collider2D>();
+        if (collider)
         {
-            vector = new Vector2(component.offset.x, component.offset.y);
+            offset = new Vector2(collider.offset.x, collider.offset.y);
         }
         else
         {
-            vector = new Vector2();
+            offset = new Vector2();
         }
 
-        vector += sUnit.m_radialMenuOffset;
-        Vector2 vector2 = sUnit.GetPosition();
-        Vector3 position = new Vector3(vector2.x + vector.x, vector2.y + vector.y, UISystem.Get().m_radialMenuPrefab.transform.position.z);
+        offset += structure.m_radialMenuOffset;
+        Vector2 structurePosition = structure.GetPosition();
+        Vector3 position = new Vector3(structurePosition.x + offset.x, structurePosition.y + offset.y, UISystem.Get().m_radialMenuPrefab.transform.position.z);
         transform.position = position;
-        m_structure = sUnit;
+        m_structure = structure;
         SetCommands();
     }
 
@@ -72,7 +72,7 @@ public class RadialMenu : MonoBehaviour
         {
             m_commandButtonCenter.SetCommand(m_upgradeCommand);
         }
-        else if ((bool)m_structure.m_interactCommand)
+        else if (m_structure.m_interactCommand)
         {
             m_commandButtonCenter.SetCommand(m_structure.m_interactCommand);
         }

@@ -19,18 +19,17 @@ public class TextKicker : MonoBehaviour
             return null;
         }
 
-        GameObject gameObject = Instantiate(kickerPrefab.gameObject);
-        Vector3 position2 = new Vector3(position.x, position.y, -1f);
-        gameObject.transform.position = position2;
-        TextKicker component = gameObject.GetComponent<TextKicker>();
-        component.m_amountLabel.SetText(text);
-        component.m_amountLabel.SetColor(textColor);
-        component.m_createTime = Time.time;
-        component.m_initialPosition = component.transform.position;
-        component.m_finalPosition = component.transform.position;
-        component.m_finalPosition.y += component.m_verticalMotion;
-        UISystem.Get().RegisterTextKicker(component);
-        return component;
+        GameObject kickerObject = Instantiate(kickerPrefab.gameObject);
+        kickerObject.transform.position = new Vector3(position.x, position.y, -1f);
+        TextKicker kicker = kickerObject.GetComponent<TextKicker>();
+        kicker.m_amountLabel.SetText(text);
+        kicker.m_amountLabel.SetColor(textColor);
+        kicker.m_createTime = Time.time;
+        kicker.m_initialPosition = kicker.transform.position;
+        kicker.m_finalPosition = kicker.transform.position;
+        kicker.m_finalPosition.y += kicker.m_verticalMotion;
+        UISystem.Get().RegisterTextKicker(kicker);
+        return kicker;
     }
 
     public static TextKicker Create(TextKicker kickerPrefab, string text, Vector2 position)
@@ -40,26 +39,25 @@ public class TextKicker : MonoBehaviour
 
     public void FrameUpdate()
     {
-        float num = Time.time - m_createTime;
-        if (num >= m_duration)
+        float age = Time.time - m_createTime;
+        if (age >= m_duration)
         {
             Kill();
         }
-        else if (num >= m_fadeDelay)
+        else if (age >= m_fadeDelay)
         {
-            float num2 = m_duration - m_fadeDelay;
-            float num3 = num - m_fadeDelay;
-            float num4 = num3 / num2;
-            float a = 1f - num4;
-            Color color = m_icon.GetColor();
-            color.a = a;
-            m_icon.SetColor(color);
-            Color color2 = m_amountLabel.GetColor();
-            color2.a = a;
-            m_amountLabel.SetColor(color2);
+            float fadeDuration = m_duration - m_fadeDelay;
+            float fadeTime = age - m_fadeDelay;
+            float alpha = 1f - fadeTime / fadeDuration;
+            Color iconColor = m_icon.GetColor();
+            iconColor.a = alpha;
+            m_icon.SetColor(iconColor);
+            Color labelColor = m_amountLabel.GetColor();
+            labelColor.a = alpha;
+            m_amountLabel.SetColor(labelColor);
         }
 
-        transform.position = Vector3.Lerp(m_initialPosition, m_finalPosition, num / m_duration);
+        transform.position = Vector3.Lerp(m_initialPosition, m_finalPosition, age / m_duration);
     }
 
     public void Kill()
