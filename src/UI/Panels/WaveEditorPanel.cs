@@ -271,7 +271,7 @@ public class WaveEditorPanel : UIControl
 		}
 		
 		m_totalStrValueLabel.SetText(strengthTotal);
-		m_spawnDurationValueLabel.SetText((string)maxSpawnDuration);
+		m_spawnDurationValueLabel.SetText(maxSpawnDuration);
 		
 		float avgStrPerSec = 0.0f;
 		if (maxSpawnDuration > 0)
@@ -287,16 +287,16 @@ public class WaveEditorPanel : UIControl
 			goldTotal += Level.Get().m_goldPerDay[i];
 		}
 		
-		float strPerS = 0.0f;
-		float sPerS = 0.0f;
+		float strPerGold = 0.0f;
+		float strPerSPerGold = 0.0f;
 		if (goldTotal > 0)
 		{
-			strPerS = (float)strengthTotal/(float)goldTotal;
-			sPerS = avgStrPerSec/goldTotal;
+			strPerGold = (float)strengthTotal/(float)goldTotal;
+			strPerSPerGold = avgStrPerSec/goldTotal;
 		}
 		
-		m_strPerGoldValueLabel.SetText(strPerS);
-		m_strPerSPerGoldValueLabel.SetText(sPerS);
+		m_strPerGoldValueLabel.SetText(strPerGold);
+		m_strPerSPerGoldValueLabel.SetText(strPerSPerGold);
 		m_totalGoldValueLabel.SetText(goldTotal);
 	}
 	
