@@ -151,13 +151,13 @@ public class SettingsPanel : UIControl
             m_exitToDesktopButton.SetVisible(false);
         }
 
-        List<SupportedLanguages> sl  = GameStrings.Get().m_supportedLanguages;
+        List<SupportedLanguages> languages  = GameStrings.Get().m_supportedLanguages;
         List<string> availLanguages = new List<string>();
         int selection = 0;
-        for(int i = 0; i < sl.Count;++i)
+        for(int i = 0; i < languages.Count;++i)
         {
-            availLanguages.Add(GameStrings.LanguageName(sl[i]));
-            if (gameSys.m_gameSettings.m_language == ((int)sl[i])) { selection = i; }
+            availLanguages.Add(GameStrings.LanguageName(languages[i]));
+            if (gameSys.m_gameSettings.m_language == ((int)languages[i])) { selection = i; }
         }
 
         
@@ -414,9 +414,9 @@ public class SettingsPanel : UIControl
 
     public void LanguageDropdownChanged()
     {
-        SupportedLanguages sl = GameStrings.Get().m_supportedLanguages[m_languageDropdown.CurrentSelectionIndex()];
-        GameSystem.Get().m_gameSettings.m_language = ((int)sl);
-        UISystem.Get().ChangeLanguage(sl);
+        SupportedLanguages language = GameStrings.Get().m_supportedLanguages[m_languageDropdown.CurrentSelectionIndex()];
+        GameSystem.Get().m_gameSettings.m_language = ((int)language);
+        UISystem.Get().ChangeLanguage(language);
     }
 
     public void TOSButtonClick()

@@ -28,8 +28,8 @@ public class SpawnPreviewPanel : UIControl
 
     public void UpdateWaveLabel(int currentDay)
     {
-        Level l  = Level.Get();
-        m_waveCountLabel.SetText(GameStrings.String(m_waveStringLink) + Mathf.Min(currentDay, l.m_dayCount).ToString() + "/" + l.m_dayCount.ToString());
+        Level level  = Level.Get();
+        m_waveCountLabel.SetText(GameStrings.String(m_waveStringLink) + Mathf.Min(currentDay, level.m_dayCount).ToString() + "/" + level.m_dayCount.ToString());
     }
 
     public void ClearWaveData()
@@ -48,15 +48,15 @@ public class SpawnPreviewPanel : UIControl
             SwarmPattern swarmPattern = UnitSystem.Get().SwarmPatternFromId(spawnNight.m_waves[spawnIndex].m_swarmPattern);
             for (int creepIndex = 0; creepIndex < swarmPattern.m_creeps.Count; ++creepIndex)
             {
-                int vectorIndex = ListIndexForCreep(swarmPattern.m_creeps[creepIndex]);
-                if (vectorIndex < 0)
+                int listIndex = ListIndexForCreep(swarmPattern.m_creeps[creepIndex]);
+                if (listIndex < 0)
                 {
                     m_creeps.Add(swarmPattern.m_creeps[creepIndex]);
                     m_counts.Add(spawnNight.m_waves[spawnIndex].m_count);
                 }
                 else
                 {
-                    m_counts[vectorIndex] += spawnNight.m_waves[spawnIndex].m_count;
+                    m_counts[listIndex] += spawnNight.m_waves[spawnIndex].m_count;
                 }
             }
         }
@@ -73,17 +73,17 @@ public class SpawnPreviewPanel : UIControl
         {
             GameObject go             = Instantiate(m_spawnWavePrefab);
             RectTransform goRT        = go.GetComponent<RectTransform>();
-            SpawnPreviewWave spw      = go.GetComponent<SpawnPreviewWave>();
+            SpawnPreviewWave wave     = go.GetComponent<SpawnPreviewWave>();
             float xCoord              = index * c_rectWidthPerCreep + c_xOffset;
                  
             go.transform.SetParent(m_wavesControl.transform, false);
             goRT.anchoredPosition     = new Vector2(xCoord, c_yOffset);
-            spw.SetCreep(m_creeps[index]);
-            spw.SetImage(m_creeps[index].CreepIcon());
-            spw.SetCount(m_counts[index]);
+            wave.SetCreep(m_creeps[index]);
+            wave.SetImage(m_creeps[index].CreepIcon());
+            wave.SetCount(m_counts[index]);
             string tooltipText = GameStrings.String(m_creeps[index].m_displayName);
-            spw.SetTooltip(tooltipText);
-            m_waves.Add(spw);
+            wave.SetTooltip(tooltipText);
+            m_waves.Add(wave);
         }
 
         int rectWidth = m_creeps.Count * c_rectWidthPerCreep + c_rectWidthPadding;

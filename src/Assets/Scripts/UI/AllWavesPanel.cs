@@ -87,15 +87,15 @@ public class AllWavesPanel : UIControl
 			for (int creepIndex = 0; creepIndex < creeps.Count; creepIndex++)
 			{
 				GameObject go = Instantiate(m_spawnWavePrefab);
-				SpawnPreviewWave spw = go.GetComponent<SpawnPreviewWave>();
+				SpawnPreviewWave wave = go.GetComponent<SpawnPreviewWave>();
 				float xCoord = c_xOffset + c_nightLabelWidth + creepIndex * c_rectWidthPerCreep;
 
 				go.transform.SetParent(m_wavesControl.transform, false);
 				go.GetComponent<RectTransform>().anchoredPosition = new Vector2(xCoord, yCoord);
-				spw.SetCreep(creeps[creepIndex]);
-				spw.SetImage(creeps[creepIndex].CreepIcon());
-				spw.SetCount(counts[creepIndex]);
-				spw.SetTooltip(GameStrings.String(creeps[creepIndex].m_displayName));
+				wave.SetCreep(creeps[creepIndex]);
+				wave.SetImage(creeps[creepIndex].CreepIcon());
+				wave.SetCount(counts[creepIndex]);
+				wave.SetTooltip(GameStrings.String(creeps[creepIndex].m_displayName));
 				m_rowObjects.Add(go);
 			}
 
