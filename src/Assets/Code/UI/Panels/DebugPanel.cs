@@ -1,29 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class DebugOverlaysPanel : UIControl
-{
-    public UILabel m_fpsLabel;
-    public UILabel m_gameLoopLabel;
-
-    public override void OnControlShow()
-    {
-        m_gameLoopLabel.SetVisible(GameSystem.Get().m_debuggingEnabled);
-    }
-
-    public void FrameUpdate()
-    {
-        GameSystem gameSys = GameSystem.Get();
-
-        m_fpsLabel.SetText(gameSys.m_fpsCounter.FPS());
-
-        if (gameSys.m_debuggingEnabled)
-        {
-            m_gameLoopLabel.SetText(gameSys.m_gameLoop);
-        }
-    }
-}
-
 public class DebugPanel : UIControl
 {
     public UICheckbox m_unlimitedResourcesCheckbox;
@@ -149,7 +126,7 @@ public class DebugPanel : UIControl
             string levelID = mapNodes[i].m_levelData.m_id;
 
             int previousVictoryLevel = PlayerProgress.GetVictoryLevelForLevel(levelID);
-            PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, 3), 1, 1, 0);
+            PlayerProgress.SaveLevelProgress(levelID, Mathf.Max(previousVictoryLevel, GameConstants.C_MAX_VIC_LEVEL), 1, 1, 0);
         }
 
         worldMapPanel.UpdateMap();
@@ -215,7 +192,7 @@ public class DebugPanel : UIControl
         }
 
         string levelID = worldMapPanel.m_selectedNode.m_levelData.m_id;
-        PlayerProgress.SaveLevelProgress(levelID, 3, 20, 20, Level.TotalSpiceInLevel(levelID));
+        PlayerProgress.SaveLevelProgress(levelID, GameConstants.C_MAX_VIC_LEVEL, 20, 20, Level.TotalSpiceInLevel(levelID));
 
         worldMapPanel.UpdateMap();
     }
