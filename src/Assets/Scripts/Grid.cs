@@ -469,7 +469,7 @@ public class Grid : MonoBehaviour
         GameObject newLine;
         LineRenderer lineRend;
         for (int x = 0; x <= m_size.x; x++) {
-            newLine = (GameObject) Instantiate(m_gridLinePrefab);
+            newLine = Instantiate(m_gridLinePrefab);
             newLine.transform.SetParent(transform, false);
             newLine.transform.position = new Vector3(x, 0.0f, layer);
 
@@ -481,7 +481,7 @@ public class Grid : MonoBehaviour
         }
         // create horizontal lines: m_size.y+1 lines have y increasing from 0.0 to m_size.y
         for (int y = 0; y <= m_size.y; y++) {
-            newLine = (GameObject) Instantiate(m_gridLinePrefab);
+            newLine = Instantiate(m_gridLinePrefab);
             newLine.transform.SetParent(transform, false);
             newLine.transform.position = new Vector3(0.0f, y, layer);
 
@@ -517,7 +517,7 @@ public class Grid : MonoBehaviour
             for (int v = 0; v < m_size.y; v++) {
                 GridCoords currCoords = new GridCoords(s, v);
 
-                newFP = (GameObject) Instantiate(uSys.m_footprintVisualPrefab);
+                newFP = Instantiate(uSys.m_footprintVisualPrefab);
                 newFP.transform.SetParent(transform, false);
                 newFP.SetActive(false);
 
@@ -528,7 +528,7 @@ public class Grid : MonoBehaviour
             }
         }
 
-        newFP = (GameObject) Instantiate(uSys.m_footprintVisualPrefab);
+        newFP = Instantiate(uSys.m_footprintVisualPrefab);
         newFP.transform.SetParent(transform, false);
         newFP.transform.localScale = new Vector3(C_OUT_OF_BOUNDS_SIZE, m_size.y, 1.0f);
         newFP.transform.position = new Vector3(-(C_OUT_OF_BOUNDS_SIZE / 2.0f), m_size.y/2.0f, 0.0f);
@@ -538,7 +538,7 @@ public class Grid : MonoBehaviour
         m_outOfBoundsFootprintVisuals.Add(fp);
         newFP.SetActive(false);
 
-        newFP = (GameObject) Instantiate(uSys.m_footprintVisualPrefab);
+        newFP = Instantiate(uSys.m_footprintVisualPrefab);
         newFP.transform.SetParent(transform, false);
         newFP.transform.localScale = new Vector3(C_OUT_OF_BOUNDS_SIZE, m_size.y, 1.0f);
         newFP.transform.position = new Vector3(m_size.x + (C_OUT_OF_BOUNDS_SIZE/2.0f), m_size.y/2.0f, 0.0f);
@@ -548,7 +548,7 @@ public class Grid : MonoBehaviour
         m_outOfBoundsFootprintVisuals.Add(fp);
         newFP.SetActive(false);
 
-        newFP = (GameObject) Instantiate(uSys.m_footprintVisualPrefab);
+        newFP = Instantiate(uSys.m_footprintVisualPrefab);
         newFP.transform.SetParent(transform, false);
         newFP.transform.localScale = new Vector3(C_OUT_OF_BOUNDS_SIZE*2.0f + m_size.x, C_OUT_OF_BOUNDS_SIZE, 1.0f);
         newFP.transform.position = new Vector3(m_size.x/2.0f, m_size.y + C_OUT_OF_BOUNDS_SIZE/2.0f, 0.0f);
@@ -558,7 +558,7 @@ public class Grid : MonoBehaviour
         m_outOfBoundsFootprintVisuals.Add(fp);
         newFP.SetActive(false);
 
-        newFP = (GameObject) Instantiate(uSys.m_footprintVisualPrefab);
+        newFP = Instantiate(uSys.m_footprintVisualPrefab);
         newFP.transform.SetParent(transform, false);
         newFP.transform.localScale = new Vector3(C_OUT_OF_BOUNDS_SIZE*2.0f + m_size.x, C_OUT_OF_BOUNDS_SIZE, 1.0f);
         newFP.transform.position = new Vector3(m_size.x/2.0f, -(C_OUT_OF_BOUNDS_SIZE/2.0f), 0.0f);

@@ -133,7 +133,7 @@ public class Player : MonoBehaviour
         m_placementMountUnit = null;
 
         // set up visuals
-        GameObject visualGameObject = Instantiate( m_placementImagePrefab ) as GameObject;
+        GameObject visualGameObject = Instantiate( m_placementImagePrefab );
         m_placementImage = visualGameObject.GetComponent<SpriteRenderer>();
         m_placementImage.transform.position = Camera.main.ScreenToWorldPoint( Input.mousePosition );
         m_placementImage.transform.localScale = unitType.transform.localScale;
@@ -142,7 +142,7 @@ public class Player : MonoBehaviour
         // only show footprint for cakes or things that don't use a footstool
         if( unitType.m_cakeComponent || (unitType.m_blocksPathing && m_placementMode != PlacementMode.onTowerMount) )
         {
-            GameObject footprintVisuals = Instantiate( UnitSystem.Get().m_footprintVisualPrefab ) as GameObject;
+            GameObject footprintVisuals = Instantiate( UnitSystem.Get().m_footprintVisualPrefab );
             footprintVisuals.transform.SetParent( m_placementImage.transform, false );
 
             Vector3 imageScale = m_placementImage.transform.localScale;
@@ -759,7 +759,7 @@ public class Player : MonoBehaviour
             // set up visuals
             if( abil.m_targetingSprite )
             {
-                GameObject visualGameObject = Instantiate( m_targetingSpritePrefab ) as GameObject;
+                GameObject visualGameObject = Instantiate( m_targetingSpritePrefab );
                 m_pointTargetingSpriteImage = visualGameObject.GetComponent<SpriteRenderer>();
                 m_pointTargetingSpriteImage.transform.position = Camera.main.ScreenToWorldPoint( Input.mousePosition );
                 m_pointTargetingSpriteImage.transform.localScale = new Vector3( abil.m_targetingSpriteScale, abil.m_targetingSpriteScale );
@@ -782,7 +782,7 @@ public class Player : MonoBehaviour
 
                 for( int index = 0; index < abil.m_seriesOfExplosionsCount; index++ )
                 {
-                    GameObject visualGameObject = Instantiate( m_targetingSpritePrefab ) as GameObject;
+                    GameObject visualGameObject = Instantiate( m_targetingSpritePrefab );
                     SpriteRenderer explosionVisuals = visualGameObject.GetComponent<SpriteRenderer>();
                     explosionVisuals.transform.position = Util.PointOnCircle( abil.m_caster.GetPosition(),
                                                                               angle,
@@ -799,7 +799,7 @@ public class Player : MonoBehaviour
             // set up visuals
             if( abil.m_targetingSprite )
             {
-                GameObject visualGameObject = Instantiate( m_targetingSpritePrefab ) as GameObject;
+                GameObject visualGameObject = Instantiate( m_targetingSpritePrefab );
                 m_pointTargetingSpriteImage = visualGameObject.GetComponent<SpriteRenderer>();
                 m_pointTargetingSpriteImage.transform.position = abil.m_caster.GetPosition();
                 m_pointTargetingSpriteImage.transform.localScale = new Vector3( abil.m_finalRange, abil.m_currentLineTargetingWidth );
