@@ -172,7 +172,7 @@ public class UnitSystem : MonoBehaviour
 	{
 		if(GameSystem.Get().m_runMode == RunMode.freeDemo || GameSystem.Get().m_runMode == RunMode.twitchDemo) 
 		{
-			Unit[] allUnits = (Unit[])UnityEngine.Resources.LoadAll<Unit>("Prefabs/Units");
+			Unit[] allUnits = UnityEngine.Resources.LoadAll<Unit>("Prefabs/Units");
 			foreach (Unit u in allUnits)
 			{
 				if (u.m_id != string.Empty && !u.m_ignoreInFreeDemo)
@@ -183,7 +183,7 @@ public class UnitSystem : MonoBehaviour
 		}
 		else
 		{
-			Unit[] allUnits = (Unit[])UnityEngine.Resources.LoadAll<Unit>("Prefabs/Units");
+			Unit[] allUnits = UnityEngine.Resources.LoadAll<Unit>("Prefabs/Units");
 			foreach (Unit u in allUnits)
 			{
 				if (u.m_id != string.Empty)
@@ -198,7 +198,7 @@ public class UnitSystem : MonoBehaviour
 	{
 		if(GameSystem.Get().m_runMode == RunMode.freeDemo || GameSystem.Get().m_runMode == RunMode.twitchDemo) 
 		{
-			SwarmPattern[] allPatterns = (SwarmPattern[])UnityEngine.Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
+			SwarmPattern[] allPatterns = UnityEngine.Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
 			foreach (SwarmPattern sp in allPatterns)
 			{
 				if (sp.m_id != string.Empty && !sp.m_ignoreInFreeDemo)
@@ -209,7 +209,7 @@ public class UnitSystem : MonoBehaviour
 		}
 		else
 		{
-			SwarmPattern[] allPatterns = (SwarmPattern[])UnityEngine.Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
+			SwarmPattern[] allPatterns = UnityEngine.Resources.LoadAll<SwarmPattern>("Prefabs/SwarmPatterns");
 			foreach (SwarmPattern sp in allPatterns)
 			{
 				if (sp.m_id != string.Empty)
@@ -535,7 +535,7 @@ public class UnitSystem : MonoBehaviour
 	{
 		if (m_activeCakeChunks.Count == 0) { return false; }
 		int highestIndex = -1;
-		GridCoords spawnCoords = null;
+		GridCoords rearmostSliceCoords = null;
 		for (int i = 0; i < m_activeCakeChunks.Count; ++i)
 		{
 			CakeChunkUnit chunk = m_activeCakeChunks[i];
@@ -549,14 +549,14 @@ public class UnitSystem : MonoBehaviour
 					if (j > highestIndex)
 					{
 						highestIndex = j;
-						spawnCoords = chunkCoords;
+						rearmostSliceCoords = chunkCoords;
 					}
 					break;
 				}
 			}
 		}
-		GridCoords sliceCoords = Grid.Get().GetGridCoordsFromWorldPosition(position);
-		if (sliceCoords == spawnCoords)
+		GridCoords positionCoords = Grid.Get().GetGridCoordsFromWorldPosition(position);
+		if (positionCoords == rearmostSliceCoords)
 		{
 			return true;
 		}
@@ -689,8 +689,7 @@ public class UnitSystem : MonoBehaviour
 
 	public void PushUnitPositionToTransform(Unit u, Vector2 position)
 	{
-		float zValue = 0.0f;
-		zValue = position.y;
+		float zValue = position.y;
 		if (u is StructureUnit)
 		{
 			StructureUnit structureUnit = u as StructureUnit;
