@@ -77,7 +77,7 @@ public class Level : MonoBehaviour
 	private bool m_waitingForSpawnTimer;
 	private int m_activeSpawnPointCount;
 	//whether or not the cake retrieval eggbrids are spawning
-	private bool m_spawningCakeRetrievalEggbrids;
+	private bool m_spawningCakeRetrievalEggbirds;
 	//time to spawn next cake retrieval eggbrid
 	private int m_nextEggSpawnLoop;
 	//delay between spawning cake retrieval eggbrids | time between spawning new eggbirds
@@ -146,11 +146,11 @@ public class Level : MonoBehaviour
 		GameSystem gameSystem = GameSystem.Get();
 		
 		//Set doodad depth for placing objects over doodads on the border
-		float m_blockerDoodadZOffset = UnitSystem.Get().m_blockerDoodadZOffset;
+		float blockerDoodadZOffset = UnitSystem.Get().m_blockerDoodadZOffset;
 		foreach( Transform child in m_blockerDoodads.transform )
 		{
 			Vector3 tempPos = child.position;
-			tempPos.z = tempPos.y + m_blockerDoodadZOffset;
+			tempPos.z = tempPos.y + blockerDoodadZOffset;
 			child.position = tempPos;
 		}
 		Vector3 tempDoodadPos = m_sandDoodads.localPosition;
@@ -283,7 +283,7 @@ public class Level : MonoBehaviour
 			m_spawnsToUnregister.Clear();
 		}
 
-		if( m_spawningCakeRetrievalEggbrids )
+		if( m_spawningCakeRetrievalEggbirds )
 		{
 			if( gameSystem.m_gameLoop >= m_nextEggSpawnLoop && Player.Get().m_resources.workers > 0 )
 			{
@@ -323,12 +323,12 @@ public class Level : MonoBehaviour
 					else
 					{
 						//no unclaimed piece lies on a spawn's path, where the egg birds walk: they are left
-						m_spawningCakeRetrievalEggbrids = false;
+						m_spawningCakeRetrievalEggbirds = false;
 					}
 				}
 				else
 				{
-					m_spawningCakeRetrievalEggbrids = false;
+					m_spawningCakeRetrievalEggbirds = false;
 				}
 			}
 		}
@@ -379,8 +379,7 @@ public class Level : MonoBehaviour
 			halfSizes.x = m_tiledMap.NumTilesWide / 2f;
 			halfSizes.y = m_tiledMap.NumTilesHigh / 2f;
 
-			Vector3 tileMapCenter = new Vector3();
-			tileMapCenter = m_tiledMap.transform.position;
+			Vector3 tileMapCenter = m_tiledMap.transform.position;
 			tileMapCenter.x += halfSizes.x;
 			tileMapCenter.y -= halfSizes.y;
 
@@ -818,7 +817,7 @@ public class Level : MonoBehaviour
 		int absorbedSlices = unitSystem.m_cakeUnit.m_cakeComponent.AbsorbCakeSlicesWithinFootprint();
 		if( unitSystem.m_activeCakeChunks.Count > absorbedSlices )
 		{
-			m_spawningCakeRetrievalEggbrids = true;
+			m_spawningCakeRetrievalEggbirds = true;
 			m_cakeRetrievalComplete = false;
 			m_nextEggSpawnLoop = 5;
 			UISystem.Get().m_readyDefendButton.ReadyButtonSetEnabled( false );
