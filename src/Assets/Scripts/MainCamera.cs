@@ -30,7 +30,7 @@ public class MainCamera : MonoBehaviour
         Bounds bounds = Level.Get().m_cameraBounds;
 
         float orthographicSize = gameObject.GetComponent<Camera>().orthographicSize;
-        float aspect = (orthographicSize * Screen.width) / Screen.height;
+        float halfViewWidth = (orthographicSize * Screen.width) / Screen.height;
 
         if(m_edgeBuffer == 0) 
         { 
@@ -38,9 +38,9 @@ public class MainCamera : MonoBehaviour
         }
         
         // compute camera bounds
-        m_cameraMin.x = (aspect + bounds.center.x - bounds.extents.x) / m_edgeBuffer;
+        m_cameraMin.x = (halfViewWidth + bounds.center.x - bounds.extents.x) / m_edgeBuffer;
         m_cameraMin.y = (orthographicSize + bounds.center.y - bounds.extents.y) / m_edgeBuffer - m_bottomOffset;
-        m_cameraMax.x = (bounds.center.x + bounds.extents.x - aspect) * m_edgeBuffer;
+        m_cameraMax.x = (bounds.center.x + bounds.extents.x - halfViewWidth) * m_edgeBuffer;
         m_cameraMax.y = (bounds.center.y + bounds.extents.y - orthographicSize) * m_edgeBuffer;
     }
 
@@ -122,22 +122,22 @@ public class MainCamera : MonoBehaviour
 
     public void UpdateCameraSize()
     {
-        string one = ((float)Screen.width / (float)Screen.height).ToString("n2", CultureInfo.InvariantCulture);                    // two decimals
+        string aspectRatio = ((float)Screen.width / (float)Screen.height).ToString("n2", CultureInfo.InvariantCulture);                    // two decimals
 
         // updatecamera with new size
-        if(one == "1.25")
+        if(aspectRatio == "1.25")
         { 
             m_camera.orthographicSize = m_5_4_Size;
         }
-        else if (one == "1.33")
+        else if (aspectRatio == "1.33")
         {
             m_camera.orthographicSize = m_4_3_Size;
         }
-        else if (one == "1.60")
+        else if (aspectRatio == "1.60")
         {
             m_camera.orthographicSize = m_16_10_Size;
         }
-        else if (one == "1.78")
+        else if (aspectRatio == "1.78")
         {
             m_camera.orthographicSize = m_16_9_Size;
         }
