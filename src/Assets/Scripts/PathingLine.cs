@@ -16,7 +16,7 @@ public class PathingLine : MonoBehaviour
     // error flash
     private bool m_errorFlashing;
     private float m_errorFlashTimer;
-    private const float m_errorFlashCycleTime = 0.5f;
+    private const float C_ERROR_FLASH_CYCLE_TIME = 0.5f;
 
     private List<LineRenderer> m_grasshopperLineRenderers = new List<LineRenderer>();
 
@@ -33,12 +33,12 @@ public class PathingLine : MonoBehaviour
         {
             m_errorFlashTimer += Time.deltaTime;
 
-            if (m_errorFlashTimer > m_errorFlashCycleTime)
+            if (m_errorFlashTimer > C_ERROR_FLASH_CYCLE_TIME)
             {
-                m_errorFlashTimer -= m_errorFlashCycleTime;
+                m_errorFlashTimer -= C_ERROR_FLASH_CYCLE_TIME;
             }            
             
-            Color c = Color.Lerp(m_color, m_errorColor, m_errorFlashTimer / m_errorFlashCycleTime);
+            Color c = Color.Lerp(m_color, m_errorColor, m_errorFlashTimer / C_ERROR_FLASH_CYCLE_TIME);
 
             if (m_grasshopperLineRenderers.Count > 0)
             {
