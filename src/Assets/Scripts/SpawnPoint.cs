@@ -826,9 +826,9 @@ public class SpawnPoint : MonoBehaviour
                 List<SwarmPattern> validPatterns = new List<SwarmPattern>();
                 for (int i = 0; i < waveData.includeSwarms.Count; ++i)
                 {
-                    EndlessIncludeSwarmData spawnWave = waveData.includeSwarms[i];
-                    SwarmPattern pattern = UnitSystem.Get().SwarmPatternFromId(spawnWave.id);
-                    if (pattern.StrengthPerSecondRating() <= (strForWave) && strForWave >= spawnWave.minSTR && (strForWave <= spawnWave.maxSTR || spawnWave.maxSTR == 0))
+                    EndlessIncludeSwarmData includeSwarm = waveData.includeSwarms[i];
+                    SwarmPattern pattern = UnitSystem.Get().SwarmPatternFromId(includeSwarm.id);
+                    if (pattern.StrengthPerSecondRating() <= (strForWave) && strForWave >= includeSwarm.minSTR && (strForWave <= includeSwarm.maxSTR || includeSwarm.maxSTR == 0))
                     {
                         validPatterns.Add(pattern);
                     }
@@ -847,11 +847,11 @@ public class SpawnPoint : MonoBehaviour
                     writer.WriteLine("  swarm: " + chosenPattern.m_id);
                 }
 
-                int chosencount = Mathf.Max(strForWave / chosenPattern.StrengthPerSecondRating(), 1);
+                int chosenCount = Mathf.Max(strForWave / chosenPattern.StrengthPerSecondRating(), 1);
 
                 if (logToFile)
                 {
-                    writer.WriteLine("  count: " + chosencount);
+                    writer.WriteLine("  count: " + chosenCount);
                 }
 
                 int spawnDelay = chosenPattern.m_spawnDelay.ToGameLoops();
@@ -889,7 +889,7 @@ public class SpawnPoint : MonoBehaviour
                     writer.WriteLine("  waveDelay: " + (string)FixedPoint.GameLoopsToTime(waveDelay));
                 }
 
-                int waveTime = (chosencount - 1) * spawnDelay + waveDelay;
+                int waveTime = (chosenCount - 1) * spawnDelay + waveDelay;
                 totalBlockTime += waveTime;
 
                 if (logToFile)
@@ -899,7 +899,7 @@ public class SpawnPoint : MonoBehaviour
 
                 SpawnWave wave = new SpawnWave();
                 wave.m_swarmPattern = chosenPattern.m_id;
-                wave.m_count = chosencount;
+                wave.m_count = chosenCount;
                 wave.m_spawnDelayLoops = spawnDelay;
                 wave.m_waveDelayLoops = waveDelay;
                 m_endlessNight.m_waves.Add(wave);
