@@ -178,14 +178,14 @@ public class Level01 : MonoBehaviour, ILevelScript {
     }
 
     private bool PlayerHasPoweredUpStrawberry() {
-        bool b = false;
+        bool poweredUp = false;
         List<AbilityUsageDataProto> abilityUsageData = DataCollection.Get().abilityUsageData;
         for (int i = 0; i < abilityUsageData.Count; i++) {
             if (abilityUsageData[i].strawberryFired > 0) {
-                b = true;
+                poweredUp = true;
                 break;
             }
         }
-        return b;
+        return poweredUp;
     }
 }
