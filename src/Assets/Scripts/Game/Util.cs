@@ -501,7 +501,7 @@ public class Util
         list.Add(path.m_path[0]);
 
         GridCoords oldMarker = path.m_path[0];
-        GridCoords newMaker = path.m_path[0];
+        GridCoords newMarker = path.m_path[0];
 
         for (int i = 1; i < path.m_path.Count; i++)
         {
@@ -510,11 +510,11 @@ public class Util
 
             if (facing.x != 0 && facing.y != 0)
             {
-                list.Add(newMaker);
-                oldMarker = newMaker;
+                list.Add(newMarker);
+                oldMarker = newMarker;
             }
 
-            newMaker = currentCoord;
+            newMarker = currentCoord;
         }
 
         list.Add(path.m_path[path.m_path.Count - 1]);
