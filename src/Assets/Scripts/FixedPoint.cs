@@ -10,7 +10,7 @@ public class FixedPoint
 	private static readonly int one = 1 << SHIFT_AMOUNT;
 	private static readonly int half = one / 2;                        //for rounding or int
 
-	public static readonly FixedPoint maxValue = 2147483647 >> SHIFT_AMOUNT;
+	public static readonly FixedPoint maxValue = int.MaxValue >> SHIFT_AMOUNT;
 
 	public static FixedPoint zero { get { return new FixedPoint(); } }
 	public static readonly FixedPoint pi = new FixedPoint(355, 113);
