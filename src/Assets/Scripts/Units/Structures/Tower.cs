@@ -584,11 +584,3 @@ public class Tower : MonoBehaviour
 		}
 	}
 }
-
-public class Wall : StructureUnit
-{
-	private void Start()
-    {
-		AnimationSystem.TriggerAnim(m_animator, AnimTriggers.start);
-	}
-}
