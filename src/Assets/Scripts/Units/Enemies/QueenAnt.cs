@@ -71,8 +71,7 @@ public class QueenAnt : EnemyUnit
 	{
 		base.SetPath(spawnPoint, offset, dynamicPathWaypoints);
 		Pathing path = m_spawnPoint.GetPath(PathingType.ground);
-		GridCoords item = path.m_path[path.m_path.Count - 2];
-		m_finalDynamicPathWaypoints.Add(item);
+		m_finalDynamicPathWaypoints.Add(path.m_path[path.m_path.Count - 2]);
 		m_finalDynamicPathWaypoints.Add(path.m_path[path.m_path.Count - 1]);
 	}
 
@@ -88,31 +87,30 @@ public class QueenAnt : EnemyUnit
 		Grid grid = Grid.Get();
 		Level level = Level.Get();
 		UnitSystem unitSystem = UnitSystem.Get();
-		QueenAntState queenAntState = m_queenState;
-		if (queenAntState == QueenAntState.moving)
+		if (m_queenState == QueenAntState.moving)
 		{
 			if (!m_isFlying)
 			{
 				return;
 			}
-			GridCoords gridCoordsFromWorldPosition = grid.GetGridCoordsFromWorldPosition(GetPosition());
-			if (!grid.GroundPathingAllowed(gridCoordsFromWorldPosition) || unitSystem.m_cakeUnit.GridCoordIsOnFootprint(gridCoordsFromWorldPosition))
+			GridCoords currentSquare = grid.GetGridCoordsFromWorldPosition(GetPosition());
+			if (!grid.GroundPathingAllowed(currentSquare) || unitSystem.m_cakeUnit.GridCoordIsOnFootprint(currentSquare))
 			{
 				return;
 			}
-			bool flag = false;
+			bool spawnPointAlreadyHere = false;
 			for (int i = 0; i < m_newSpawnPointsCreated.Count; i++)
 			{
-				if (m_newSpawnPointsCreated[i].m_gridPosition == gridCoordsFromWorldPosition)
+				if (m_newSpawnPointsCreated[i].m_gridPosition == currentSquare)
 				{
-					flag = true;
+					spawnPointAlreadyHere = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!spawnPointAlreadyHere)
 			{
-				Pathing pathing = new Pathing(gridCoordsFromWorldPosition, unitSystem.m_cakeUnit.m_gridPosition, unitSystem.m_cakeUnit.m_footprint, PathingType.ground);
-				if (pathing.m_pathFound)
+				Pathing pathToCake = new Pathing(currentSquare, unitSystem.m_cakeUnit.m_gridPosition, unitSystem.m_cakeUnit.m_footprint, PathingType.ground);
+				if (pathToCake.m_pathFound)
 				{
 					m_queenState = QueenAntState.droppingEggs;
 					m_eggDropSpawnLoop = gameSystem.m_gameLoop + m_eggDropSpawnDelay.ToGameLoops();
@@ -121,16 +119,16 @@ public class QueenAnt : EnemyUnit
 				}
 			}
 		}
-		else if (queenAntState == QueenAntState.droppingEggs)
+		else if (m_queenState == QueenAntState.droppingEggs)
 		{
 			if (gameSystem.m_gameLoop != m_eggDropSpawnLoop)
 			{
 				return;
 			}
-			GridCoords gridCoordsFromWorldPosition2 = grid.GetGridCoordsFromWorldPosition(GetPosition());
+			GridCoords currentSquare = grid.GetGridCoordsFromWorldPosition(GetPosition());
 			SpawnPoint spawnPoint = UnityEngine.Object.Instantiate(m_spawnPointPrefab, level.transform);
 			spawnPoint.m_index = level.m_spawnPoints.Count;
-			spawnPoint.transform.position = (Vector2)grid.WorldPositionForCenterOfGridBox(gridCoordsFromWorldPosition2);
+			spawnPoint.transform.position = (Vector2)grid.WorldPositionForCenterOfGridBox(currentSquare);
 			level.InitializeDynamicSpawnPoint(spawnPoint, m_spawnPoint);
 			spawnPoint.RecalculatePath();
 			spawnPoint.PopulateSpawnData(new SpawnData(m_spawnDataFile));
@@ -141,7 +139,7 @@ public class QueenAnt : EnemyUnit
 		}
 		else
 		{
-			if (queenAntState != QueenAntState.grabbingCake)
+			if (m_queenState != QueenAntState.grabbingCake)
 			{
 				return;
 			}
@@ -168,11 +166,11 @@ public class QueenAnt : EnemyUnit
 				UnitSystem.Get().m_cakeUnit.TakeDamage(m_cakeHPWhenPickedUp, this, DamageType.normal);
 				for (int k = 0; k < m_cakeHPWhenPickedUp; k++)
 				{
-					FVector2 vector = new FVector2((FixedPoint)UnityEngine.Random.Range(-1f, 1f), (FixedPoint)UnityEngine.Random.Range(-0.5f, 0.5f));
-					Unit unit = unitSystem.SpawnUnit(unitSystem.m_cakeChunkPrefab, unitSystem.m_cakeUnit.GetPosition() + vector);
-					CakeChunkUnit componentInChildren = unit.GetComponent<CakeChunkUnit>();
-					m_spawnedCakeChunks.Add(componentInChildren);
-					AnimationSystem.SetParamBool(componentInChildren.m_animator, AnimParams.sliceGlow, val: true);
+					FVector2 offset = new FVector2((FixedPoint)UnityEngine.Random.Range(-1f, 1f), (FixedPoint)UnityEngine.Random.Range(-0.5f, 0.5f));
+					Unit chunkUnit = unitSystem.SpawnUnit(unitSystem.m_cakeChunkPrefab, unitSystem.m_cakeUnit.GetPosition() + offset);
+					CakeChunkUnit cakeChunk = chunkUnit.GetComponent<CakeChunkUnit>();
+					m_spawnedCakeChunks.Add(cakeChunk);
+					AnimationSystem.SetParamBool(cakeChunk.m_animator, AnimParams.sliceGlow, val: true);
 				}
 			}
 		}
@@ -190,11 +188,11 @@ public class QueenAnt : EnemyUnit
 		{
 			m_hasHitDeathState = true;
 			m_deathLoop = GameSystem.Get().m_gameLoop;
-			for (int num = m_buffs.Count - 1; num >= 0; num--)
+			for (int i = m_buffs.Count - 1; i >= 0; i--)
 			{
-				if ((bool)m_buffs[num])
+				if (m_buffs[i])
 				{
-					m_buffs[num].Remove();
+					m_buffs[i].Remove();
 				}
 			}
 			Buff.CreateBuff(m_deathStunBuff, this, this);
