@@ -39,12 +39,12 @@ public class Worm : EnemyUnit
 	{
 		base.Initialize(recalculatePaths);
 		m_distBetweenEnterAndExit = FVector2.Distance((FVector2)m_enterPoint.position, (FVector2)m_exitPoint.position);
-		float num = AnimationSystem.GetAnimStateLength(m_animator, m_riseAnim) / (float)m_emergeTime;
-		AnimationSystem.SetParamFloat(m_animator, AnimParams.worm_rise_speed, num);
-		num = AnimationSystem.GetAnimStateLength(m_animator, m_diveAnim) / (float)m_burrowDownTime;
-		AnimationSystem.SetParamFloat(m_animator, AnimParams.worm_dive_speed, num);
-		num = AnimationSystem.GetAnimStateLength(m_animator, m_tauntAnim) / (float)m_wiggleTime;
-		AnimationSystem.SetParamFloat(m_animator, AnimParams.worm_taunt_speed, num);
+		float animSpeed = AnimationSystem.GetAnimStateLength(m_animator, m_riseAnim) / (float)m_emergeTime;
+		AnimationSystem.SetParamFloat(m_animator, AnimParams.worm_rise_speed, animSpeed);
+		animSpeed = AnimationSystem.GetAnimStateLength(m_animator, m_diveAnim) / (float)m_burrowDownTime;
+		AnimationSystem.SetParamFloat(m_animator, AnimParams.worm_dive_speed, animSpeed);
+		animSpeed = AnimationSystem.GetAnimStateLength(m_animator, m_tauntAnim) / (float)m_wiggleTime;
+		AnimationSystem.SetParamFloat(m_animator, AnimParams.worm_taunt_speed, animSpeed);
 		Buff.CreateBuff(m_burrowBuff, this, this);
 	}
 
@@ -80,14 +80,13 @@ public class Worm : EnemyUnit
 
 	protected override void UpdatePosition()
 	{
-		WormState wormState = m_wormState;
-		if (wormState == WormState.burrowed)
+		if (m_wormState == WormState.burrowed)
 		{
-			FVector2 fVector = FVector2.MoveTowardsClamped(GetPosition(), m_currentDestination, GameConstants.C_FIXED_TIME_STEP * m_currentSpeed);
-			FixedPoint fixedPoint = FVector2.Distance(GetPosition(), fVector);
-			m_distanceTraveled += fixedPoint;
-			m_distanceToGoal -= fixedPoint;
-			SetPosition(fVector);
+			FVector2 newPos = FVector2.MoveTowardsClamped(GetPosition(), m_currentDestination, GameConstants.C_FIXED_TIME_STEP * m_currentSpeed);
+			FixedPoint distanceMoved = FVector2.Distance(GetPosition(), newPos);
+			m_distanceTraveled += distanceMoved;
+			m_distanceToGoal -= distanceMoved;
+			SetPosition(newPos);
 		}
 	}
 
@@ -119,29 +118,29 @@ public class Worm : EnemyUnit
 		if (m_currentSpeedFactor > (FixedPoint)0)
 		{
 			int gameLoop = GameSystem.Get().m_gameLoop;
-			int num = m_nextStateChangeLoop - gameLoop;
-			m_nextStateChangeLoop = gameLoop + FixedPoint.FloorToInt(m_lastSpeedFactor / m_currentSpeedFactor * (FixedPoint)num);
+			int loopsUntilStateChange = m_nextStateChangeLoop - gameLoop;
+			m_nextStateChangeLoop = gameLoop + FixedPoint.FloorToInt(m_lastSpeedFactor / m_currentSpeedFactor * (FixedPoint)loopsUntilStateChange);
 		}
 	}
 
 	private void TransitionToState(WormState state)
 	{
-		FixedPoint fixedPoint = ((m_currentSpeedFactor > (FixedPoint)0) ? m_currentSpeedFactor : ((FixedPoint)1));
+		FixedPoint speedFactor = (m_currentSpeedFactor > (FixedPoint)0) ? m_currentSpeedFactor : (FixedPoint)1;
 		switch (state)
 		{
 		case WormState.burrowed:
 		{
-			m_nextStateChangeLoop = GameSystem.Get().m_gameLoop + FixedPoint.ToGameLoops(m_moveBurrowedTime / fixedPoint);
+			m_nextStateChangeLoop = GameSystem.Get().m_gameLoop + FixedPoint.ToGameLoops(m_moveBurrowedTime / speedFactor);
 			Buff.CreateBuff(m_burrowBuff, this, this);
-			FVector2 fVector = Util.PointOnCircle(GetPosition(), m_facingAngle, m_distBetweenEnterAndExit);
-			FixedPoint fixedPoint2 = FVector2.Distance(GetPosition(), fVector);
-			m_distanceTraveled += fixedPoint2;
-			m_distanceToGoal -= fixedPoint2;
+			FVector2 exitPos = Util.PointOnCircle(GetPosition(), m_facingAngle, m_distBetweenEnterAndExit);
+			FixedPoint distanceMoved = FVector2.Distance(GetPosition(), exitPos);
+			m_distanceTraveled += distanceMoved;
+			m_distanceToGoal -= distanceMoved;
 			if (m_distBetweenEnterAndExit >= FVector2.Distance(GetPosition(), m_currentDestination))
 			{
 				AdvanceToNextWaypoint();
 			}
-			SetPosition(fVector);
+			SetPosition(exitPos);
 			UpdateLastPosition();
 			UnitSystem.Get().PushUnitPositionToTransform(this, (Vector2)GetPosition());
 			AnimationSystem.TriggerAnim(m_animator, AnimTriggers.move);
@@ -151,17 +150,17 @@ public class Worm : EnemyUnit
 		{
 			AudioEngine.Play(m_unburrowSound);
 			Buff.RemoveBuff(m_burrowBuff, this);
-			FVector2 fVector2 = ((m_pathCurrentDestinationIndex != m_pathListLength || !(FVector2.Distance(GetPosition(), m_currentDestination) < m_distBetweenEnterAndExit)) ? EstimateFuturePositionUsingDistance(m_distBetweenEnterAndExit) : m_currentDestination);
-			m_facingAngle = Util.AngleBetweenPoints(GetPosition(), fVector2);
+			FVector2 exitPos = ((m_pathCurrentDestinationIndex != m_pathListLength || !(FVector2.Distance(GetPosition(), m_currentDestination) < m_distBetweenEnterAndExit)) ? EstimateFuturePositionUsingDistance(m_distBetweenEnterAndExit) : m_currentDestination);
+			m_facingAngle = Util.AngleBetweenPoints(GetPosition(), exitPos);
 			SetFacingFromAngle(m_facingAngle);
-			bool flag = false;
+			bool wiggle = false;
 			if (m_distanceToGoal - m_pathDistances[PathingType.ground] <= m_distBetweenEnterAndExit + m_moveBurrowedTime * EnemyUnit.SpeedFromTier(m_speedTier))
 			{
 				AnimationSystem.SetParamBool(m_animator, AnimParams.wiggle, val: true);
-				flag = true;
+				wiggle = true;
 			}
-			m_nextStateChangeLoop = GameSystem.Get().m_gameLoop + FixedPoint.ToGameLoops((m_emergeTime + m_burrowDownTime) / fixedPoint);
-			if (flag)
+			m_nextStateChangeLoop = GameSystem.Get().m_gameLoop + FixedPoint.ToGameLoops((m_emergeTime + m_burrowDownTime) / speedFactor);
+			if (wiggle)
 			{
 				m_nextStateChangeLoop += m_wiggleTime.ToGameLoops();
 			}
@@ -174,15 +173,15 @@ public class Worm : EnemyUnit
 
 	public override int StrengthRating()
 	{
-		FixedPoint fixedPoint = m_moveBurrowedTime * EnemyUnit.SpeedFromTier(m_speedTier);
-		FixedPoint fixedPoint2 = (fixedPoint + FVector2.Distance((FVector2)m_enterPoint.position, (FVector2)m_exitPoint.position)) / (m_moveBurrowedTime + m_emergeTime + m_burrowDownTime);
-		return FixedPoint.FloorToInt(fixedPoint2 * (FixedPoint)m_maxHP * m_STRFactor);
+		FixedPoint burrowedDistance = m_moveBurrowedTime * EnemyUnit.SpeedFromTier(m_speedTier);
+		FixedPoint averageSpeed = (burrowedDistance + FVector2.Distance((FVector2)m_enterPoint.position, (FVector2)m_exitPoint.position)) / (m_moveBurrowedTime + m_emergeTime + m_burrowDownTime);
+		return FixedPoint.FloorToInt(averageSpeed * (FixedPoint)m_maxHP * m_STRFactor);
 	}
 
 	public override string SpeedValue()
 	{
-		FixedPoint fixedPoint = m_moveBurrowedTime * EnemyUnit.SpeedFromTier(m_speedTier);
-		return ((float)((fixedPoint + FVector2.Distance((FVector2)m_enterPoint.position, (FVector2)m_exitPoint.position)) / (m_moveBurrowedTime + m_emergeTime + m_burrowDownTime))).ToString("N1", GameStrings.m_cultureInfo);
+		FixedPoint burrowedDistance = m_moveBurrowedTime * EnemyUnit.SpeedFromTier(m_speedTier);
+		return ((float)((burrowedDistance + FVector2.Distance((FVector2)m_enterPoint.position, (FVector2)m_exitPoint.position)) / (m_moveBurrowedTime + m_emergeTime + m_burrowDownTime))).ToString("N1", GameStrings.m_cultureInfo);
 	}
 
 	protected override void AdvanceToNextWaypoint()
@@ -212,21 +211,21 @@ public class Worm : EnemyUnit
 
 	public override FVector2 EstimateFuturePosition(FixedPoint time)
 	{
-		FixedPoint time2 = FixedPoint.GameLoopsToTime(m_nextStateChangeLoop - GameSystem.Get().m_gameLoop);
+		FixedPoint timeUntilStateChange = FixedPoint.GameLoopsToTime(m_nextStateChangeLoop - GameSystem.Get().m_gameLoop);
 		switch (m_wormState)
 		{
 		case WormState.burrowed:
-			if (time <= time2)
+			if (time <= timeUntilStateChange)
 			{
 				return base.EstimateFuturePosition(time);
 			}
-			return base.EstimateFuturePosition(time2);
+			return base.EstimateFuturePosition(timeUntilStateChange);
 		case WormState.unburrowed:
-			if (time <= time2)
+			if (time <= timeUntilStateChange)
 			{
 				return GetPosition();
 			}
-			return base.EstimateFuturePosition(time - time2);
+			return base.EstimateFuturePosition(time - timeUntilStateChange);
 		default:
 			return base.EstimateFuturePosition(time);
 		}
