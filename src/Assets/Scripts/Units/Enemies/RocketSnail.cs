@@ -33,8 +33,8 @@ public class RocketSnail : EnemyUnit
 
 	public override int StrengthRating()
 	{
-		FixedPoint fixedPoint = (FixedPoint)m_overlayHP * EnemyUnit.SpeedFromTier(m_speedTier) * m_STRFactor;
-		FixedPoint fixedPoint2 = (FixedPoint)(m_maxHP - m_overlayHP) * EnemyUnit.SpeedFromTier(m_transformSpeedTier) * m_STRFactor;
-		return FixedPoint.FloorToInt(fixedPoint + fixedPoint2);
+		FixedPoint rocketStrength = (FixedPoint)m_overlayHP * EnemyUnit.SpeedFromTier(m_speedTier) * m_STRFactor;
+		FixedPoint transformedStrength = (FixedPoint)(m_maxHP - m_overlayHP) * EnemyUnit.SpeedFromTier(m_transformSpeedTier) * m_STRFactor;
+		return FixedPoint.FloorToInt(rocketStrength + transformedStrength);
 	}
 }

@@ -46,8 +46,7 @@ public class Spider : EnemyUnit
 		case SpiderState.moving:
 			if (m_cakeChunks.Count == 0 && GameSystem.Get().m_gameLoop >= m_lastWebGameLoop + m_webCooldown.ToGameLoops())
 			{
-				List<StructureUnit> activeStructureUnits = UnitSystem.Get().m_activeStructureUnits;
-				if (TargetFilters.ClosestTowerToPoint(TargetFilters.TargetMaximizeBuffs(TargetFilters.NoMarker(activeStructureUnits, m_webProjectileMarker), m_webProjectileProps.m_impactBuff.m_id), GetPosition(), m_webRange) != null)
+				if (TargetFilters.ClosestTowerToPoint(TargetFilters.TargetMaximizeBuffs(TargetFilters.NoMarker(UnitSystem.Get().m_activeStructureUnits, m_webProjectileMarker), m_webProjectileProps.m_impactBuff.m_id), GetPosition(), m_webRange) != null)
 				{
 					m_spiderState = SpiderState.webStart;
 					AnimationSystem.TriggerAnim(m_animator, AnimTriggers.web);
@@ -56,11 +55,10 @@ public class Spider : EnemyUnit
 			}
 			break;
 		case SpiderState.webStart:
-			m_webLoopsRemaining -= (FixedPoint)m_currentSpeedFactor;
+			m_webLoopsRemaining -= m_currentSpeedFactor;
 			if (m_webLoopsRemaining <= (FixedPoint)0)
 			{
-				List<StructureUnit> activeStructureUnits2 = UnitSystem.Get().m_activeStructureUnits;
-				StructureUnit structureUnit = TargetFilters.ClosestTowerToPoint(TargetFilters.TargetMaximizeBuffs(TargetFilters.NoMarker(activeStructureUnits2, m_webProjectileMarker), m_webProjectileProps.m_impactBuff.m_id), GetPosition(), m_webRange);
+				StructureUnit structureUnit = TargetFilters.ClosestTowerToPoint(TargetFilters.TargetMaximizeBuffs(TargetFilters.NoMarker(UnitSystem.Get().m_activeStructureUnits, m_webProjectileMarker), m_webProjectileProps.m_impactBuff.m_id), GetPosition(), m_webRange);
 				if (structureUnit != null)
 				{
 					m_spiderState = SpiderState.webFinsh;
@@ -77,7 +75,7 @@ public class Spider : EnemyUnit
 			}
 			break;
 		case SpiderState.webFinsh:
-			m_webLoopsRemaining -= (FixedPoint)m_currentSpeedFactor;
+			m_webLoopsRemaining -= m_currentSpeedFactor;
 			if (m_webLoopsRemaining <= (FixedPoint)0)
 			{
 				m_spiderState = SpiderState.moving;
