@@ -136,32 +136,32 @@ public class HPBar : MonoBehaviour
         }
 
         m_segmentImages.Clear();
-        float num = Mathf.Min(m_totalHP - m_overlayHP, m_hpPerBar);
-        float num2 = m_segmentAmount;
-        int num3 = Mathf.CeilToInt(num / num2) - 1;
-        if (num3 < 1)
+        float barHP = Mathf.Min(m_totalHP - m_overlayHP, m_hpPerBar);
+        float segmentHP = m_segmentAmount;
+        int tickCount = Mathf.CeilToInt(barHP / segmentHP) - 1;
+        if (tickCount < 1)
         {
             return;
         }
 
-        float num4 = num2 / num;
-        for (int j = 0; j < num3; j++)
+        float segmentFraction = segmentHP / barHP;
+        for (int j = 0; j < tickCount; j++)
         {
-            GameObject gameObject = Instantiate(m_segmentPrefab);
-            RectTransform component = gameObject.GetComponent<RectTransform>();
-            UIImage component2 = gameObject.GetComponent<UIImage>();
-            float num5 = m_rectTransform.rect.height * m_segmentYSizeFactor;
+            GameObject tickObject = Instantiate(m_segmentPrefab);
+            RectTransform tickRect = tickObject.GetComponent<RectTransform>();
+            UIImage tickImage = tickObject.GetComponent<UIImage>();
+            float tickHeight = m_rectTransform.rect.height * m_segmentYSizeFactor;
             if (m_useSmallTicks && (j + 1) % m_ticksPerLargeSegment != 0)
             {
-                num5 /= 2f;
+                tickHeight /= 2f;
             }
 
-            component.sizeDelta = new Vector2(m_segmentXSize, num5);
-            float num6 = m_rectTransform.rect.width - 2f * m_segmentXPadding;
-            float x = num6 * num4 * (j + 1) + m_segmentXPadding / 2f;
-            gameObject.transform.SetParent(transform, false);
-            component.anchoredPosition = new Vector2(x, 0f);
-            m_segmentImages.Add(component2);
+            tickRect.sizeDelta = new Vector2(m_segmentXSize, tickHeight);
+            float barWidth = m_rectTransform.rect.width - 2f * m_segmentXPadding;
+            float x = barWidth * segmentFraction * (j + 1) + m_segmentXPadding / 2f;
+            tickObject.transform.SetParent(transform, false);
+            tickRect.anchoredPosition = new Vector2(x, 0f);
+            m_segmentImages.Add(tickImage);
         }
     }
 }
