@@ -109,8 +109,8 @@ public class Unit : SyncPosition
         if (m_hasAnimVariant)
         {
 
-            int num = UnityEngine.Random.Range(0, 2);
-            AnimationSystem.SetParamBool(m_animator, AnimParams.useB, num == 1 ? true : false);
+            int variant = UnityEngine.Random.Range(0, 2);
+            AnimationSystem.SetParamBool(m_animator, AnimParams.useB, variant == 1);
 
         }
 
@@ -144,7 +144,7 @@ public class Unit : SyncPosition
     {
         for (int i = 0; i < m_buffs.Count; i++)
         {
-            if (m_buffs[i] is StructureBuff) //structure buff updates are handled in StructurePlacementSystem.cs
+            if (m_buffs[i] is StructureBuff) //structure buffs are handled from StructureUnit's think function
             {
                 continue;
             }
@@ -240,8 +240,8 @@ public class Unit : SyncPosition
         //some units have variant animation params that use opposite set of animations (gem rocks, cars, etc.)
         if (m_hasAnimVariant)
         {
-            int num = UnityEngine.Random.Range(0, 2);
-            AnimationSystem.SetParamBool(m_animator, AnimParams.useB, num == 1 ? true : false);
+            int variant = UnityEngine.Random.Range(0, 2);
+            AnimationSystem.SetParamBool(m_animator, AnimParams.useB, variant == 1);
         }
 
         if (m_HPBar)
@@ -486,17 +486,17 @@ public class Unit : SyncPosition
             m_flashForward = !m_flashForward;
         }
 
-        float num;
+        float flashAmount;
         if (m_flashForward)
         {
-            num = m_flashTimer / m_flashTime;
+            flashAmount = m_flashTimer / m_flashTime;
         }
         else
         {
-            num = (m_flashTime - m_flashTimer) / m_flashTime;
+            flashAmount = (m_flashTime - m_flashTimer) / m_flashTime;
         }
 
-        SetTintColor(Color.Lerp(Color.white, m_flashColor, num), "Flashing");
+        SetTintColor(Color.Lerp(Color.white, m_flashColor, flashAmount), "Flashing");
     }
 
     //SELECTION
