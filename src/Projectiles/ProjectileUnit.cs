@@ -431,13 +431,13 @@ public class ProjectileUnit : Unit
 		if (m_projectileProps.m_enemyToSpawnOnImpact != null && m_projectileProps.m_spawnedEnemyDynamicPathWaypoints != null)
 		{
 			// find offset local to it's current grid box:
-			FVector2 currentPos = GetPosition() - grid.WorldPositionForCenterOfGridBox(grid.GetGridCoordsFromWorldPosition(GetPosition()));
+			FVector2 offsetInGridBox = GetPosition() - grid.WorldPositionForCenterOfGridBox(grid.GetGridCoordsFromWorldPosition(GetPosition()));
 			EnemyUnit spawnedEnemy = (unitSystem.SpawnUnit(m_projectileProps.m_enemyToSpawnOnImpact, GetPosition(), true) as EnemyUnit);
 			if (spawnedEnemy.m_pathingType == PathingType.puddle)
 			{
 				spawnedEnemy.m_pathingType = PathingType.dynamicGround;
 			}
-			spawnedEnemy.SetPath(m_projectileProps.m_spawnedEnemySpawnPoint, currentPos, m_projectileProps.m_spawnedEnemyDynamicPathWaypoints);
+			spawnedEnemy.SetPath(m_projectileProps.m_spawnedEnemySpawnPoint, offsetInGridBox, m_projectileProps.m_spawnedEnemyDynamicPathWaypoints);
 		}
 
 		if (!bouncedUnit)

@@ -144,7 +144,7 @@ public class Tower : MonoBehaviour
 		}
 
 		//do not fire if there is no target
-		if ((bool)target)
+		if (target)
 		{
 			//point me at the target
 			if (m_rotationEnabled)
