@@ -144,7 +144,7 @@ public class Tower : MonoBehaviour
 		}
 
 		//do not fire if there is no target
-		if ((bool)target)
+		if (target)
 		{
 			//point me at the target
 			if (m_rotationEnabled)
@@ -582,13 +582,5 @@ public class Tower : MonoBehaviour
 		{
 			m_currentProjectileProps.m_bounceCount += m_structureUnit.m_structureBuffs[i].m_bounceCountBonus;
 		}
-	}
-}
-
-public class Wall : StructureUnit
-{
-	private void Start()
-    {
-		AnimationSystem.TriggerAnim(m_animator, AnimTriggers.start);
 	}
 }
