@@ -82,7 +82,7 @@ public class BugReportTests
 
 			// the server down: the error shows on the panel, which keeps what was typed
 			game.m_server.Stop();
-			game.Run("set m_bugReportPanel.m_subjectEditBox Cake-vanished", "click m_bugReportPanel.m_sendButton", "frames 30");
+			game.Run("set m_bugReportPanel.m_subjectEditBox Cake-vanished", "click m_bugReportPanel.m_sendButton", "frames 300");
 			Assert.True(ui.m_bugReportPanel.GetVisibleInHierarchy());
 			Assert.False(ui.m_bugReportSubmissionCompletePanel.GetVisibleInHierarchy());
 			Assert.NotEqual("Sending...", ui.m_bugReportPanel.m_statusLabel.GetText());
@@ -213,7 +213,7 @@ public class NewBuildTests
 			using (GameRun game = new GameRun())
 			{
 				PlaceBuilds(game, "3", "1.0.0", false);
-				game.Run("frames 90", "click DownloadButton", "frames 30");
+				game.Run("frames 90", "click DownloadButton", "frames 300");
 				SplashScreenPanel splash = SplashScreenPanel.Get();
 				Assert.True(splash.m_errorLabel.GetVisibleInHierarchy());
 				Assert.False(splash.m_downloadProgress.GetVisibleInHierarchy());

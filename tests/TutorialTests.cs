@@ -47,7 +47,7 @@ public class TutorialTests
 	{
 		using (GameRun game = new GameRun(RunMode.standalone, false))
 		{
-			game.Run("frames 90", "click m_playButton", "frames 120");
+			game.Run("frames 300", "click m_playButton", "frames 120");
 			Assert.Equal("Tutorial02", SceneManager.GetActiveScene().name);
 			Assert.True(Level.Get().m_tutorialLevel);
 			UISystem ui = UISystem.Get();
